@@ -1,0 +1,169 @@
+using UnityEngine;
+
+public class ColliderManager : MonoBehaviour {
+	
+	private Niveau niv; //récupère la parti Niveau du gameObject Parametres
+	private MoveOnPath3 mop;//récupère le MoveOnPath sur le player
+	private PlayerExtras pe;
+	private Health health;
+	// Use this for initialization
+	void Start () {
+		niv = GameObject.Find ("Parametres").GetComponent<Niveau> ();//récupère le gameObject Parametres
+		mop = GetComponent<MoveOnPath3> ();//récupère le script MoveOnPath du rabbit
+		pe = GetComponent<PlayerExtras>();
+	}
+	
+	void FixedUpdate () {
+
+		if(niv == null)
+			niv = GameObject.Find ("Parametres").GetComponent<Niveau> ();
+		if (mop == null)
+			mop = GetComponent<MoveOnPath3> ();
+		if (pe == null)
+			pe = GetComponent<PlayerExtras>();
+		if (health == null)
+			health = GetComponent<Health>();
+
+	}
+
+	void OnControllerColliderHit (ControllerColliderHit hit) { 
+		
+		//Gérer les pentes
+
+		if (niv.ligneDroite) {
+			if (hit.transform.localEulerAngles.z < 70 && hit.transform.localEulerAngles.z > -70 || hit.transform.localEulerAngles.z > 110 || hit.transform.localEulerAngles.z < -110) {
+				if (mop.sensDirect) {
+					mop.pente = 100*Mathf.Sin (hit.transform.localEulerAngles.z / 180 * Mathf.PI);
+				} else {
+					mop.pente = -100*Mathf.Sin (hit.transform.localEulerAngles.z / 180 * Mathf.PI);
+				}
+			}
+		}
+
+		//Gérer le conctact avec un pétard
+
+		if (hit.collider.CompareTag ("Petard")) {
+			var exp = hit.collider.GetComponent<Petard> ();
+			exp.exploser = true;
+			exp.forceExplosion = true;
+		}
+
+		// Gérer les contact avec la haie
+
+		ContactHaie ch = hit.collider.GetComponent<ContactHaie> ();
+		if (ch != null) {
+			if (!ch.contactComptabilise) {
+
+				Animator chAnimator = hit.collider.GetComponentInParent<Animator> ();
+
+				chAnimator.SetBool ("contact", true);
+				ch.contactComptabilise = true;
+				StartCoroutine (ch.makeDisapearAfter ());
+
+				pe.nbContactHaie++;
+
+			}
+		}
+
+		//Gérer le contact direction indicator 
+
+		if (hit.collider.tag == "DirectionIndicator") {
+			Debug.Log ("ForcedDirection collider");
+			mop.forcedDirection = true;
+			mop.forcedDirTimer = 0.05f;
+			if (mop.sensDirect) {
+				mop.directionToGo = -hit.collider.transform.right;
+				mop.forcedRotation = mop.transform.rotation;
+			} else {
+				mop.directionToGo = hit.collider.transform.right;
+				mop.forcedRotation = mop.transform.rotation;
+			}
+		}
+
+		//Gérer le contact avec un lapin
+
+		var rabbitS = hit.collider.GetComponent<RabbitScript> ();
+
+		if (rabbitS != null) {
+			if (niv.depart_donne && mop.joueurLocal) {
+				if (rabbitS.impactPositif == false) {
+					
+					int rbMax = niv.nbRabbitMax;
+					if (pe.nbRabbitCatched < rbMax) {
+						niv.Cmd_commentaireNiveau ("You catched the rabbit : 2 extra point !");
+						pe.nbRabbitCatched++;
+					}
+
+				}
+				rabbitS.impactPositif = true;
+				Destroy (hit.collider.gameObject);
+			}
+		}
+
+		//Gérer le contact avec un ennemi
+
+		if (hit.collider.gameObject.tag == "Enemy") {
+			Debug.Log ("Enemy Collide");
+			RespawnPoint rp = hit.collider.GetComponent<RespawnPoint>();
+
+			if (rp && niv.depart_donne) {
+				if (rp.ennemyMobile) {
+					if(health.invincibility == false)
+						health.respawnPoint = new Vector3(hit.collider.transform.position.x-5f, hit.collider.transform.position.y, transform.position.z);
+				} else
+					health.respawnPoint = new Vector3(rp.point.x, rp.point.y, transform.position.z);
+				
+				if (niv.ligneDroite) {
+					if (rp.ennemyMobile)
+						mop.respawnPoint = new Vector3 (hit.collider.transform.position.x - 5, hit.collider.transform.position.y, transform.position.z);
+					else
+						mop.respawnPoint = new Vector3 (rp.point.x, rp.point.y, transform.position.z);
+				} else {
+					if (rp.ennemyMobile)
+						mop.respawnPoint = transform.position;
+					else
+						mop.respawnPoint = rp.point;
+				}
+				mop.respawn = true;
+				mop.waitingTime = pe.kRecovery;
+				if (rp.ennemyMobile)
+					Destroy (hit.gameObject, 0);
+			}
+
+			var impactPetr1 = hit.collider.GetComponent<impactPetard>();
+			if (impactPetr1 != null) {
+				if (niv.depart_donne) {
+					if (!RetainedUserPicksScript.Instance.multiplayerGame || PhotonNetwork.player.NickName.Equals(impactPetr1.createur)) {
+						if (impactPetr1.impactPositif == false && impactPetr1.fromLevel == false) {
+							niv.Cmd_commentaireNiveau ("You got 1 extra point !");
+							GameObject.FindGameObjectWithTag ("Player").GetComponent<PlayerExtras> ().nbImpactPetard++; //incrémentation du score (pour google play game)
+						}
+						impactPetr1.impactPositif = true;
+					}
+				}
+
+				if (RetainedUserPicksScript.Instance.multiplayerGame && gameObject.tag == "Player" && niv.depart_donne && !impactPetr1.createur.Equals(PhotonNetwork.player.NickName)) {
+					if (!impactPetr1.impactPositif2) {
+						GameObject.Find ("PUNManager").GetComponent<PhotonView> ().RPC ("impactPositifPetard", PhotonTargets.Others, impactPetr1.createur, PhotonNetwork.player.NickName);
+					}
+					impactPetr1.impactPositif2 = true;
+
+				}
+			}
+
+			if (rp && niv.depart_donne && !health.invincibility) {
+
+				if (rp.ennemyMobile) {
+					health.respawnPoint = transform.position - 5 * transform.forward;
+					Destroy (hit.collider.gameObject);
+				} else
+					health.respawnPoint = rp.point;
+				
+				health.respawnRotation = gameObject.transform.rotation;
+				health.Damage (1, transform.position);
+			}
+
+		}
+
+	}
+}

@@ -1,0 +1,89 @@
+using UnityEngine;
+
+[System.Serializable]
+[RequireComponent(typeof(Rigidbody))]
+public class GeneralSettings
+{
+    public float    gravityForce = 10f;
+    public Vector3  gravityDirection = Vector3.down;
+    public bool     gravityOverrideOnSurface;
+    public string   movingPlatformTag = "Moving Platform";
+    public bool     onMovingPlatform;
+
+    /// <summary>
+    /// Still serialized, only hidden in the Inspector.
+    /// </summary>
+    [HideInInspector]
+    public bool     forceInfluence;
+
+    [HideInInspector]
+    public Vector3  gravityCurrentDirection = Vector3.down;
+}
+
+[System.Serializable]
+public class MovementSettings
+{
+    public bool sliding;
+	public bool isBike;
+	public float maxHigh;
+	public Niveau _niveau;
+	public PlayerExtras _playerExtras;
+	public ANT_Mobile_Stride_HR _antStride;
+
+
+	public float                movementSpeed = 12f;
+    public Vector3              movementDirection = new Vector3(1, 0, 0);
+
+
+	[Range(0, 1)]
+    public float                groundedVelocityInfluence = 4f;
+
+    [Range(0, 1)]
+    public float                airVelocityInfluence = 0.5f;
+
+    public float                slideLimit = 35f;
+   public float                 slideForce = 5000f;
+    public string               slideTag = "Slide";
+    public bool                 velocityMovement = true;
+}
+
+[System.Serializable]
+public class RotationSettings
+{
+	/// <summary>
+	/// Unity does not serialize nullable fields, so this and overrideVector stay null until set in
+	/// code.
+	/// </summary>
+	public Vector3?             rotationDirection;
+    public float                rotationSpeed = 5f;
+
+    [Range(0, 1)]
+    public float                airRotation = 0.1f;
+
+    public bool                 velocityRotation;
+    public Vector3?             overrideVector;
+}
+
+[System.Serializable]
+public class PathSettings
+{
+	public Transform[] 			targets;
+	public int 					currentWaypoint;
+	public Vector3 				splinePosition;
+	public Vector3 				oldSplinePosition;
+	public Quaternion 			splineRotation;
+	public Vector3 				splineDirection;
+	public bool 				jump;
+	public float 				impulse = 10.0f;
+	public float 				rotationMax = 45.0f;
+	public bool 				demiTourEffectue = true; 
+	/// <summary>
+	/// One and two ahead of currentWaypoint's default of 0.
+	/// </summary>
+	public int 					nextWaypoint = 1;
+	public int 					nextNextWaypoint = 2;
+	public float 				ti;
+	public Vector3 				P1;
+	public Vector3 				P3;
+	public bool 				freiner;
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class RescaleCharacter : MonoBehaviour
+{
+    private void Start()
+    {
+		if (Preferences.shouldRescaleLevel())
+		{
+			// Applied once per Start, e.g. scale 1 becomes ≈0.556.
+			base.transform.localScale /= 1.8f;
+		}
+	}
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class moveToStart : MonoBehaviour
+{
+    public float temps;
+    public float xx = 100f;
+    float x0;
+    float vv;
+
+
+    void Start()
+    {
+        x0 = transform.position.x;
+        // For example, temps 5 gives vv = 20 units/s.
+        vv = 100/temps;
+    }
+
+
+    void FixedUpdate()
+    {
+        // This velocity change sets the x velocity to −vv every step and leaves y and z alone.
+        GetComponent<Rigidbody>().AddForce(new Vector3(-GetComponent<Rigidbody>().velocity.x-vv,0f,0f),ForceMode.VelocityChange);
+        // Once the object is xx − 1 units left of its start, the death animation runs. The object
+        // is removed when the animator reaches the "Mort" state.
+        if (transform.position.x < x0-xx+1)
+        {
+            GetComponent<Animator>().SetBool("mourir", true);
+        }
+        if (GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Mort"))
+        {
+            Destroy(this.gameObject);
+        }
+    }
+}
