@@ -4,8 +4,6 @@ using UnityEngine.UI;
 using Photon;
 using System.Collections;
 using System.Collections.Generic;
-using UnityStandardAssets.Vehicles.Car;
-using UnityStandardAssets.Vehicles.Ball;
 
 /// <summary>
 /// Photon callback handler for the multiplayer lobby: room list paging, room creation and joining,

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityStandardAssets.Vehicles.Car;
 using UnityEngine.SceneManagement;
 
 /// <summary>

@@ -200,7 +200,7 @@ public class PlayerInGameManager : MonoBehaviour
         byte[] encryptedData = easy.Crypto.encrypt(dataRaw, "YOUR_ENCRYPTION_KEY");
 
 
-        byte[] decryptedData = easy.Crypto.decrypt(encryptedData, "");
+        var decryptedData = easy.Crypto.decrypt(encryptedData, "");
         byte[] bytes = System.Text.Encoding.UTF8.GetBytes(dataRaw);
 
 

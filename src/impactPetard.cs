@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using UnityEngine.CrossPlatformInput;
 using UnityEngine.Networking;
 using System;
 using Photon;
