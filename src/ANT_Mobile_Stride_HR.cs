@@ -169,10 +169,10 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
 	bool moonRunSpeedAdjusted=false;
 
 	public void playWithoutSensor(){
+		shutDownDevice();
 		strideType =11;
 		strideConnected=true;
 		valeurSpeed=2.777f;
-		shutDownDevice();
 	}
 
 	/// Sets the trainer resistance value
@@ -254,7 +254,7 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
     }
 
 	IEnumerator startBLEBikeTrainer(){
-		setTrainerResistanceValue(PlayerPrefs.GetFloat("defaultResistanceTrainer",50.0f));
+		setTrainerResistanceValue(0f);
 		yield return new WaitForSeconds (0.1f);
 	}
 
@@ -335,7 +335,7 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
 				btlePowerAdress = "";
 			}
 			btleFTMSBike = PlayerPrefs.GetString("btleFTMSBikeAdress","");
-			btleFTMSTreadmill = PlayerPrefs.GetString("btleFTMSTreadmill","");
+			btleFTMSTreadmill = PlayerPrefs.GetString("btleFTMSTreadmillAdress","");
 
             if (Preferences.Instance.windowsClientLoggedIn) {
                 numIDFEC = PlayerPrefs.GetInt("ANTFECId", 0);
@@ -366,7 +366,7 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
 					Debug.Log("Fin reponse requete ID..");
 
 					if(strideType == 8){
-						setTrainerResistanceValue(PlayerPrefs.GetFloat("defaultResistanceTrainer",50.0f));
+						setTrainerResistanceValue(0f);
 					}
 				}catch {}
             }
@@ -1218,7 +1218,7 @@ public void ChannelResponse(ANT_Response response)
                             txBuffer[0] = (byte)(txBuffer[0] + 1);
                             if (bBroadcasting)
                             {
-                                channel0.sendBroadcastData(txBuffer);
+                                channelHeartRate1.sendBroadcastData(txBuffer);
                                 if (bDisplay)
                                 {
                                     Debug.Log("Tx: (" + response.antChannel + ")" + BitConverter.ToString(txBuffer));
@@ -1258,7 +1258,7 @@ public void ChannelResponse(ANT_Response response)
                             if (PlayerPrefs.GetInt("strideType", 7) == 1) {
                                 strideConnected = false;
                             }
-                            if (channel0.unassignChannel(500))
+                            if (channelHeartRate1.unassignChannel(500))
                             {
                                 Debug.Log("Unassigned Channel");
                                 Debug.Log("Press enter to exit");

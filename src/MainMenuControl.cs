@@ -329,7 +329,7 @@ public class MainMenuControl : MonoBehaviour
     public void ToggleFinJeuPanel()
     {
         TogglePanel(finJeuPanel.GetComponent<Animator>());
-        isShowingFinJeuPanel = !isShowingAISpeedPanel;
+        isShowingFinJeuPanel = !isShowingFinJeuPanel;
         if (finJeuDefaultButton != null)
         {
             StartCoroutine(selectSelectable(finJeuDefaultButton));
@@ -890,7 +890,7 @@ public void showRun1hPanel()
             if (isShowingFinJeuPanel && NavigationMenuPrincipal.estSurAndroidTV())
             {
                 TogglePanel(finJeuPanel.GetComponent<Animator>());
-                isShowingFinJeuPanel = !isShowingAISpeedPanel;
+                isShowingFinJeuPanel = !isShowingFinJeuPanel;
             }
             isShowingQuitPanel = true;
             ToggleQuitPanel();

@@ -617,7 +617,7 @@ public class MenuControl : MonoBehaviour {
 
     public void showShareMailPanel()
     {
-        if(!isShowingSelectionPanel)
+        if(!isShowingShareMailPanel)
         {
             ToggleShareMailPanel();
             StartCoroutine(selectSelectable(shareMailDefaultButton));
@@ -658,7 +658,7 @@ public class MenuControl : MonoBehaviour {
     {
         if(isShowingUserInfoPanel)
         {
-            TogglePlayerSelectorPanel();
+            ToggleUserInfoPanel();
             isShowingUserInfoPanel = false;
         }
     }
@@ -1816,6 +1816,7 @@ public class MenuControl : MonoBehaviour {
         {
             ToggleGarminWatchPanel();
             StartCoroutine(selectSelectable(garminWatchDefaultButton));
+            isShowingGarminWatchPanel = true;
         }
     }
 
@@ -1825,6 +1826,7 @@ public class MenuControl : MonoBehaviour {
         {
             ToggleGarminWatchPanel();
             StartCoroutine(selectSelectable(mainMenuSelectedButton));
+            isShowingGarminWatchPanel = false;
         }
     }
 
@@ -2079,6 +2081,7 @@ public class MenuControl : MonoBehaviour {
         // The selection panel is toggled directly. This skips the policy and settings checks done
         // in ToggleSelectionPanel.
         TogglePanel(selectionPanel.GetComponent<Animator>());
+        isShowingSelectionPanel = true;
         if (GetComponent<NavigationMenuPrincipal>() != null)
         {
             //debut pour plusieurs niveaux

@@ -254,7 +254,7 @@ public class SensorManager : MonoBehaviour
     {
         // Gives the native BLE service time to start before the first resistance command is sent.
         yield return new WaitForSeconds(6);// Il faut attendre 6 secondes pour que le startBLEBikeTrainer soit opérationnel
-        setTrainerResistanceValue (PlayerPrefs.GetFloat ("defaultResistanceTrainer", 50f));
+        setTrainerResistanceValue (0f);
         
     }
 
@@ -326,8 +326,7 @@ public class SensorManager : MonoBehaviour
             // Set FE trainer resistance
             if (strideType == 8) {
                 // The FE trainer gets the saved default resistance as soon as the channel is open.
-                // Note that the fallback here is 50, while scanner loads 20 as the fallback.
-                setTrainerResistanceValue (PlayerPrefs.GetFloat ("defaultResistanceTrainer", 50f));
+                setTrainerResistanceValue (0f);
             }
             // Set Bike Trainer resistance
             if (strideType == 9) {
@@ -366,6 +365,8 @@ public class SensorManager : MonoBehaviour
     private void resetValues ()
     {
         strideTrouve = 0;
+        strideConnected = false;
+        valeurSpeed = 0;
         moonRunTrouve = false;
         moonRunInitialise = false;
         // Zero device numbers make the ANT channel IDs below match any transmitter of the matching
@@ -421,7 +422,7 @@ public class SensorManager : MonoBehaviour
         btleFTMSBike =     PlayerPrefs.GetString ("btleFTMSBikeAdress", "");
 
         //getting btleFTMS treadmill
-        btleFTMSTreadmill =     PlayerPrefs.GetString ("btleFTMSTreadmill", "");
+        btleFTMSTreadmill =     PlayerPrefs.GetString ("btleFTMSTreadmillAdress", "");
     
     }
     
@@ -1236,7 +1237,7 @@ public class SensorManager : MonoBehaviour
                 case ANT_ReferenceLibrary.ANTEventID.EVENT_TX_0x03: {
                             ++txBuffer [0];
                             if (bBroadcasting) {
-                                channel0.sendBroadcastData (txBuffer);
+                                channelHeartRate1.sendBroadcastData (txBuffer);
                                 if (bDisplay)
                                     Debug.Log ("Tx: (" + response.antChannel.ToString () + ")" + BitConverter.ToString (txBuffer));
                             } else {
@@ -1273,7 +1274,7 @@ public class SensorManager : MonoBehaviour
                           Debug.Log ("Channel Closed");
                             
                           Debug.Log ("Unassigning Channel...");
-                            if (channel0.unassignChannel (500)) {
+                            if (channelHeartRate1.unassignChannel (500)) {
                           Debug.Log ("Unassigned Channel");
                          Debug.Log ("Press enter to exit");
                                 bDone = true;

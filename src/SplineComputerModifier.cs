@@ -49,7 +49,7 @@ public class SplineComputerModifier : MonoBehaviour {
             if (indiceWpt > 0)
             {
                 ChangementWaypoint(indiceWpt-1);
-            } else if (currentWaypoint == 0)
+            } else if (indiceWpt == 0)
             {
                 ChangementWaypoint(targets.Length-1);
             }

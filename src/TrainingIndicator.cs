@@ -135,7 +135,7 @@ public class TrainingIndicator : MonoBehaviour
                 return 1f;
             case "21097":
                 return 0.94f;
-            case " 42195":
+            case "42195":
                 return 0.81f;
             default:
                 return 1.44f;
@@ -164,7 +164,7 @@ public class TrainingIndicator : MonoBehaviour
         _mainMenuControl = GameObject.Find("Interface").GetComponent<MainMenuControl>();
 
 
-        if (PlayerPrefs.GetInt("isTrainingModeOn", 0) == 0)
+        if (PlayerPrefs.GetInt("isTrainingModeOn", 1) == 0)
         {
             gameObject.SetActive(false);
         }

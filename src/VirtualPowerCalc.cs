@@ -93,7 +93,7 @@ public class VirtualPowerCalc : MonoBehaviour {
         // The working floor sits a quarter of the way from rest to max. For example, rest 60 and
         // max 185 give 60 + 31 = 91.
         hrmin = PlayerPrefs.GetInt("ArcadeHRMin", 60) + (int)(txhrmin * (hrmax - PlayerPrefs.GetInt("ArcadeHRMin", 60)));
-        ftp = PlayerPrefs.GetInt("HR2VPFTP", 200);
+        ftp = (int)PlayerPrefs.GetFloat("FTPValue", 200);
         Debug.Log("Arcade HR Rest : " + hrmin.ToString());
         Debug.Log("Arcade HR Max : " + hrmax.ToString());
         Debug.Log("Arcade FTP : " + ftp.ToString());
