@@ -87,3 +87,73 @@ public class PathSettings
 	public Vector3 				P3;
 	public bool 				freiner;
 }
+
+
+/// <summary>
+/// The character motor of the earlier movers: what the character touches, for the behaviours built
+/// on AbstractBehaviour. collision.grounded is true when something solid is under the character,
+/// collision.wallCollision when something solid touches its side. Both are rebuilt every physics
+/// step from that step's collisions. Its settings classes are in Motor.cs.
+/// </summary>
+[RequireComponent(typeof(Rigidbody))]
+public class Motor : MonoBehaviour
+{
+	[System.Serializable]
+	public class CollisionInfo
+	{
+		public bool grounded;
+		public bool wallCollision;
+	}
+
+	public CollisionInfo collision = new CollisionInfo();
+
+	private Collider _collider;
+
+	void Awake()
+	{
+		_collider = GetComponent<Collider>();
+	}
+
+	void FixedUpdate()
+	{
+		// The collision messages of this step set them again.
+		collision.grounded = false;
+		collision.wallCollision = false;
+	}
+
+	void OnCollisionEnter(Collision C)
+	{
+		contact(C);
+	}
+
+	void OnCollisionStay(Collision C)
+	{
+		contact(C);
+	}
+
+	/// <summary>
+	/// The contact faces the axis on which the two volumes overlap least: the vertical one for
+	/// ground under the feet (or a ceiling, which counts as neither), a horizontal one for a wall.
+	/// </summary>
+	void contact(Collision C)
+	{
+		Bounds propre = _collider.bounds;
+		Bounds autre = C.collider.bounds;
+
+		float dx = Mathf.Min(propre.max.x, autre.max.x) - Mathf.Max(propre.min.x, autre.min.x);
+		float dy = Mathf.Min(propre.max.y, autre.max.y) - Mathf.Max(propre.min.y, autre.min.y);
+		float dz = Mathf.Min(propre.max.z, autre.max.z) - Mathf.Max(propre.min.z, autre.min.z);
+
+		if (dy <= dx && dy <= dz)
+		{
+			if (autre.center.y < propre.center.y)
+			{
+				collision.grounded = true;
+			}
+		}
+		else
+		{
+			collision.wallCollision = true;
+		}
+	}
+}

@@ -1,0 +1,159 @@
+using UnityEngine;
+using System.Collections;
+using System.IO;
+using SimpleJSON;
+
+/// <summary>
+/// Sur le joueur : envoie le fichier .FIT de la course (écrit par sauvegarderFIT) par mail et sur
+/// Strava, et marque les témoins de l'écran de fin (RotateSample) quand chaque envoi est terminé.
+/// mail et strava suivent les réglages mailAuto et stravaAuto (SettingsScript, compte utilisateur).
+/// </summary>
+public class StravaMailService : MonoBehaviour
+{
+	public bool mail;
+	public bool strava;
+	// 1 quand l'envoi Strava de la course est terminé, réussi ou non (ou impossible hors ligne)
+	public int stravaDone;
+	// Contenu du fichier .FIT envoyé
+	public byte[] uploadData;
+
+	MainMenuControl _mainMenuControl;
+	bool envoiStravaEnCours;
+
+	// Use this for initialization
+	void Start()
+	{
+		mail = PlayerPrefs.GetInt("mailAuto", 0) == 1;
+		strava = PlayerPrefs.GetInt("stravaAuto", 0) == 1;
+		stravaDone = 0;
+		envoiStravaEnCours = false;
+		_mainMenuControl = GameObject.Find("Interface").GetComponent<MainMenuControl>();
+	}
+
+	// Update is called once per frame
+	void Update()
+	{
+		// Le joueur a quitté la course pendant l'envoi Strava (stravaEnCoursUpload) : on quitte
+		// quand il est terminé
+		if (stravaDone == 1 && _mainMenuControl.wantToQuitAfterStrava)
+		{
+			_mainMenuControl.wantToQuitAfterStrava = false;
+			_mainMenuControl.quitterPourDeVrai();
+		}
+	}
+
+	void chargeFichierFIT()
+	{
+#if UNITY_TVOS
+		// uploadData est rempli en mémoire par sauvegarderFIT.EncodeMonitoringFileTVOS
+#else
+		uploadData = File.ReadAllBytes(Application.persistentDataPath + "/" + "Activity1.fit");
+#endif
+	}
+
+	public void sendEmail()
+	{
+		StartCoroutine(envoiMail());
+	}
+
+	IEnumerator envoiMail()
+	{
+		chargeFichierFIT();
+		string adresse = PlayerPrefs.GetString("mailAdress", "");
+
+		WWWForm form = new WWWForm();
+		form.AddField("to", adresse);
+		form.AddBinaryData("file", uploadData, "Activity1.fit", "application/octet-stream");
+
+		WWW www = new WWW("https://mail.example/send", form);
+		yield return www;
+
+		if (!string.IsNullOrEmpty(www.error))
+		{
+			JSONNode reponse = JSON.Parse(www.text);
+			Debug.Log("Error while sending mail : " + www.error);
+			_mainMenuControl.afficherInGameInfo(".FIT file not sent per mail : " + (reponse["message"] != null ? (string)reponse["message"] : www.error));
+		}
+		else
+		{
+			Debug.Log(".FIT file sent to " + adresse);
+			_mainMenuControl.afficherInGameInfo(".FIT file sent to " + adresse);
+		}
+		_mainMenuControl.temoinFinJeu.mailSend = true;
+	}
+
+	public void stravaUpload()
+	{
+		StartCoroutine(envoiStrava());
+	}
+
+	IEnumerator envoiStrava()
+	{
+		envoiStravaEnCours = true;
+		chargeFichierFIT();
+
+		WWWForm form = new WWWForm();
+		form.AddBinaryData("file", uploadData, "Activity1.fit", "application/octet-stream");
+		form.AddField("data_type", "fit");
+		form.AddField("name", "Arcade Fitness " + Preferences.Instance.levelType + " " + Preferences.Instance.levelDistance);
+
+		WWW www = new WWW("https://strava.example/api/v3/uploads", form);
+		yield return www;
+		JSONNode reponse = JSON.Parse(www.text);
+
+		if (!string.IsNullOrEmpty(www.error))
+		{
+			Debug.Log("Error while uploading to Strava : " + www.error);
+			_mainMenuControl.afficherInGameInfo("Strava upload failed : " + (reponse["message"] != null ? (string)reponse["message"] : www.error));
+		}
+		else
+		{
+			Debug.Log("Strava upload " + (string)reponse["id"] + " : " + (string)reponse["status"]);
+			_mainMenuControl.afficherInGameInfo("Strava : " + (string)reponse["status"]);
+		}
+		_mainMenuControl.temoinFinJeu.stravaUpload = true;
+		envoiStravaEnCours = false;
+		stravaDone = 1;
+	}
+
+	public void infoInternetNotReachable()
+	{
+		_mainMenuControl.afficherInGameInfo("No web connexion! The .FIT file can't be sent per mail or to Strava.");
+		// Rien ne sera envoyé : l'écran de fin n'attend pas
+		_mainMenuControl.temoinFinJeu.mailSend = true;
+		_mainMenuControl.temoinFinJeu.stravaUpload = true;
+	}
+
+	/// <summary>
+	/// Bouton Strava de l'écran de fin (MainMenuControl.uploadOnStravaWithoutAuthorization) quand
+	/// l'envoi automatique n'est pas activé.
+	/// </summary>
+	public void connectToStravaWithUploadInGame()
+	{
+		if (Application.internetReachability == NetworkReachability.NotReachable)
+		{
+			infoInternetNotReachable();
+			return;
+		}
+		_mainMenuControl.stravaObject.SetActive(false);
+		stravaUpload();
+	}
+
+	/// <summary>
+	/// Le joueur quitte une course commencée avec l'envoi automatique Strava
+	/// (MainMenuControl.verifierSiEnregistrerStrava) : la course en cours est enregistrée et
+	/// envoyée, puis la scène est quittée (Update). Si l'envoi est déjà fait ou en cours, on quitte
+	/// dès qu'il est terminé.
+	/// </summary>
+	public void stravaEnCoursUpload()
+	{
+		_mainMenuControl.wantToQuitAfterStrava = true;
+		if (stravaDone == 1 || envoiStravaEnCours)
+		{
+			return;
+		}
+		_mainMenuControl.afficherInGameInfo("Uploading to Strava");
+		GetComponent<sauvegarderFIT>().EncodeMonitoringFile();
+		stravaUpload();
+	}
+}
