@@ -1,0 +1,191 @@
+// The host's commands, one a line: what a player does with the buttons, fields, keys and sensors.
+using System;
+using System.Collections;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Text;
+using ANT_Managed_Library;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Commands
+{
+    public const string Help = @"call OBJECT COMPONENT METHOD [ARGS]   what a button or UI event does
+type OBJECT TEXT | toggle OBJECT on|off | choose OBJECT INDEX | slide OBJECT VALUE
+key NAME (return, escape, up, down, i, Cancel, xButton, ...) | axis NAME VALUE
+wait SECONDS | show [OBJECT]
+ant stick on|off | ant footpod M/S [SPM] | ant hr BPM | ant power W [RPM] | ant fec M/S W [RPM] | ant off TYPE
+ble dongle on|off | ble device on|off | ble speed KM/H | ble hr BPM | ble cadence RPM | ble type N
+photon room NAME MAX [PLAYER...] | photon player ROOM NAME | photon server on|off
+quit";
+
+    /// <summary>Runs one command line and one frame after it; returns what it has to say.</summary>
+    public static string Run(string line)
+    {
+        var words = Split(line);
+        if (words.Length == 0 || words[0].StartsWith("#")) return null;
+        try
+        {
+            string answer = Do(words);
+            if (words[0] != "wait" && words[0] != "show" && words[0] != "help") Engine.Step();
+            return answer;
+        }
+        catch (Exception ex) when (!(ex is OutOfMemoryException))
+        {
+            return "! " + (ex is TargetInvocationException t ? t.InnerException : ex).Message;
+        }
+    }
+
+    static string Do(string[] w)
+    {
+        switch (w[0])
+        {
+            case "help": return Help;
+            case "call": return Call(Find(w[1]), w[2], w[3], w.Skip(4).ToArray());
+            case "type": Find(w[1]).GetComponent<InputField>().text = string.Join(" ", w.Skip(2)); return null;
+            case "toggle": Find(w[1]).GetComponent<Toggle>().isOn = w[2] == "on"; return null;
+            case "choose": Find(w[1]).GetComponent<Dropdown>().value = int.Parse(w[2]); return null;
+            case "slide": Find(w[1]).GetComponent<Slider>().value = F(w[2]); return null;
+            case "key": Input.Press(string.Join(" ", w.Skip(1))); return null;
+            case "axis": Input.SetAxis(w[1], F(w[2])); return null;
+            case "wait": Engine.Run(F(w[1])); return null;
+            case "show": return Show(w.Length > 1 ? Find(w[1]) : null);
+            case "ant": return Ant(w);
+            case "ble": return Ble(w);
+            case "photon": return PhotonCommand(w);
+            default: return "! unknown command '" + w[0] + "' (help lists them)";
+        }
+    }
+
+    static string[] Split(string line)
+    {
+        var parts = new System.Collections.Generic.List<string>();
+        var sb = new StringBuilder();
+        bool quoted = false;
+        foreach (char c in line.Trim())
+        {
+            if (c == '"') { quoted = !quoted; continue; }
+            if (c == ' ' && !quoted) { if (sb.Length > 0) { parts.Add(sb.ToString()); sb.Clear(); } continue; }
+            sb.Append(c);
+        }
+        if (sb.Length > 0) parts.Add(sb.ToString());
+        return parts.ToArray();
+    }
+
+    static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+    /// <summary>An object of the scene by name or path, active or not.</summary>
+    public static GameObject Find(string name)
+    {
+        var go = Engine.Scene().FirstOrDefault(g => g.name == name && g.activeInHierarchy)
+              ?? Engine.Scene().FirstOrDefault(g => g.name == name)
+              ?? Engine.Scene().FirstOrDefault(g => Path(g.transform).EndsWith("/" + name));
+        return go ?? throw new ArgumentException("no object '" + name + "'");
+    }
+
+    static string Path(Transform t) => t.parent == null ? "/" + t.gameObject.name : Path(t.parent) + "/" + t.gameObject.name;
+
+    static string Call(GameObject go, string component, string method, string[] args)
+    {
+        var c = go.GetComponents<Component>().FirstOrDefault(k => k.GetType().Name == component)
+                ?? throw new ArgumentException("no component " + component + " on " + go.name);
+        var m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+                 .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length)
+                ?? throw new ArgumentException("no method " + component + "." + method + " with " + args.Length + " arguments");
+        var ps = m.GetParameters();
+        var values = ps.Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
+        object r = m.Invoke(c, values);
+        if (r is IEnumerator e && c is MonoBehaviour mb) mb.StartCoroutine(e);
+        return r == null || r is IEnumerator ? null : "= " + r;
+    }
+
+    static object Convert(string s, Type t)
+    {
+        if (t == typeof(string)) return s;
+        if (t == typeof(bool)) return s == "true" || s == "on" || s == "1";
+        if (t.IsEnum) return Enum.Parse(t, s);
+        if (typeof(UnityEngine.Object).IsAssignableFrom(t)) { var go = Find(s); return t == typeof(GameObject) ? go : (object)go.GetComponent(t); }
+        return System.Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
+    }
+
+    static readonly int visible = Animator.StringToHash("Visible");
+
+    /// <summary>The panels on show and the texts under them: what is on screen.</summary>
+    public static string Show(GameObject root)
+    {
+        var sb = new StringBuilder();
+        var roots = root != null ? new[] { root } : Engine.Scene().Where(g => g.transform.parent == null).ToArray();
+        foreach (var r in roots) Describe(r.transform, sb, 0);
+        return sb.ToString().TrimEnd();
+    }
+
+    static void Describe(Transform t, StringBuilder sb, int depth)
+    {
+        var go = t.gameObject;
+        if (!go.activeInHierarchy) return;
+        var anim = go.GetComponent<Animator>();
+        if (anim != null && !anim.GetBool(visible)) return; // a panel that is hidden
+        string text = go.GetComponent<InputField>()?.text ?? go.GetComponent<Text>()?.text ?? go.GetComponent<TMPro.TMP_Text>()?.text;
+        if (go.GetComponent<Toggle>() is Toggle tg) text = (tg.isOn ? "[x] " : "[ ] ") + text;
+        if (!string.IsNullOrEmpty(text)) sb.AppendLine(new string(' ', depth * 2) + go.name + ": " + text.Replace("\n", " / "));
+        foreach (Transform c in t) Describe(c, sb, depth + 1);
+    }
+
+    static string Ant(string[] w)
+    {
+        byte type = w[1] switch { "footpod" => AntSimulation.FootpodType, "hr" => AntSimulation.HeartRateType, "power" => AntSimulation.PowerType, "fec" => AntSimulation.FitnessEquipmentType, _ => (byte)0 };
+        if (w[1] == "stick") { AntSimulation.UsbStickPresent = w[2] == "on"; return null; }
+        if (w[1] == "off")
+        {
+            type = w[2] switch { "footpod" => AntSimulation.FootpodType, "hr" => AntSimulation.HeartRateType, "power" => AntSimulation.PowerType, _ => AntSimulation.FitnessEquipmentType };
+            var gone = AntSimulation.FindSensor(type);
+            if (gone != null) AntSimulation.RemoveSensor(gone);
+            return null;
+        }
+        var s = AntSimulation.FindSensor(type) ?? AntSimulation.AddSensor(type, (ushort)(1000 + type));
+        switch (w[1])
+        {
+            case "footpod": s.Speed = F(w[2]); if (w.Length > 3) s.Cadence = F(w[3]); break;
+            case "hr": s.HeartRate = F(w[2]); break;
+            case "power": s.Power = F(w[2]); if (w.Length > 3) s.Cadence = F(w[3]); break;
+            case "fec": s.Speed = F(w[2]); s.Power = F(w[3]); if (w.Length > 4) s.Cadence = F(w[4]); break;
+            default: return "! ant stick|footpod|hr|power|fec|off";
+        }
+        return "sensor " + s.DeviceType + " #" + s.DeviceNumber + " in range";
+    }
+
+    [DllImport("VisualBGLibExe")] static extern void sim_setDonglePresent(int present);
+    [DllImport("VisualBGLibExe")] static extern void sim_setDeviceInRange(int inRange);
+    [DllImport("VisualBGLibExe")] static extern void sim_setDetectedType(int type);
+    [DllImport("VisualBGLibExe")] static extern void sim_setSpeed(float speed);
+    [DllImport("VisualBGLibExe")] static extern void sim_setCadence(int cadence);
+    [DllImport("VisualBGLibExe")] static extern void sim_setHR(int hr);
+
+    static string Ble(string[] w)
+    {
+        switch (w[1])
+        {
+            case "dongle": sim_setDonglePresent(w[2] == "on" ? 1 : 0); break;
+            case "device": sim_setDeviceInRange(w[2] == "on" ? 1 : 0); break;
+            case "speed": sim_setSpeed(F(w[2])); break;
+            case "hr": sim_setHR(int.Parse(w[2])); break;
+            case "cadence": sim_setCadence(int.Parse(w[2])); break;
+            case "type": sim_setDetectedType(int.Parse(w[2])); break;
+            default: return "! ble dongle|device|speed|hr|cadence|type";
+        }
+        return null;
+    }
+
+    static string PhotonCommand(string[] w)
+    {
+        switch (w[1])
+        {
+            case "room": PhotonSimulation.AddRoom(w[2], byte.Parse(w[3]), w.Skip(4).ToArray()); return null;
+            case "player": PhotonSimulation.AddPlayer(w[2], w[3]); return null;
+            case "server": PhotonSimulation.ServerReachable = w[2] == "on"; return null;
+            default: return "! photon room|player|server";
+        }
+    }
+}
