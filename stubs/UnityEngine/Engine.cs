@@ -37,6 +37,18 @@ namespace UnityEngine
             try { return build(); } finally { assetMode = was; }
         }
 
+        /// <summary>Builds a scene as the engine loads one: every field is set before the first Awake, which then
+        /// runs for the new objects in the order they were made.</summary>
+        public static void BuildScene(Action build)
+        {
+            int first = objects.Count;
+            bool was = suspended; suspended = true;
+            try { build(); } finally { suspended = was; }
+            foreach (var go in objects.Skip(first).ToArray())
+                if (!go.destroyed && go.activeInHierarchy)
+                    foreach (var mb in go.components.OfType<MonoBehaviour>().ToArray()) if (!mb.awoken) Wake(mb);
+        }
+
         public static IEnumerable<GameObject> Scene() => objects.Where(o => !o.destroyed).ToArray();
 
         internal static void Register(GameObject go) { if (!go.isAsset) objects.Add(go); }
