@@ -15,7 +15,7 @@ public static class Commands
     public const string Help = @"call OBJECT COMPONENT METHOD [ARGS]   what a button or UI event does
 type OBJECT TEXT | toggle OBJECT on|off | choose OBJECT INDEX | slide OBJECT VALUE
 key NAME (return, escape, up, down, i, Cancel, xButton, ...) | axis NAME VALUE
-wait SECONDS | show [OBJECT]
+wait SECONDS | show [OBJECT] | load SCENE (MenuPrincipal, Track400, Steeple1000, ...)
 ant stick on|off | ant footpod M/S [SPM] | ant hr BPM | ant power W [RPM] | ant fec M/S W [RPM] | ant off TYPE
 ble dongle on|off | ble device on|off | ble speed KM/H | ble hr BPM | ble cadence RPM | ble type N
 photon room NAME MAX [PLAYER...] | photon player ROOM NAME | photon server on|off
@@ -44,6 +44,7 @@ quit";
         {
             case "help": return Help;
             case "call": return Call(Find(w[1]), w[2], w[3], w.Skip(4).ToArray());
+            case "load": UnityEngine.SceneManagement.SceneManager.LoadScene(w[1]); return null;
             case "type": Find(w[1]).GetComponent<InputField>().text = string.Join(" ", w.Skip(2)); return null;
             case "toggle": Find(w[1]).GetComponent<Toggle>().isOn = w[2] == "on"; return null;
             case "choose": Find(w[1]).GetComponent<Dropdown>().value = int.Parse(w[2]); return null;
@@ -127,6 +128,7 @@ quit";
         if (!go.activeInHierarchy) return;
         var anim = go.GetComponent<Animator>();
         if (anim != null && !anim.GetBool(visible)) return; // a panel that is hidden
+        if (anim != null) sb.AppendLine(new string(' ', depth * 2) + "[" + go.name + "]"); // a panel on show
         string text = go.GetComponent<InputField>()?.text ?? go.GetComponent<Text>()?.text ?? go.GetComponent<TMPro.TMP_Text>()?.text;
         if (go.GetComponent<Toggle>() is Toggle tg) text = (tg.isOn ? "[x] " : "[ ] ") + text;
         if (!string.IsNullOrEmpty(text)) sb.AppendLine(new string(' ', depth * 2) + go.name + ": " + text.Replace("\n", " / "));

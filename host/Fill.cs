@@ -9,6 +9,10 @@ using Object = UnityEngine.Object;
 
 public static class Fill
 {
+    /// <summary>Fields ("Type.field") that a scene leaves empty because the game sets them at run time, to objects
+    /// that a scene does not hold when it loads (the player, a sensor, a spline): Fill leaves them empty.</summary>
+    public static readonly System.Collections.Generic.HashSet<string> LeftEmpty = new System.Collections.Generic.HashSet<string>();
+
     public static void All()
     {
         var done = new System.Collections.Generic.HashSet<MonoBehaviour>();
@@ -28,6 +32,7 @@ public static class Fill
             foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 if (!f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
+                if (LeftEmpty.Contains(t.Name + "." + f.Name)) continue;
                 if (f.FieldType.IsArray)
                 {
                     var arr = (Array)f.GetValue(c);

@@ -126,32 +126,31 @@ public class PUNMenu : PunBehaviour
 						}
 
 						// j counts every listed open room, so page p shows rooms 15p to 15p+14 in
-						// buttons 0..14. For example j = 17 on page 1 fills button 17, so
-						// roomsButton must hold at least 15 entries per page shown.
+						// buttons 0..14.
 						if (j/15 == selectedRoomsPage) {
-							roomsButton [j].RoomName = room.Name;
+							roomsButton [j % 15].RoomName = room.Name;
 
 							string roomText = infos [2] + "\n" + infos [0] + " " + infos [1] + " (" + room.PlayerCount + "/" + room.MaxPlayers + ")";
 
-							roomsButton[j].texte.text = roomText;			//we update text to the righ text
+							roomsButton[j % 15].texte.text = roomText;			//we update text to the righ text
 
-							rooms.Add (roomsButton[j]);					//we add it into list
-							roomsButton[j].is_joinable = true;
+							rooms.Add (roomsButton[j % 15]);					//we add it into list
+							roomsButton[j % 15].is_joinable = true;
 							switch(infos[0]){
 							case  "Track" : 
-								roomsButton[j].icone.sprite = roomsButton[j].track;
+								roomsButton[j % 15].icone.sprite = roomsButton[j % 15].track;
 								break;
 							case  "Steeple" : 
-								roomsButton[j].icone.sprite = roomsButton[j].steeple;
+								roomsButton[j % 15].icone.sprite = roomsButton[j % 15].steeple;
 								break;
 							case  "Trail" : 
-								roomsButton[j].icone.sprite = roomsButton[j].trail;
+								roomsButton[j % 15].icone.sprite = roomsButton[j % 15].trail;
 								break;
 							case  "Castle" : 
-								roomsButton[j].icone.sprite = roomsButton[j].castle;
+								roomsButton[j % 15].icone.sprite = roomsButton[j % 15].castle;
 								break;
 							case  "Space" : 
-								roomsButton[j].icone.sprite = roomsButton[j].space;
+								roomsButton[j % 15].icone.sprite = roomsButton[j % 15].space;
 								break;
 							}
 
@@ -483,7 +482,7 @@ public class PUNMenu : PunBehaviour
 
 	private void ClearPlayersGUI(){
 		foreach (Transform view in playerMenus) {
-			view.GetComponentInChildren<Text> ().text = "";
+			view.GetComponentInChildren<Text> (true).text = "";
 		}
 	}
 		
