@@ -13,11 +13,12 @@ using UnityEngine.UI;
 public static class Commands
 {
     public const string Help = @"call OBJECT COMPONENT METHOD [ARGS]   what a button or UI event does
+get OBJECT COMPONENT FIELD   a field or property of a component
 type OBJECT TEXT | toggle OBJECT on|off | choose OBJECT INDEX | slide OBJECT VALUE
 key NAME (return, escape, up, down, i, Cancel, xButton, ...) | axis NAME VALUE
 wait SECONDS | show [OBJECT] | load SCENE (MenuPrincipal, Track400, Steeple1000, ...)
-ant stick on|off | ant footpod M/S [SPM] | ant hr BPM | ant power W [RPM] | ant fec M/S W [RPM] | ant off TYPE
-ble dongle on|off | ble device on|off | ble speed KM/H | ble hr BPM | ble cadence RPM | ble type N
+ant stick on|off | ant footpod M/S [SPM] | ant hr BPM | ant power W [RPM] | ant fec M/S W [RPM] | ant off TYPE | ant resistance
+ble dongle on|off | ble device on|off | ble speed M/S | ble hr BPM | ble cadence RPM | ble type N | ble resistance
 photon room NAME MAX [PLAYER...] | photon player ROOM NAME | photon server on|off
 quit";
 
@@ -45,6 +46,7 @@ quit";
             case "help": return Help;
             case "call": return Call(Find(w[1]), w[2], w[3], w.Skip(4).ToArray());
             case "load": UnityEngine.SceneManagement.SceneManager.LoadScene(w[1]); return null;
+            case "get": return Get(Find(w[1]), w[2], w[3]);
             case "type": Find(w[1]).GetComponent<InputField>().text = string.Join(" ", w.Skip(2)); return null;
             case "toggle": Find(w[1]).GetComponent<Toggle>().isOn = w[2] == "on"; return null;
             case "choose": Find(w[1]).GetComponent<Dropdown>().value = int.Parse(w[2]); return null;
@@ -102,6 +104,20 @@ quit";
         return r == null || r is IEnumerator ? null : "= " + r;
     }
 
+    /// <summary>A field or property of a component, as the inspector shows it.</summary>
+    static string Get(GameObject go, string component, string member)
+    {
+        var c = go.GetComponents<Component>().FirstOrDefault(k => k.GetType().Name == component)
+                ?? throw new ArgumentException("no component " + component + " on " + go.name);
+        const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        for (Type t = c.GetType(); t != null; t = t.BaseType)
+        {
+            if (t.GetField(member, all | BindingFlags.DeclaredOnly) is FieldInfo f) return "= " + f.GetValue(c);
+            if (t.GetProperty(member, all | BindingFlags.DeclaredOnly) is PropertyInfo p) return "= " + p.GetValue(c);
+        }
+        throw new ArgumentException("no field " + component + "." + member);
+    }
+
     static object Convert(string s, Type t)
     {
         if (t == typeof(string)) return s;
@@ -129,7 +145,8 @@ quit";
         var anim = go.GetComponent<Animator>();
         if (anim != null && !anim.GetBool(visible)) return; // a panel that is hidden
         if (anim != null) sb.AppendLine(new string(' ', depth * 2) + "[" + go.name + "]"); // a panel on show
-        string text = go.GetComponent<InputField>()?.text ?? go.GetComponent<Text>()?.text ?? go.GetComponent<TMPro.TMP_Text>()?.text;
+        string text = go.GetComponent<InputField>()?.text ?? go.GetComponent<Text>()?.text ?? go.GetComponent<TMPro.TMP_Text>()?.text
+                      ?? go.GetComponent<Leguar.DotMatrix.DotMatrix>()?.GetController().Text;
         if (go.GetComponent<Toggle>() is Toggle tg) text = (tg.isOn ? "[x] " : "[ ] ") + text;
         if (!string.IsNullOrEmpty(text)) sb.AppendLine(new string(' ', depth * 2) + go.name + ": " + text.Replace("\n", " / "));
         foreach (Transform c in t) Describe(c, sb, depth + 1);
@@ -139,6 +156,7 @@ quit";
     {
         byte type = w[1] switch { "footpod" => AntSimulation.FootpodType, "hr" => AntSimulation.HeartRateType, "power" => AntSimulation.PowerType, "fec" => AntSimulation.FitnessEquipmentType, _ => (byte)0 };
         if (w[1] == "stick") { AntSimulation.UsbStickPresent = w[2] == "on"; return null; }
+        if (w[1] == "resistance") return "FE-C trainer resistance: " + (AntSimulation.FindSensor(AntSimulation.FitnessEquipmentType)?.ResistancePercent?.ToString(CultureInfo.InvariantCulture) ?? "none") + " %";
         if (w[1] == "off")
         {
             type = w[2] switch { "footpod" => AntSimulation.FootpodType, "hr" => AntSimulation.HeartRateType, "power" => AntSimulation.PowerType, _ => AntSimulation.FitnessEquipmentType };
@@ -164,6 +182,7 @@ quit";
     [DllImport("VisualBGLibExe")] static extern void sim_setSpeed(float speed);
     [DllImport("VisualBGLibExe")] static extern void sim_setCadence(int cadence);
     [DllImport("VisualBGLibExe")] static extern void sim_setHR(int hr);
+    [DllImport("VisualBGLibExe")] static extern int sim_getResistanceTrainer();
 
     static string Ble(string[] w)
     {
@@ -173,6 +192,7 @@ quit";
             case "device": sim_setDeviceInRange(w[2] == "on" ? 1 : 0); break;
             case "speed": sim_setSpeed(F(w[2])); break;
             case "hr": sim_setHR(int.Parse(w[2])); break;
+            case "resistance": return "FTMS trainer resistance: " + sim_getResistanceTrainer();
             case "cadence": sim_setCadence(int.Parse(w[2])); break;
             case "type": sim_setDetectedType(int.Parse(w[2])); break;
             default: return "! ble dongle|device|speed|hr|cadence|type";

@@ -256,6 +256,8 @@ public class Niveau : MonoBehaviour {
 			Preferences.Instance.dstParcourue += distance;
 		}
 		Preferences.Instance.timePlayed += Mathf.RoundToInt (pe.ftempsFinal);
+		// un niveau fini ouvre le jeu en ligne (NavigationMenuPrincipal.onPlayMultiplayerGame)
+		PlayerPrefs.SetInt ("oneLevelFinished", 1);
 
 		// Quêtes et points
 		NiveauGoogle ng = GetComponent<NiveauGoogle> ();

@@ -189,7 +189,7 @@ public class PlayerExtras : Photon.PunBehaviour
             {
                 for (int i = 0; i < mop._niveau.nbJoueurs; i++)
                 {
-                    if ((mop._niveau.TableauJoueur[i].distanceParcourue > distanceParcourue - 2) && (mop._niveau.TableauJoueur[i].mop!=null) && mop._niveau.TableauJoueur[i].mop.isOtherNetworkPlayer && ( mop._niveau.TableauJoueur[i].distanceParcourue - distanceParcourue < dst))
+                    if (mop._niveau.TableauJoueur[i] != null && (mop._niveau.TableauJoueur[i].distanceParcourue > distanceParcourue - 2) && (mop._niveau.TableauJoueur[i].mop!=null) && mop._niveau.TableauJoueur[i].mop.isOtherNetworkPlayer && ( mop._niveau.TableauJoueur[i].distanceParcourue - distanceParcourue < dst))
                     {
                         dst = mop._niveau.TableauJoueur[i].distanceParcourue - distanceParcourue;
                     }

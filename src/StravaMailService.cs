@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using System.Collections;
 using System.IO;
@@ -97,7 +98,9 @@ public class StravaMailService : MonoBehaviour
 		form.AddField("data_type", "fit");
 		form.AddField("name", "Arcade Fitness " + Preferences.Instance.levelType + " " + Preferences.Instance.levelDistance);
 
-		WWW www = new WWW("https://strava.example/api/v3/uploads", form);
+		Dictionary<string, string> entetes = form.headers;
+		entetes["Authorization"] = "Bearer " + PlayerPrefs.GetString("stravaToken" + PlayerPrefs.GetInt("selectedPlayer", 0), "");
+		WWW www = new WWW("https://strava.example/api/v3/uploads", form.data, entetes);
 		yield return www;
 		JSONNode reponse = JSON.Parse(www.text);
 

@@ -123,6 +123,8 @@ namespace UnityEngine
         public void AddField(string name, int value) => AddField(name, value.ToString());
         public void AddBinaryData(string name, byte[] data, string fileName, string mimeType) =>
             content.Add(new ByteArrayContent(data), name, fileName);
+        public byte[] data => content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
+        public Dictionary<string, string> headers => new Dictionary<string, string> { ["Content-Type"] = content.Headers.ContentType.ToString() };
     }
 
     public class WWW : CustomYieldInstruction, IDisposable
@@ -130,6 +132,7 @@ namespace UnityEngine
         readonly UnityWebRequest.Reply reply;
         public WWW(string url) { this.url = url; reply = UnityWebRequest.Send(url, "GET", new Dictionary<string, string>(), null, null); }
         public WWW(string url, WWWForm form) { this.url = url; reply = UnityWebRequest.Send(url, "POST", new Dictionary<string, string>(), null, form.content); }
+        public WWW(string url, byte[] postData, Dictionary<string, string> headers) { this.url = url; reply = UnityWebRequest.Send(url, "POST", headers, postData, null); }
         public string url { get; }
         public override bool keepWaiting => false;
         public bool isDone => true;

@@ -1,0 +1,526 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using ANT_Managed_Library;
+using Leguar.DotMatrix;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Jobs 16 to 32 of JOBS.md (the race), one test a job, then the rules, branches and error paths they rest
+/// on.</summary>
+public class RaceJobsTests : RaceWorld
+{
+    // ---- the jobs ----------------------------------------------------------------------------------------------
+
+    [Fact] // 16, and issue 6: a solo race from its first reading to the results
+    public void Job16_AntFootpodRaceStartsAtTheFirstReadingAndEndsInTheResults()
+    {
+        FootpodRace("Track100");
+        Do("wait 2");
+        Assert.False(Niv.depart_donne);
+        Assert.Equal(0f, Niv.ftemps_course);
+
+        Do("ant footpod 3.5", "wait 5");
+        Assert.True(Niv.depart_donne);
+        Assert.InRange(Niv.ftemps_course, 4.5f, 5f);
+        Assert.Equal("12.6", TextOf("Speedjl"));
+        Assert.Equal(Enumerable.Range(1, 6), Niv.TableauJoueur.Select(p => p.rang).OrderBy(r => r));
+        Assert.InRange(Local.distanceParcourue, 14f, 18f);
+
+        Do("wait 35");
+        Assert.True(Niv.finJoueur[0]);
+        Assert.Equal(Local.ftempsFinal, Niv.tempsFinaux[0]);
+        Assert.InRange(Local.ftempsFinal, 28f, 36f); // 100 m at 3.5 m/s, slowed by the level's obstacles
+        Assert.Equal(Local.classementFinal, Local.rang);
+        Niv.Cmd_arriveeJoueur(1, 1f, false);
+        Assert.Equal(Local.ftempsFinal, Niv.tempsFinaux[0]);
+        Assert.Single(Log, l => l.StartsWith("Arrivee joueur 1 "));
+        Assert.True(Shown("finJeuPanel"));
+        Assert.Equal("Track 100m\nTime : 0:" + Local.ftempsFinal.ToString("00.00", System.Globalization.CultureInfo.InvariantCulture) +
+                     "\nRank : " + Local.classementFinal + "/6", TextOf("resultats"));
+        NoErrors();
+    }
+
+    [Fact] // 17
+    public void Job17_BluetoothSensorRaceThroughTheBLED112Library()
+    {
+        Settings(("strideType", 4));
+        Do("ble dongle on", "ble device on", "ble speed 3.5", "ble hr 140", "ble cadence 85", "load Track100", "wait 3");
+        Assert.True(Niv.depart_donne);
+        Assert.Equal("140", TextOf("HRjl"));
+        Assert.Equal("85", TextOf("Cadjl"));
+        Assert.Equal("12.6", TextOf("Speedjl"));
+        Assert.InRange(Local.distanceParcourue, 6f, 12f);
+        NoErrors();
+    }
+
+    [Fact] // 18
+    public void Job18_RaceWithoutASensorAtTheManualSpeed()
+    {
+        Do("load Track100", "wait 1", "call Interface MainMenuControl playWithoutSensorButtonClick", "wait 1");
+        Assert.True(Niv.depart_donne);
+        Assert.Equal(2.777f, Sensor.valeurSpeed);
+        Do("key up", "key up", "key down");
+        Assert.Equal(2.777f + 0.13888f, Sensor.valeurSpeed, 3);
+        NoErrors();
+    }
+
+    [Fact] // 19
+    public void Job19_AIRacersTheirLevelAndRabbitsToCatch()
+    {
+        FootpodRace("Track100", 3.5f);
+        var ai = Niv.TableauJoueur[1];
+        float k = ai.kSpeed;
+        Do("key up", "wait 0.1");
+        Assert.Equal(7, ai.GetComponent<AISpeedModifier>().ailevel);
+        Assert.Equal(k * 1.1f, ai.kSpeed, 3);
+        WaitUntil(() => Local.nbRabbitCatched == 1, 15);
+        Assert.Equal("You catched the rabbit : 2 extra point !", Mmc.inGameInfoText.text);
+        NoErrors();
+    }
+
+    [Fact] // 20
+    public void Job20_RaceActionsJumpLaneChangeUTurnAndFirecracker()
+    {
+        Settings(("firstJumpDone", 1));
+        FootpodRace("Track400", 5f);
+        Preferences.Instance.nbBombes = 1;
+        Do("key Jump", "wait 0.2");
+        Assert.True(Player.transform.position.y > 1f);
+        Do("wait 1", "key left shift", "wait 1.5");
+        Assert.Equal(1, Player.GetComponent<ChangeLine>().num);
+        Do("wait 10", "key Petard", "wait 6");
+        Assert.Equal(0, Preferences.Instance.nbBombes);
+        Assert.Equal(1, Local.nbImpactPetard);
+        Do("key UTurn", "wait 0.5");
+        Assert.False(Player.GetComponent<MoveOnPath3>().sensDirect);
+        NoErrors();
+    }
+
+    [Fact] // 21
+    public void Job21_ObstaclesAndPickupsOnTheWay()
+    {
+        FootpodRace("Track100", 3.5f);
+        int coins = Preferences.Instance.nbPieces;
+        Do("wait 1.8");
+        Assert.Equal(2, Player.GetComponent<Health>().currentHealth); // the damage zone
+        Do("wait 1");
+        Assert.Equal(3, Player.GetComponent<Health>().currentHealth); // the heart
+        Assert.Equal(coins + 1, Preferences.Instance.nbPieces);
+        Assert.Contains("ForcedDirection collider", Log);
+        Do("wait 8");
+        Assert.Equal(0.9f, Local.kSpeed, 3);
+        Assert.Contains(Log, l => l.Contains("Speed reduced due to falling") || Mmc.inGameInfoText.text == "Speed reduced due to falling");
+        NoErrors();
+    }
+
+    [Fact] // 22
+    public void Job22_VirtualPowerFromHeartRateAlone()
+    {
+        Settings(("strideType", 1), ("HRActive", 1));
+        Do("ant stick on", "ant hr 150", "load Track100", "wait 8");
+        Assert.True(Niv.depart_donne);
+        Assert.Equal("150", TextOf("HRjl"));
+        Assert.True(Player.GetComponent<VirtualPowerCalc>().power > 0);
+        Assert.True(Sensor.valeurSpeed > 1f);
+        Assert.True(Local.distanceParcourue > 5f);
+        NoErrors();
+    }
+
+    [Fact] // 23
+    public void Job23_TrainingIndicatorTargetBandStagesAndFTPPanel()
+    {
+        Preferences.Instance.entrainementChoisi = 8; // "0,0.7,10,0.85,30,0": 10 s at 0.7 FTP, then 0.85 FTP
+        PlayerPrefs.SetFloat("FTPValue", 200f);
+        FootpodRace("Track400", 3.5f);
+        string first = TextOf("consigneText");
+        Assert.Equal((Mathf.Floor(10 * Preferences.powerToSpeed(140f)) / 10).ToString(), first);
+        Do("wait 10.5");
+        Assert.Equal(((Mathf.Floor(10 * Preferences.powerToSpeed(170f))) / 10) + " km/h for 20s", Mmc.inGameInfoText.text);
+        Assert.NotEqual(Color.white, Get<Image>("fondPuissance").color);
+        Do("call Interface MainMenuControl afficherFTPPanel");
+        Assert.True(Shown("Run1hPanel"));
+        Do("type Run1hInputField 15", "call Interface MainMenuControl saveRun1h");
+        Assert.Equal(Preferences.speedToPower(15f / 3.6f), PlayerPrefs.GetFloat("FTPValue"), 1);
+        Assert.False(Shown("Run1hPanel"));
+        NoErrors();
+    }
+
+    [Fact] // 24
+    public void Job24_SmartTrainerResistanceFollowsTheSlope()
+    {
+        Settings(("strideType", 8));
+        Do("ant stick on", "ant fec 0 0", "load Trail100", "wait 1", "ant fec 8 200 80", "wait 3");
+        var trainer = AntSimulation.FindSensor(AntSimulation.FitnessEquipmentType);
+        Assert.True(Niv.depart_donne);
+        Assert.Equal(20.0, trainer.ResistancePercent); // flat: the default resistance
+        WaitUntil(() => Player.GetComponent<MoveOnPath3>().pente > 5f, 30); // up the hill of the top straight
+        Do("wait 1.2");
+        Assert.True(trainer.ResistancePercent > 20.0);
+        NoErrors();
+    }
+
+    [Fact] // 25
+    public void Job25_TheWorkoutIsSavedAsAFitFileAtTheFinish()
+    {
+        FootpodRace("Track100", 3.5f);
+        Do("wait 40");
+        Assert.True(Local.arrive);
+        var fit = new FitFile(File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Activity1.fit")));
+        Assert.Single(fit.Of(0));   // file_id
+        Assert.Single(fit.Of(18));  // session
+        Assert.Equal(1, fit.Of(18).First()[5][0]); // running
+        NoErrors();
+    }
+
+    [Fact] // 26
+    public void Job26_WorkoutAndPlayerTotalsUploadedEncryptedToTheBackEnd()
+    {
+        StartBackend();
+        CreateUserAndLogIn("runner");
+        Backend.Store.Grant(BackendDir, "runner", "pro");
+        Preferences.Instance.proVersion = true; // as the client's PRO log-in leaves it
+        FootpodRace("Track100", 3.5f);
+        Do("wait 40");
+        var workout = JsonNode.Parse(BackendFile("workouts"))[0]["workout"];
+        Assert.Equal(1, (int)workout["id_level"]);
+        Assert.Equal(Local.ftempsFinal, (float)workout["time"], 2);
+        Assert.Equal(1, (int)workout["rank"]); // solo: only the network racers ahead count
+        Do("wait 2");
+        var user = JsonNode.Parse(BackendFile("users"))[0];
+        Assert.True((int)user["total_distance"] > 90);
+        Assert.Contains("Player data saved", Log);
+        NoErrors();
+    }
+
+    [Fact] // 27
+    public void Job27_MailAndStravaGetTheFitFileAndTheSpinnerStops()
+    {
+        StartBackend();
+        CreateUserAndLogIn("runner");
+        Settings(("mailAuto", 1), ("stravaAuto", 1));
+        PlayerPrefs.SetString("mailAdress", "runner@example.org");
+        FootpodRace("Track100", 3.5f);
+        Do("wait 40");
+        Assert.Contains(".FIT file sent to runner@example.org", Log);
+        Assert.Equal("runner@example.org", (string)JsonNode.Parse(BackendFile("mails"))[0]["to"]);
+        Assert.Equal("fit", (string)JsonNode.Parse(BackendFile("strava_uploads"))[0]["data_type"]);
+        Assert.True(Mmc.temoinFinJeu.animationStopped);
+        Assert.True(Commands.Find("menuButton").activeSelf && Commands.Find("replayButton").activeSelf);
+        NoErrors();
+    }
+
+    [Fact] // 28
+    public void Job28_InRaceControlsViewsLiteModeMuteInterfaceQuit()
+    {
+        FootpodRace("Track100", 3.5f);
+        Do("key V");
+        Assert.Equal(1, Get<SmoothFollow2D>("Player Camera").posCamera);
+        bool muted = Get<AudioSource>("Music Handler").mute;
+        Do("call Interface MainMenuControl rendreMuet");
+        Assert.NotEqual(muted, Get<AudioSource>("Music Handler").mute);
+        Do("call Interface MainMenuControl ActivateLiteMode");
+        Assert.Null(GameObject.FindGameObjectWithTag("SecondCamera"));
+        Assert.Null(GameObject.FindGameObjectWithTag("LiteObject"));
+        Do("call Interface MainMenuControl DeactivateLiteMode");
+        Assert.NotNull(GameObject.FindGameObjectWithTag("SecondCamera"));
+        Do("key i");
+        Assert.False(Mmc.ui.activeSelf);
+        Do("key i");
+        Assert.True(Mmc.ui.activeSelf);
+        Do("key Cancel");
+        Assert.True(Shown("quitPanel"));
+        Do("call Interface MainMenuControl verifierSiEnregistrerStrava", "wait 0.1"); // the quit button
+        Assert.Equal("MenuPrincipal", Engine.ActiveScene);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact] // 29
+    public void Job29_InRaceUserCreationAndLogIn()
+    {
+        StartBackend();
+        FootpodRace("Track100");
+        Do("call Interface MainMenuControl showCreateUserPanel", "wait 1.5",
+           "type newUserPseudo runner", "type newUserMail runner@example.org", "type newUserPass secret",
+           "call Interface PlayerInGameManager wantToCreatePlayer", "wait 0.5");
+        Assert.True(Preferences.Instance.userLoggedIn);
+        Assert.Contains("\"pseudo\": \"runner\"", BackendFile("users"));
+        Assert.Equal("runner", Preferences.Instance.tordalorUserName);
+        Do("wait 0.5");
+        Assert.Equal("MenuPrincipal", Engine.ActiveScene); // replays the race for the new user
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact] // 30
+    public void Job30_OnlineRaceSpawnSynchronisedStartAIInEmptySlotsAndFinish()
+    {
+        JoinRoomAsMaster();
+        FootpodRace("Track100");
+        Assert.Equal(1, Niv.nbJoueurs);
+        Assert.Equal(Player, Niv.joueurLocal);
+        Do("ant footpod 3.5", "wait 1");
+        Assert.True(Niv.force_depart && Niv.depart_donne);
+        Assert.Equal(PhotonNetwork.GetPing() / 2000f, Niv.decalageDepart);
+        Assert.Equal(6, Niv.nbJoueurs);
+        Preferences.Instance.nbBombes = 1;
+        Do("wait 10", "key Petard", "wait 0.1"); // a firecracker at most every 10 s
+        Assert.Contains(Engine.Scene(), g => g.GetComponent<Petard>() != null && g.GetComponent<Petard>().createur == PhotonNetwork.player.NickName);
+        Do("wait 35");
+        Assert.True(Local.arrive);
+        Assert.True(Shown("finJeuPanel"));
+        Assert.False(Commands.Find("replayButton").activeSelf);
+        NoErrors();
+    }
+
+    [Fact] // 31
+    public void Job31_SceneryRunsSignImagesSpinnersAndLifetimes()
+    {
+        FootpodRace("Track100", 3.5f);
+        Do("wait 1");
+        Assert.Equal("0.1k to go", Get<DotMatrix>("dotMatrixDisplayInScene").GetController().Text);
+        Assert.NotNull(Get<Image>("Screen").sprite);
+        Assert.NotEqual(Quaternion.identity, Commands.Find("Trophy").transform.rotation);
+        Assert.Equal(0.5f, Get<Image>("Logo").color.a);
+        Assert.False(Get<MeshRenderer>("WaypointMarker").enabled);
+        Assert.Equal(1f / 1.8f, Player.transform.localScale.x, 3);
+
+        NoErrors();
+    }
+
+    [Fact] // 32
+    public void Job32_AnalyticsStartThroughTheFirebaseStandIn()
+    {
+        Do("load Track100", "wait 1");
+        Assert.True(Commands.Find("Analytics").GetComponent<CrashlyticsInit>().isActiveAndEnabled);
+        Assert.DoesNotContain(Log, l => l.Contains("Could not resolve all Firebase dependencies"));
+        NoErrors();
+    }
+
+    // ---- rules, branches and error paths ------------------------------------------------------------------------
+
+    [Fact]
+    public void EveryRaceSceneTheMenuCanLoadHasItsLevelLanesFinishAndRacers()
+    {
+        foreach (string name in RaceScene.Names)
+        {
+            Do("load " + name, "wait 0.04");
+            Assert.Equal(name, Engine.ActiveScene);
+            string distance = name.Substring(name.IndexOfAny("0123456789".ToCharArray()));
+            string type = name.Substring(0, name.Length - distance.Length);
+            Assert.Equal(type + " " + (distance == "21097" ? "Semi Marathon" : distance == "42195" ? "Marathon" : distance + "m"), Preferences.numNiveauToNom(Niv.numero));
+            Assert.Equal(6, Niv.waypoints.Length);
+            Assert.Equal(6, Engine.Scene().Count(g => g.GetComponent<ArriveeCollider>() != null));
+            Assert.Equal(6, Niv.TableauJoueur.Count(p => p != null));
+            Assert.Equal(name.StartsWith("Steeple") ? Niv.nbHaies : 0, Engine.Scene().Count(g => g.GetComponent<ContactHaie>() != null));
+        }
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ALateNetworkFinishWithABetterTimeTakesTheRankOfTheOnesBehind()
+    {
+        FootpodRace("Track100");
+        Niv.Cmd_arriveeJoueur(2, 30f, false);
+        Niv.Cmd_arriveeJoueur(3, 28f, true);
+        Assert.Equal(1, Niv.TableauJoueur[2].classementFinal);
+        Assert.Equal(2, Niv.TableauJoueur[1].classementFinal);
+        Assert.False(Shown("finJeuPanel"));
+    }
+
+    [Fact]
+    public void AnAntFootpodWithoutAStickShowsTheNoStickPanelAndNoStart()
+    {
+        Settings(("strideType", 0));
+        Do("ant footpod 3.5", "load Track100", "wait 2");
+        Assert.True(Shown("noANTUSBPanel"));
+        Assert.False(Niv.depart_donne);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ABluetoothSensorWithoutTheDongleShowsItsPanel()
+    {
+        Settings(("strideType", 4));
+        Do("load Track100", "wait 4");
+        Assert.False(Shown("noBLED112Panel"));
+        Do("wait 2");
+        Assert.True(Shown("noBLED112Panel"));
+        Assert.False(Niv.depart_donne);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Theory]
+    [InlineData(28, 0, 3.88864f)]
+    [InlineData(29, 0, 3.8888f)]
+    [InlineData(40, 0, 3.8888f)]
+    [InlineData(1, 25, 0f)]
+    public void ManualSpeedStepsStayBetweenZeroAndTheLimit(int ups, int downs, float expected)
+    {
+        Do("load Track100", "wait 0.1", "call Interface MainMenuControl playWithoutSensorButtonClick");
+        Sensor.valeurSpeed = 0;
+        for (int i = 0; i < ups; i++) Mmc.increaseSpeedManual();
+        for (int i = 0; i < downs; i++) Mmc.dicreaseSpeedManual();
+        Assert.Equal(expected, Sensor.valeurSpeed, 4);
+    }
+
+    [Fact]
+    public void AnEnemyHitsThePlayerWhoWaitsItsRecoveryTime()
+    {
+        FootpodRace("Castle100", 3.5f);
+        Do("wait 9");
+        Assert.Contains("Enemy Collide", Log);
+        Assert.Equal(2, Player.GetComponent<Health>().currentHealth);
+        float x = Player.transform.position.x;
+        Do("wait 1");
+        Assert.True(Player.GetComponent<MoveOnPath3>().waitingTime > 0 || Player.transform.position.x - x < 5f);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AnEnemyBlowsUpTheDestructibleCrate()
+    {
+        FootpodRace("Castle100");
+        Do("wait 14");
+        Assert.Null(GameObject.Find("Destructible"));
+        Assert.Contains(Engine.Scene(), g => g.name == "PetardZone(Clone)" && g.GetComponent<impactPetard>() != null);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AHurdleCountsOneContactAndAJumpClearsIt()
+    {
+        Settings(("firstJumpDone", 1));
+        FootpodRace("Steeple100", 3.5f);
+        WaitUntil(() => Local.nbContactHaie == 1, 8); // the first hurdle
+        float x = Player.transform.position.x;
+        WaitUntil(() => Player.transform.position.x > x + 40 - 5, 8); // before the second
+        Do("key Jump", "wait 2");
+        Assert.Equal(1, Local.nbContactHaie);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void NoFirecrackerWithoutBombs()
+    {
+        FootpodRace("Track100", 3.5f);
+        Do("wait 1", "key Petard", "wait 0.1");
+        Assert.DoesNotContain(Engine.Scene(), g => g.GetComponent<Petard>() != null);
+    }
+
+    [Theory]
+    [InlineData(0.80f, 0f, 0f, 1f)]     // below 0.85 of the target: blue
+    [InlineData(0.90f, 0f, 1f, 0f)]     // green
+    [InlineData(1.00f, 0.5f, 0.5f, 0.5f)] // grey
+    [InlineData(1.10f, 0.8f, 0.4f, 0f)] // orange
+    [InlineData(1.20f, 1f, 0f, 0f)]     // red
+    public void TheTrainingBandShowsTheEffortAgainstTheTarget(float ratio, float r, float g, float b)
+    {
+        FootpodRace("Track100");
+        var ti = Get<TrainingIndicator>("TrainingIndicator");
+        Do("ant footpod " + (Preferences.powerToSpeed(ti.consigne * ratio) / 3.6f).ToString(System.Globalization.CultureInfo.InvariantCulture), "wait 1");
+        var c = Get<Image>("fondPuissance").color;
+        Assert.Equal((r, g, b), (c.r, c.g, c.b));
+    }
+
+    [Fact]
+    public void TheFtmsBikeGetsTheResistanceOfTheSlope()
+    {
+        Settings(("strideType", 9));
+        Do("ble dongle on", "ble device on", "ble speed 3.5", "load Trail100", "wait 2");
+        Assert.Equal(20, sim_getResistanceTrainer());
+        WaitUntil(() => Player.GetComponent<MoveOnPath3>().pente > 5f, 30);
+        Do("wait 1.2");
+        Assert.True(sim_getResistanceTrainer() > 20);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact] // issue 3
+    public void TheFitFileHoldsTheRecordsItWasGiven()
+    {
+        FootpodRace("Track100");
+        var saver = Player.GetComponent<sauvegarderFIT>();
+        var records = typeof(sauvegarderFIT).GetField("activite", BindingFlags.NonPublic | BindingFlags.Instance);
+        var t0 = new Dynastream.Fit.DateTime(new DateTime(2026, 1, 1, 10, 0, 0, DateTimeKind.Utc));
+        records.SetValue(saver, Enumerable.Range(0, 3).Select(i =>
+            new Enregistrement(new Dynastream.Fit.DateTime(t0.GetTimeStamp() + (uint)i), 3.5f * i, 140 + i, 3.5f)).ToList());
+        PlayerPrefs.SetInt("HRActive", 1);
+        saver.EncodeMonitoringFile();
+        var fit = new FitFile(File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Activity1.fit")));
+        var read = fit.Of(20).ToArray();
+        Assert.Equal(3, read.Length);
+        for (int i = 0; i < 3; i++)
+        {
+            Assert.Equal(t0.GetTimeStamp() + (uint)i, BitConverter.ToUInt32(read[i][253]));
+            Assert.Equal((uint)(350 * i), BitConverter.ToUInt32(read[i][5]));
+            Assert.Equal(140 + i, read[i][3][0]);
+        }
+    }
+
+    [Theory] // issue 3
+    [InlineData(false, 2.5f, "1k to go")]
+    [InlineData(false, 1f, "0.4k to go")]
+    [InlineData(true, 3f, "3k to go")]
+    public void TheDotMatrixSignSaysTheDistanceToGo(bool riding, float distanceToGo, string text)
+    {
+        Preferences.Instance.ridingMode = riding;
+        var sign = new GameObject("Sign", typeof(SpriteRenderer)).AddComponent<DotMatrixDisplayClignotant>();
+        sign.cadreImage = sign.GetComponent<SpriteRenderer>();
+        sign.dotMatrixDisplayInScene = new GameObject("Display").AddComponent<DotMatrix>();
+        sign.indicateurDistance = true;
+        sign.distanceToGo = distanceToGo;
+        Engine.Run(0.1f);
+        Assert.Equal(text, sign.dotMatrixDisplayInScene.GetController().Text);
+    }
+
+    [Theory] // issue 3
+    [InlineData(true, true, true, 1f, true)]
+    [InlineData(true, false, true, 1f, false)]
+    [InlineData(false, false, false, 61f, true)]
+    public void TheEndSpinnerStopsWhenAllIsSentOrAfterAMinute(bool mail, bool strava, bool google, float seconds, bool stopped)
+    {
+        Settings(("stravaAuto", 1));
+        FootpodRace("Track100");
+        var spinner = Mmc.temoinFinJeu;
+        spinner.mailSend = mail; spinner.stravaUpload = strava; spinner.googleSaved = google;
+        spinner.topDepartAffichage();
+        Engine.Run(seconds);
+        Assert.Equal(stopped, spinner.animationStopped);
+        Assert.Equal(stopped, Commands.Find("menuButton").activeSelf);
+        Assert.Equal(!stopped, spinner.GetComponents<iTween>().Any(t => t.enabled));
+    }
+
+    // ---- helpers -------------------------------------------------------------------------------------------------
+
+    /// <summary>A user account on the back end, logged in from the menu (PlayerManager).</summary>
+    void CreateUserAndLogIn(string pseudo)
+    {
+        var form = new JsonObject { ["pseudo"] = pseudo, ["mail"] = pseudo + "@example.org", ["pass"] = "secret" };
+        using (var http = new System.Net.Http.HttpClient())
+        {
+            var request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, Environment.GetEnvironmentVariable("GAME_BACKEND") + "/api/users")
+            { Content = new System.Net.Http.StringContent(form.ToJsonString(), System.Text.Encoding.UTF8, "application/json") };
+            request.Headers.Host = "api.example";
+            Assert.True(http.Send(request).IsSuccessStatusCode);
+        }
+        Do("type userPseudo " + pseudo, "type userPass secret", "call Interface PlayerManager wantToLogIn", "wait 0.5");
+        Assert.True(Preferences.Instance.userLoggedIn);
+    }
+
+    /// <summary>The lobby's part (PUNMenu): connected, in a room of its own as master, with its spawn and character.</summary>
+    void JoinRoomAsMaster()
+    {
+        PhotonNetwork.ConnectUsingSettings("1");
+        Engine.Run(0.1f);
+        PhotonNetwork.JoinLobby();
+        Engine.Run(0.1f);
+        PhotonNetwork.CreateRoom("Track;100;me;", new RoomOptions { MaxPlayers = 6 }, TypedLobby.Default);
+        Engine.Run(0.1f);
+        PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "spawn", Preferences.num2MultiplayerPosition(0) }, { "character", 0 }, { "fitlev", 3 } });
+        Engine.Run(0.1f);
+        RetainedUserPicksScript.Instance.multiplayerGame = true;
+        Assert.True(PhotonNetwork.isMasterClient);
+    }
+}
