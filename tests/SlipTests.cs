@@ -1,3 +1,4 @@
+using ANT_Managed_Library;
 using UnityEngine;
 using Xunit;
 
@@ -45,5 +46,65 @@ public class MenuSlipTests : MenuWorld
         Assert.Equal(Preferences.SENSOR_CHECKED, Preferences.Instance.multiplayerSensorStatus);
         Do("ant off footpod", "call Interface MenuControl showSensorCheckPanel", "call SensorManager SensorManager searchSensor", "wait 2");
         Assert.NotEqual(Preferences.SENSOR_CHECKED, Preferences.Instance.multiplayerSensorStatus);
+    }
+}
+
+/// <summary>The rules that the mended slips broke, through the race as the host runs it.</summary>
+public class RaceSlipTests : RaceWorld
+{
+    [Fact]
+    public void VirtualPowerUsesTheSavedFtp()
+    {
+        Settings(("strideType", 1), ("HRActive", 1));
+        PlayerPrefs.SetFloat("FTPValue", 300f);
+        Do("ant stick on", "ant hr 150", "load Track100", "wait 1");
+        Assert.Equal(300, Player.GetComponent<VirtualPowerCalc>().ftp);
+    }
+
+    [Fact]
+    public void TheEndPanelFlagFollowsThePanel()
+    {
+        FootpodRace("Track100");
+        Do("call Interface MainMenuControl ToggleFinJeuPanel");
+        Assert.True(Mmc.isShowingFinJeuPanel);
+        Do("call Interface MainMenuControl ToggleFinJeuPanel");
+        Assert.False(Mmc.isShowingFinJeuPanel);
+        Assert.False(Shown("finJeuPanel"));
+    }
+
+    [Fact]
+    public void TheMarathonTargetIsItsOwn()
+    {
+        PlayerPrefs.SetFloat("FTPValue", 200f);
+        Preferences.Instance.entrainementChoisi = 40; // the automatic training: no stages, the distance's target
+        Preferences.Instance.levelDistance = "42195"; // as the menu sets it
+        FootpodRace("Track42195", 3f);
+        Assert.Equal((Mathf.Floor(10 * Preferences.powerToSpeed(0.81f * 200f)) / 10).ToString(), TextOf("consigneText"));
+    }
+
+    [Fact]
+    public void OnAFirstStartTheTrainingIndicatorShows()
+    {
+        FootpodRace("Track100", 3f);
+        Assert.True(Commands.Find("TrainingIndicator").activeSelf);
+    }
+
+    [Fact]
+    public void PlayingWithoutTheSensorClosesIt()
+    {
+        FootpodRace("Track100", 4f);
+        var footpod = AntSimulation.FindSensor(AntSimulation.FootpodType);
+        Assert.True(AntSimulation.IsHeard(footpod));
+        Do("call Interface MainMenuControl playWithoutSensorButtonClick", "wait 1");
+        Assert.False(AntSimulation.IsHeard(footpod));
+        Assert.Equal(2.777f, Sensor.valeurSpeed, 2);
+    }
+
+    [Fact]
+    public void TheTrainerStartsAtTheDefaultResistance()
+    {
+        Settings(("strideType", 8));
+        Do("ant stick on", "ant fec 0 0", "load Trail100", "wait 1");
+        Assert.Equal(20.0, AntSimulation.FindSensor(AntSimulation.FitnessEquipmentType).ResistancePercent);
     }
 }

@@ -25,7 +25,7 @@ namespace ANT_Managed_Library
         byte searchTimeout;
         double nextSlot;
         double searchStart;
-        AntSensor tracked;
+        internal AntSensor tracked;
         int misses;
         readonly Queue<(byte[] data, bool acknowledged)> outgoing = new Queue<(byte[], bool)>();
 

@@ -54,6 +54,16 @@ namespace ANT_Managed_Library
         }
 
         /// <summary>Back to nothing: no stick, no sensors, open devices forgotten, time 0.</summary>
+        /// <summary>Whether an open channel of a device in use hears the sensor.</summary>
+        public static bool IsHeard(AntSensor sensor)
+        {
+            foreach (ANT_Device device in devices)
+                foreach (ANT_Channel channel in device.Channels)
+                    if (channel.Open && channel.tracked == sensor)
+                        return true;
+            return false;
+        }
+
         public static void Reset()
         {
             foreach (ANT_Device device in devices.ToArray())
