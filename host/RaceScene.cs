@@ -30,11 +30,9 @@ public static class RaceScene
 
     static RaceScene()
     {
-        // Set by the game when the race runs: the local player, its sensor components, a spline (none here), and
-        // the training charts, which draw on new UI objects that need the engine's RectTransform.
+        // Set by the game when the race runs: the local player, its sensor components, a spline (none here).
         foreach (var f in new[] { "Niveau.joueurLocal", "Niveau.TableauJoueur", "MainMenuControl.ant_stride", "MobileInput.input", "InfoJoueursRace.joueurLocal",
-                                  "SmoothFollow2D.target", "MoveOnPath3._antStride", "MoveOnPath3.follower", "ANT_Mobile_Stride_HR.sensor",
-                                  "TrainingIndicator.workoutArea", "TrainingIndicator.finalArea" })
+                                  "SmoothFollow2D.target", "MoveOnPath3._antStride", "MoveOnPath3.follower", "ANT_Mobile_Stride_HR.sensor" })
             Fill.LeftEmpty.Add(f);
     }
 
@@ -267,6 +265,11 @@ public static class RaceScene
         ti.fondPuissance = UI("fondPuissance", ti.transform, typeof(Image)).GetComponent<Image>();
         ti.consigneText = UI("consigneText", ti.transform, typeof(Text)).GetComponent<Text>();
         ti.tempsText = UI("tempsText", ti.transform, typeof(Text)).GetComponent<Text>();
+        // The session's profile chart, drawn at the start, and the marker (a hidden template) dropped on it every 5 s.
+        ti.workoutArea = (RectTransform)UI("workoutArea", ti.transform);
+        ti.workoutArea.sizeDelta = new Vector2(300, 90);
+        ti.point = UI("point", ti.transform, typeof(Image)).gameObject;
+        ti.point.SetActive(false);
 
         mmc.inGameInfoPanel = Panel("inGameInfoPanel", t, null);
         mmc.inGameInfoText = UI("inGameInfoText", mmc.inGameInfoPanel.transform, typeof(Text)).GetComponent<Text>();
@@ -277,6 +280,8 @@ public static class RaceScene
         Transform fin = mmc.finJeuPanel.transform;
         niv.texteResultats = UI("resultats", fin, typeof(Text)).GetComponent<Text>();
         UI("CommentaireResults", fin, typeof(Text));
+        ti.finalArea = (RectTransform)UI("finalArea", fin, typeof(Animator)); // the final chart, shown at the finish
+        ti.finalArea.sizeDelta = new Vector2(600, 300);
         var rs = UI("temoinFinJeu", fin, typeof(RotateSample)).GetComponent<RotateSample>();
         mmc.temoinFinJeu = rs;
         rs.mmc = mmc;

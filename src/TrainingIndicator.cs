@@ -311,6 +311,7 @@ public class TrainingIndicator : MonoBehaviour
 	}
 
 	void drawWorkout() {
+		if (tableauTemps.Length == 0) return; // the automatic training has no stage: no chart
 		//Find the last one
 		float period = 5 + tableauTemps[tableauTemps.Length - 1];
 		float cumulatedTime = 0;
@@ -402,6 +403,7 @@ public class TrainingIndicator : MonoBehaviour
 	}
 
 	void drawFinalWorkout() {
+		if (tableauTemps.Length == 0) return; // the automatic training has no stage: no chart
 		// The period is widened to record.Count - 1 so that every one-second sample fits when the
 		// run lasted longer than the session.
 		int period = Mathf.Max(5 + (int)tableauTemps[tableauTemps.Length - 1],record.Count - 1);
@@ -508,6 +510,7 @@ public class TrainingIndicator : MonoBehaviour
 	}
 
 	void updateGraphWorkout() {
+		if (tableauTemps.Length == 0) return; // the automatic training has no stage: no chart
 		float period = 5 + tableauTemps[tableauTemps.Length - 1];
 		float time = _niveau.ftemps_course;
 		float pixelByDuree = workoutArea.rect.width * workoutArea.transform.lossyScale.x/period;

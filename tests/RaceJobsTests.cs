@@ -131,13 +131,25 @@ public class RaceJobsTests : RaceWorld
     }
 
     [Fact] // 23
-    public void Job23_TrainingIndicatorTargetBandStagesAndFTPPanel()
+    public void Job23_TrainingIndicatorTargetBandStagesChartsAndFTPPanel()
     {
-        Preferences.Instance.entrainementChoisi = 8; // "0,0.7,10,0.85,30,0": 10 s at 0.7 FTP, then 0.85 FTP
+        Preferences.Instance.entrainementChoisi = 8; // "0,0.7,10,0.85,30,0": 10 s at 0.7 FTP, then 0.85 FTP, then 0
         PlayerPrefs.SetFloat("FTPValue", 200f);
-        FootpodRace("Track400", 3.5f);
+        FootpodRace("Track100", 3.5f);
         string first = TextOf("consigneText");
         Assert.Equal((Mathf.Floor(10 * Preferences.powerToSpeed(140f)) / 10).ToString(), first);
+        // The profile chart: a bar a stage (the last one 5 s wide, so 35 s in all), at its height of 3 FTP, and a
+        // join between stages; the drop to 0 turned over.
+        var area = Get<RectTransform>("workoutArea");
+        Transform[] chart = area.Cast<Transform>().ToArray();
+        Assert.Equal(5, chart.Length);
+        Vector3 bottomLeft = area.TransformPoint(-area.rect.width / 2, -area.rect.height / 2, 0);
+        foreach (var (bar, start, length, ftp) in new[] { (0, 0f, 10f, 0.7f), (1, 10f, 20f, 0.85f), (3, 30f, 5f, 0f) })
+        {
+            Assert.Equal(0f, Vector3.Distance(bottomLeft + new Vector3(start / 35 * area.rect.width, ftp / 3 * area.rect.height, 0), chart[bar].position), 3);
+            Assert.Equal(length / 35, chart[bar].localScale.x, 4);
+        }
+        Assert.Equal(180f, chart[4].eulerAngles.z, 2);
         Do("wait 10.5");
         Assert.Equal(((Mathf.Floor(10 * Preferences.powerToSpeed(170f))) / 10) + " km/h for 20s", Mmc.inGameInfoText.text);
         Assert.NotEqual(Color.white, Get<Image>("fondPuissance").color);
@@ -146,6 +158,11 @@ public class RaceJobsTests : RaceWorld
         Do("type Run1hInputField 15", "call Interface MainMenuControl saveRun1h");
         Assert.Equal(Preferences.speedToPower(15f / 3.6f), PlayerPrefs.GetFloat("FTPValue"), 1);
         Assert.False(Shown("Run1hPanel"));
+        // At the finish, the final chart on the results: the stages, and a segment a second of the run.
+        WaitUntil(() => Local.arrive, 40);
+        Do("wait 0.5");
+        Assert.True(Shown("finalArea"));
+        Assert.InRange(Get<RectTransform>("finalArea").childCount, 5 + 25, 5 + 40);
         NoErrors();
     }
 
@@ -423,6 +440,17 @@ public class RaceJobsTests : RaceWorld
         Do("ant footpod " + (Preferences.powerToSpeed(ti.consigne * ratio) / 3.6f).ToString(System.Globalization.CultureInfo.InvariantCulture), "wait 1");
         var c = Get<Image>("fondPuissance").color;
         Assert.Equal((r, g, b), (c.r, c.g, c.b));
+    }
+
+    [Fact]
+    public void TheAutomaticTrainingHasNoStagesAndNoCharts()
+    {
+        Preferences.Instance.entrainementChoisi = TrainingSelectorMenuControl.ENTRAINEMENT_AUTOMATIQUE;
+        FootpodRace("Track100", 3.5f);
+        WaitUntil(() => Local.arrive, 40);
+        Do("wait 0.5");
+        Assert.Equal(0, Get<RectTransform>("workoutArea").childCount + Get<RectTransform>("finalArea").childCount);
+        NoErrors();
     }
 
     [Fact]

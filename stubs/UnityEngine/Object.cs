@@ -101,6 +101,11 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type t)
         {
+            if (t == typeof(RectTransform)) // as the engine does, a RectTransform takes the place of the Transform
+            {
+                if (!(transform is RectTransform)) components[components.IndexOf(transform)] = transform = transform.ToRect();
+                return transform;
+            }
             var c = (Component)Activator.CreateInstance(t, true);
             c.gameObject = this;
             components.Add(c);

@@ -47,7 +47,7 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get => parentT == null ? localRotation : parentT.rotation * localRotation;
-            set => localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value;
+            set { value = value.normalized; localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; } // as the engine: new Quaternion() is identity
         }
         public Vector3 lossyScale => parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale);
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
@@ -107,6 +107,19 @@ namespace UnityEngine
         public Transform FindChild(string name) => Find(name);
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
         public int GetSiblingIndex() => parentT == null ? 0 : parentT.children.IndexOf(this);
+        /// <summary>A RectTransform in this one's place: same local position, rotation and scale, parent, sibling
+        /// index and children. This one is destroyed, as in the engine.</summary>
+        internal RectTransform ToRect()
+        {
+            var rt = new RectTransform { gameObject = gameObject, localPosition = localPosition, localRotation = localRotation, localScale = localScale };
+            ((Transform)rt).parentT = parentT;
+            if (parentT != null) parentT.children[parentT.children.IndexOf(this)] = rt;
+            foreach (var c in children) c.parentT = rt;
+            rt.children.AddRange(children);
+            children.Clear();
+            destroyed = true;
+            return rt;
+        }
         public void SetAsLastSibling() { if (parentT != null) { parentT.children.Remove(this); parentT.children.Add(this); } }
     }
 

@@ -83,6 +83,7 @@ namespace UnityEngine.UI
 
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
+    [RequireComponent(typeof(RectTransform))]
     public class Graphic : UIBehaviour
     {
         public Color color = Color.white;
@@ -117,6 +118,7 @@ namespace UnityEngine.UI
         { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.grey, selectedColor = Color.white, disabledColor = Color.grey, colorMultiplier = 1, fadeDuration = 0.1f };
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class Selectable : UIBehaviour, ISelectHandler
     {
         public bool interactable = true;
