@@ -13,7 +13,8 @@ using UnityEngine.UI;
 public static class Commands
 {
     public const string Help = @"call OBJECT COMPONENT METHOD [ARGS]   what a button or UI event does
-get OBJECT COMPONENT FIELD   a field or property of a component
+get OBJECT COMPONENT FIELD   a field or property of a component (COMPONENT may be GameObject)
+new NAME [PARENT] | add OBJECT COMPONENT | set OBJECT COMPONENT FIELD VALUE   (VALUE: a number, x,y,z, an object's name)
 type OBJECT TEXT | toggle OBJECT on|off | choose OBJECT INDEX | slide OBJECT VALUE
 key NAME (return, escape, up, down, i, Cancel, xButton, ...) | axis NAME VALUE
 wait SECONDS | show [OBJECT] | load SCENE (MenuPrincipal, Track400, Steeple1000, ...)
@@ -47,6 +48,9 @@ quit";
             case "call": return Call(Find(w[1]), w[2], w[3], w.Skip(4).ToArray());
             case "load": UnityEngine.SceneManagement.SceneManager.LoadScene(w[1]); return null;
             case "get": return Get(Find(w[1]), w[2], w[3]);
+            case "new": new GameObject(w[1]).transform.SetParent(w.Length > 2 ? Find(w[2]).transform : null, false); return null;
+            case "add": Find(w[1]).AddComponent(ComponentType(w[2])); return null;
+            case "set": return Set(Find(w[1]), w[2], w[3], string.Join(" ", w.Skip(4)));
             case "type": Find(w[1]).GetComponent<InputField>().text = string.Join(" ", w.Skip(2)); return null;
             case "toggle": Find(w[1]).GetComponent<Toggle>().isOn = w[2] == "on"; return null;
             case "choose": Find(w[1]).GetComponent<Dropdown>().value = int.Parse(w[2]); return null;
@@ -90,10 +94,20 @@ quit";
 
     static string Path(Transform t) => t.parent == null ? "/" + t.gameObject.name : Path(t.parent) + "/" + t.gameObject.name;
 
+    /// <summary>A component of the object by type name, or the object itself for "GameObject".</summary>
+    static object Part(GameObject go, string component) =>
+        component == "GameObject" ? go : (object)(go.GetComponents<Component>().FirstOrDefault(k => k.GetType().Name == component)
+        ?? throw new ArgumentException("no component " + component + " on " + go.name));
+
+    /// <summary>A component type of the game's or of what it uses (UnityEngine, Dreamteck.Splines, ...) by name.</summary>
+    static Type ComponentType(string name) =>
+        new[] { typeof(Niveau).Assembly }.Concat(typeof(Niveau).Assembly.GetReferencedAssemblies().Select(Assembly.Load))
+            .SelectMany(a => a.GetExportedTypes()).FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t))
+        ?? throw new ArgumentException("no component type " + name);
+
     static string Call(GameObject go, string component, string method, string[] args)
     {
-        var c = go.GetComponents<Component>().FirstOrDefault(k => k.GetType().Name == component)
-                ?? throw new ArgumentException("no component " + component + " on " + go.name);
+        var c = Part(go, component);
         var m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
                  .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length)
                 ?? throw new ArgumentException("no method " + component + "." + method + " with " + args.Length + " arguments");
@@ -101,26 +115,54 @@ quit";
         var values = ps.Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
         object r = m.Invoke(c, values);
         if (r is IEnumerator e && c is MonoBehaviour mb) mb.StartCoroutine(e);
-        return r == null || r is IEnumerator ? null : "= " + r;
+        return r == null || r is IEnumerator ? null : "= " + Format(r);
     }
 
     /// <summary>A field or property of a component, as the inspector shows it.</summary>
     static string Get(GameObject go, string component, string member)
     {
-        var c = go.GetComponents<Component>().FirstOrDefault(k => k.GetType().Name == component)
-                ?? throw new ArgumentException("no component " + component + " on " + go.name);
-        const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        for (Type t = c.GetType(); t != null; t = t.BaseType)
-        {
-            if (t.GetField(member, all | BindingFlags.DeclaredOnly) is FieldInfo f) return "= " + f.GetValue(c);
-            if (t.GetProperty(member, all | BindingFlags.DeclaredOnly) is PropertyInfo p) return "= " + p.GetValue(c);
-        }
-        throw new ArgumentException("no field " + component + "." + member);
+        var c = Part(go, component);
+        var m = Member(c, member) ?? throw new ArgumentException("no field " + component + "." + member);
+        return "= " + Format(m is FieldInfo f ? f.GetValue(c) : ((PropertyInfo)m).GetValue(c));
     }
+
+    /// <summary>Sets a field or property of a component, as the inspector does.</summary>
+    static string Set(GameObject go, string component, string member, string value)
+    {
+        var c = Part(go, component);
+        var m = Member(c, member) ?? throw new ArgumentException("no field " + component + "." + member);
+        if (m is FieldInfo f) f.SetValue(c, Convert(value, f.FieldType));
+        else ((PropertyInfo)m).SetValue(c, Convert(value, ((PropertyInfo)m).PropertyType));
+        return null;
+    }
+
+    static MemberInfo Member(object c, string member)
+    {
+        const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        for (Type t = c.GetType(); t != null; t = t.BaseType)
+            if (((MemberInfo)t.GetField(member, all) ?? t.GetProperty(member, all)) is MemberInfo m) return m;
+        return null;
+    }
+
+    /// <summary>A value as it reads: an object with its place, a list item by item, a plain struct by its fields.</summary>
+    static string Format(object v) => v switch
+    {
+        null => "null",
+        string s => s,
+        Component k => k.name + " at " + k.transform.position,
+        GameObject g => g.name + " at " + g.transform.position,
+        IEnumerable e => "[" + string.Join("; ", e.Cast<object>().Select(Format)) + "]",
+        _ when v.ToString() == v.GetType().ToString() => string.Join(", ", v.GetType().GetFields().Select(f => Format(f.GetValue(v)))),
+        _ => v.ToString()
+    };
 
     static object Convert(string s, Type t)
     {
         if (t == typeof(string)) return s;
+        if (t.IsArray) { var parts = s.Split(';'); var a = Array.CreateInstance(t.GetElementType(), parts.Length); for (int i = 0; i < parts.Length; i++) a.SetValue(Convert(parts[i], t.GetElementType()), i); return a; }
+        if (t == typeof(Vector3)) { var x = s.Split(',').Select(F).ToArray(); return new Vector3(x[0], x[1], x[2]); }
+        if (t.IsValueType && !t.IsPrimitive && !t.IsEnum && t.GetConstructors().FirstOrDefault(k => k.GetParameters().Length == 1) is ConstructorInfo ctor)
+            return ctor.Invoke(new[] { Convert(s, ctor.GetParameters()[0].ParameterType) }); // e.g. a SplinePoint from x,y,z
         if (t == typeof(bool)) return s == "true" || s == "on" || s == "1";
         if (t.IsEnum) return Enum.Parse(t, s);
         if (typeof(UnityEngine.Object).IsAssignableFrom(t)) { var go = Find(s); return t == typeof(GameObject) ? go : (object)go.GetComponent(t); }

@@ -432,14 +432,18 @@ public static class RaceScene
 
         // What each environment holds besides.
         int hurdles = 0;
-        if (type == 1) // Steeple: hurdles across the lanes, on both straights
+        if (type == 1) // Steeple: a hurdle in each lane, on both straights
             for (float x = 40; x < c.S - 5; x += 40)
                 foreach (bool top in new[] { false, true })
                 {
-                    var haie = new GameObject("Haie" + hurdles++, typeof(Animator)).transform;
-                    haie.SetParent(decor, false);
-                    haie.position = top ? new Vector3(c.S / 2 - x, 0, c.R0 + LaneGap * 2.5f) : c.Straight(x, 0, LaneGap * 2.5f);
-                    Box("barre", haie, haie.position + new Vector3(0, 0.5f, 0), new Vector3(0.3f, 1, LaneGap * Lanes)).gameObject.AddComponent<ContactHaie>();
+                    for (int lane = 0; lane < Lanes; lane++)
+                    {
+                        var haie = new GameObject("Haie" + hurdles + "-" + lane, typeof(Animator)).transform;
+                        haie.SetParent(decor, false);
+                        haie.position = top ? new Vector3(c.S / 2 - x, 0, c.R0 + LaneGap * lane) : c.Straight(x, 0, LaneGap * lane);
+                        Box("barre", haie, haie.position + new Vector3(0, 0.5f, 0), new Vector3(0.3f, 1, LaneGap)).gameObject.AddComponent<ContactHaie>();
+                    }
+                    hurdles++;
                 }
         if (type == 0 || type == 2) // Track and Trail: rabbits to catch, ahead on the player's lane
         {

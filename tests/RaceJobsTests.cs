@@ -331,7 +331,7 @@ public class RaceJobsTests : RaceWorld
             Assert.Equal(6, Niv.waypoints.Length);
             Assert.Equal(6, Engine.Scene().Count(g => g.GetComponent<ArriveeCollider>() != null));
             Assert.Equal(6, Niv.TableauJoueur.Count(p => p != null));
-            Assert.Equal(name.StartsWith("Steeple") ? Niv.nbHaies : 0, Engine.Scene().Count(g => g.GetComponent<ContactHaie>() != null));
+            Assert.Equal(name.StartsWith("Steeple") ? Niv.nbHaies * 6 : 0, Engine.Scene().Count(g => g.GetComponent<ContactHaie>() != null)); // a hurdle in each lane
         }
         Assert.Empty(Engine.Exceptions);
     }

@@ -421,6 +421,7 @@ namespace UnityEngine
             objects.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear(); Resources.Clear(); FrameHooks.Clear(); Exceptions.Clear();
             pendingScene = null; ActiveScene = "";
             Time.Reset();
+            Random.InitState(1);
             Input.EndFrame();
         }
     }
