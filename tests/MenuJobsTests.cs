@@ -13,40 +13,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The menu scene as the host builds and runs it, driven by the host's commands; a back end on demand.</summary>
-public abstract class MenuWorld : World
+public abstract class MenuWorld : HostWorld
 {
-    protected readonly List<string> Log = new List<string>();
-    protected string BackendDir;
-    Backend.Server server;
-
-    [DllImport("VisualBGLibExe")] static extern void sim_reset();
-
-    protected MenuWorld()
-    {
-        Environment.SetEnvironmentVariable(UnityEngine.Networking.UnityWebRequest.BackendVariable, null);
-        Fresh();
-        Debug.Sink = Log.Add;
-    }
-
-    public override void Dispose()
-    {
-        base.Dispose();
-        Debug.Sink = Console.WriteLine;
-        Fresh();
-        server?.Dispose();
-        Environment.SetEnvironmentVariable(UnityEngine.Networking.UnityWebRequest.BackendVariable, null);
-    }
-
-    static void Fresh()
-    {
-        PhotonSimulation.Reset();
-        AntSimulation.Reset();
-        sim_reset();
-        typeof(RetainedUserPicksScript).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        Application.QuitRequested = false;
-        Application.OpenedUrls.Clear();
-    }
-
     protected static void Start() => Scenes.Start();
 
     /// <summary>A new start of the program on the same settings folder.</summary>
@@ -59,31 +27,12 @@ public abstract class MenuWorld : World
         Scenes.Start();
     }
 
-    protected void Do(params string[] lines)
-    {
-        foreach (string line in lines)
-        {
-            string answer = Commands.Run(line);
-            if (answer != null) Log.Add(answer);
-        }
-    }
-
-    protected static T Get<T>(string name) => Commands.Find(name).GetComponent<T>();
-    protected static string TextOf(string name) => Get<InputField>(name)?.text ?? Get<Text>(name).text;
-    protected static bool Shown(string panel) => Get<Animator>(panel).GetBool("Visible");
     protected static string Info => Shown("infoPanel") ? TextOf("infoText") : null;
 
     protected void NoErrors()
     {
         Assert.Empty(Engine.Exceptions);
         Assert.DoesNotContain(Log, l => l.StartsWith("Error:") || l.StartsWith("! "));
-    }
-
-    protected void StartBackend()
-    {
-        BackendDir = Path.Combine(Path.GetTempPath(), "fitness-race-tests", "backend-" + Guid.NewGuid().ToString("N"));
-        server = Backend.Server.Start(0, BackendDir);
-        Environment.SetEnvironmentVariable(UnityEngine.Networking.UnityWebRequest.BackendVariable, "http://127.0.0.1:" + server.Port);
     }
 
     /// <summary>An account made on the back end as another program (the web site, a race) would.</summary>

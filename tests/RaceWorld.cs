@@ -11,55 +11,16 @@ using Xunit;
 
 /// <summary>A race as the host runs it: the program's start (MenuPrincipal), the settings that the menu saved, then
 /// the race scene, driven by the host's commands; the devices and Photon fresh; a back end on demand.</summary>
-public abstract class RaceWorld : World
+public abstract class RaceWorld : HostWorld
 {
-    protected readonly List<string> Log = new List<string>();
-    protected string BackendDir;
-    Backend.Server server;
-
-    [DllImport("VisualBGLibExe")] static extern void sim_reset();
     [DllImport("VisualBGLibExe")] protected static extern int sim_getResistanceTrainer();
 
-    protected RaceWorld()
-    {
-        Environment.SetEnvironmentVariable(UnityEngine.Networking.UnityWebRequest.BackendVariable, null);
-        Fresh();
-        Debug.Sink = Log.Add;
-        Scenes.Start();
-    }
-
-    public override void Dispose()
-    {
-        base.Dispose();
-        Debug.Sink = Console.WriteLine;
-        Fresh();
-        server?.Dispose();
-        Environment.SetEnvironmentVariable(UnityEngine.Networking.UnityWebRequest.BackendVariable, null);
-    }
-
-    static void Fresh()
-    {
-        PhotonSimulation.Reset();
-        AntSimulation.Reset();
-        sim_reset();
-        typeof(RetainedUserPicksScript).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        Application.QuitRequested = false;
-        Application.OpenedUrls.Clear();
-    }
+    protected RaceWorld() => Scenes.Start();
 
     /// <summary>The settings as the menu saves them (SettingsScript), e.g. ("strideType", 0).</summary>
     protected static void Settings(params (string key, int value)[] prefs)
     {
         foreach (var (key, value) in prefs) PlayerPrefs.SetInt(key, value);
-    }
-
-    protected void Do(params string[] lines)
-    {
-        foreach (string line in lines)
-        {
-            string answer = Commands.Run(line);
-            if (answer != null) Log.Add(answer);
-        }
     }
 
     /// <summary>A solo race with the given sensor type: the scene loads with the ANT+ stick in and the footpod in
@@ -77,13 +38,6 @@ public abstract class RaceWorld : World
         Assert.True(condition());
     }
 
-    protected void StartBackend()
-    {
-        BackendDir = Path.Combine(Path.GetTempPath(), "fitness-race-tests", "backend-" + Guid.NewGuid().ToString("N"));
-        server = Backend.Server.Start(0, BackendDir);
-        Environment.SetEnvironmentVariable(UnityEngine.Networking.UnityWebRequest.BackendVariable, "http://127.0.0.1:" + server.Port);
-    }
-
     protected string BackendFile(string name) => File.ReadAllText(Path.Combine(BackendDir, name + ".json"));
 
     protected static Niveau Niv => GameObject.Find("Parametres").GetComponent<Niveau>();
@@ -91,9 +45,6 @@ public abstract class RaceWorld : World
     protected static PlayerExtras Local => Player.GetComponent<PlayerExtras>();
     protected static ANT_Mobile_Stride_HR Sensor => Player.GetComponent<ANT_Mobile_Stride_HR>();
     protected static MainMenuControl Mmc => GameObject.Find("Interface").GetComponent<MainMenuControl>();
-    protected static T Get<T>(string name) => Commands.Find(name).GetComponent<T>();
-    protected static string TextOf(string name) => Get<InputField>(name)?.text ?? Get<Text>(name).text;
-    protected static bool Shown(string panel) => Get<Animator>(panel).GetBool("Visible");
 
     protected void NoErrors()
     {

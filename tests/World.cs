@@ -1,5 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using ANT_Managed_Library;
+using UnityEngine.UI;
 using UnityEngine;
 using Xunit;
 
@@ -18,4 +23,61 @@ public abstract class World : IDisposable
     }
 
     public virtual void Dispose() => Engine.Reset();
+}
+
+/// <summary>The program as the host runs it, driven by the host's commands: the devices and Photon fresh, the log
+/// kept, a back end on demand.</summary>
+public abstract class HostWorld : World
+{
+    protected readonly List<string> Log = new List<string>();
+    protected string BackendDir;
+    protected Backend.Server server;
+
+    [DllImport("VisualBGLibExe")] static extern void sim_reset();
+
+    protected HostWorld()
+    {
+        Environment.SetEnvironmentVariable(UnityEngine.Networking.UnityWebRequest.BackendVariable, null);
+        Fresh();
+        Debug.Sink = Log.Add;
+    }
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        Debug.Sink = Console.WriteLine;
+        Fresh();
+        server?.Dispose();
+        Environment.SetEnvironmentVariable(UnityEngine.Networking.UnityWebRequest.BackendVariable, null);
+    }
+
+    protected static void Fresh()
+    {
+        PhotonSimulation.Reset();
+        AntSimulation.Reset();
+        sim_reset();
+        typeof(RetainedUserPicksScript).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        Application.QuitRequested = false;
+        Application.OpenedUrls.Clear();
+    }
+
+    protected void Do(params string[] lines)
+    {
+        foreach (string line in lines)
+        {
+            string answer = Commands.Run(line);
+            if (answer != null) Log.Add(answer);
+        }
+    }
+
+    protected void StartBackend()
+    {
+        BackendDir = Path.Combine(Path.GetTempPath(), "fitness-race-tests", "backend-" + Guid.NewGuid().ToString("N"));
+        server = Backend.Server.Start(0, BackendDir);
+        Environment.SetEnvironmentVariable(UnityEngine.Networking.UnityWebRequest.BackendVariable, "http://127.0.0.1:" + server.Port);
+    }
+
+    protected static T Get<T>(string name) => Commands.Find(name).GetComponent<T>();
+    protected static string TextOf(string name) => Get<InputField>(name)?.text ?? Get<Text>(name).text;
+    protected static bool Shown(string panel) => Get<Animator>(panel).GetBool("Visible");
 }
