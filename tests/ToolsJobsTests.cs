@@ -52,6 +52,19 @@ public class ToolsJobsTests : RaceWorld
         NoErrors();
     }
 
+    [Fact] // 33: a point nearest waypoint 0 is put on the curve that ends there, not left unplaced
+    public void TheSplinePointsNearTheFirstWaypointArePlacedToo()
+    {
+        Do("load Track400", "new Spline", "add Spline SplineComputer");
+        Vector3 w1 = Get<Transform>("Chemin0").GetChild(1).position;
+        Do("call Spline SplineComputer SetPoints \"" + (w1.x - 29) + ",0," + w1.z + ";" + (w1.x + 30) + ",0," + w1.z + "\" World",
+           "add Spline SplineComputerModifier", "set Spline SplineComputerModifier Waypoint Chemin0",
+           "set Spline SplineComputerModifier splineComputer Spline", "set Spline SplineComputerModifier distanceEntreWaypoints 30",
+           "call Spline SplineComputerModifier upDateSpline");
+        foreach (var p in Get<SplineComputer>("Spline").GetPoints(SplineComputer.Space.World))
+            Assert.False(float.IsNaN(p.position.x) || float.IsNaN(p.position.z));
+    }
+
     [Theory] // 34: a cart on the path tagged "Waypoints" (lane 3), with a Rigidbody that rests on the ground
     [InlineData("MoveOnPath")]
     [InlineData("MoveOnPath2")]
