@@ -10,7 +10,6 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public bool LoadImage(byte[] data) => data != null && data.Length > 0;
     }
     public class Sprite : Object
     {
@@ -23,46 +22,34 @@ namespace UnityEngine
         public Texture mainTexture;
         public Material() { }
         public Material(Material source) { color = source.color; mainTexture = source.mainTexture; name = source.name; }
-        public void SetColor(string property, Color c) { if (property == "_Color") color = c; }
-        public Color GetColor(string property) => color;
     }
     public class AudioClip : Object { public float length; }
     public class GUISkin : Object { }
-    public class Mesh : Object { }
 
     public class Renderer : Component
     {
         public bool enabled = true;
         public Material material = new Material();
-        public Material sharedMaterial { get => material; set => material = value; }
         public Material[] materials = new Material[0];
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
     }
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { }
-    public class LineRenderer : Renderer { }
     public class SpriteRenderer : Renderer { public Sprite sprite; public Color color = Color.white; public bool flipX; }
-    public class MeshFilter : Component { public Mesh mesh; }
 
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60f, depth;
-        public Color backgroundColor;
         public Rect rect = new Rect(0, 0, 1, 1);
         public static Camera main => GameObject.FindGameObjectWithTag("MainCamera")?.GetComponent<Camera>();
     }
-    public class Light : Behaviour { public float intensity = 1f; public Color color = Color.white; }
-    public class AudioListener : Behaviour { public static float volume = 1f; public static bool pause; }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public bool mute, loop, playOnAwake = true;
+        public bool mute, loop;
         public float volume = 1f, pitch = 1f;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
         public void PlayOneShot(AudioClip c) { }
         public void PlayOneShot(AudioClip c, float volumeScale) { }
     }
@@ -73,10 +60,8 @@ namespace UnityEngine
         internal float time;
         public float normalizedTime => time;
         public bool IsName(string name) => hash == Animator.StringToHash(name);
-        public int shortNameHash => hash;
     }
 
-    public class RuntimeAnimatorController : Object { }
 
     public class Animator : Behaviour
     {
@@ -84,8 +69,6 @@ namespace UnityEngine
         readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
         public float speed = 1f;
         public int layerCount = 1;
-        public RuntimeAnimatorController runtimeAnimatorController;
-        public bool applyRootMotion;
         /// <summary>The state on show; the stand-in sets it from the last trigger or Play.</summary>
         public string currentState = "";
 
@@ -99,12 +82,8 @@ namespace UnityEngine
         public void SetFloat(string name, float v, float dampTime, float deltaTime) => SetFloat(name, v);
         public float GetFloat(string name) => GetFloat(StringToHash(name));
         public float GetFloat(int id) => parameters.TryGetValue(id, out var v) && v is float f ? f : 0f;
-        public void SetInteger(string name, int v) => parameters[StringToHash(name)] = v;
-        public int GetInteger(string name) => parameters.TryGetValue(StringToHash(name), out var v) && v is int i ? i : 0;
         public void SetTrigger(string name) { parameters[StringToHash(name)] = true; currentState = name; }
         public void SetTrigger(int id) => parameters[id] = true;
-        public void ResetTrigger(string name) => parameters.Remove(StringToHash(name));
-        public bool IsTriggerSet(string name) => GetBool(name);
         public void Play(string state) { currentState = state; }
         public void Play(string state, int layer) { currentState = state; }
         public void Play(string state, int layer, float normalizedTime) { currentState = state; }
@@ -113,26 +92,17 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo { hash = StringToHash(currentState), time = 1f };
     }
 
-    public class Animation : Behaviour
-    {
-        public bool isPlaying { get; private set; }
-        public bool Play() { isPlaying = true; return true; }
-        public bool Play(string name) { isPlaying = true; return true; }
-    }
-
     public static class GUI
     {
         public static GUISkin skin;
         public static Color color = Color.white;
         public static void Box(Rect position, string text) { }
-        public static void Label(Rect position, string text) { }
     }
 
     public static class JsonUtility
     {
         static readonly System.Text.Json.JsonSerializerOptions options = new System.Text.Json.JsonSerializerOptions { IncludeFields = true };
         public static string ToJson(object obj) => System.Text.Json.JsonSerializer.Serialize(obj, obj.GetType(), options);
-        public static T FromJson<T>(string json) => System.Text.Json.JsonSerializer.Deserialize<T>(json, options);
     }
 
     public delegate void AndroidJavaRunnable();

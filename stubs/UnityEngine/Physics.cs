@@ -56,14 +56,6 @@ namespace UnityEngine
         internal override Bounds WorldBounds() => new Bounds(transform.TransformPoint(center), ScaledExtents(Vector3.one * radius * 2f) * 2f);
     }
 
-    public class CapsuleCollider : Collider
-    {
-        public Vector3 center = Vector3.zero;
-        public float radius = 0.5f, height = 2f;
-        internal override Bounds WorldBounds() => new Bounds(transform.TransformPoint(center), ScaledExtents(new Vector3(radius * 2, height, radius * 2)) * 2f);
-    }
-
-    public class MeshCollider : Collider { }
 
     public class CharacterController : Collider
     {
@@ -73,8 +65,6 @@ namespace UnityEngine
         public Vector3 velocity { get; private set; }
         public CollisionFlags collisionFlags { get; private set; }
         internal override Bounds WorldBounds() => new Bounds(transform.TransformPoint(center), ScaledExtents(new Vector3(radius * 2, height, radius * 2)) * 2f);
-
-        public CollisionFlags SimpleMove(Vector3 speed) => Move((speed + Physics.gravity * Time.deltaTime) * Time.deltaTime);
 
         public CollisionFlags Move(Vector3 motion)
         {
@@ -143,7 +133,7 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public Vector3 velocity, angularVelocity;
+        public Vector3 velocity;
         public float mass = 1f, drag, angularDrag = 0.05f;
         public bool useGravity = true, isKinematic;
         Vector3 force;

@@ -15,8 +15,6 @@ namespace UnityEngine
         public static float fixedDeltaTime = Engine.FrameStep;
         public static float timeScale = 1f;
         public static int frameCount;
-        public static float unscaledTime => realtimeSinceStartup;
-        public static float timeSinceLevelLoad => time;
         internal static void Reset() { time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0; timeScale = 1f; frameCount = 0; fixedDeltaTime = Engine.FrameStep; }
     }
 
@@ -26,7 +24,6 @@ namespace UnityEngine
     {
         static readonly HashSet<string> pending = new HashSet<string>(), down = new HashSet<string>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-        public static Vector3 mousePosition;
 
         /// <summary>Presses a key ("down", "return", "i", "joystick button 0") or a button ("Cancel") for the next frame.</summary>
         public static void Press(string name) { pending.Add(name.ToLowerInvariant()); }
@@ -51,14 +48,9 @@ namespace UnityEngine
         }
         public static bool GetKeyDown(KeyCode key) => down.Contains(Name(key));
         public static bool GetKeyDown(string name) => down.Contains(name.ToLowerInvariant());
-        public static bool GetKey(KeyCode key) => GetKeyDown(key);
-        public static bool GetKeyUp(KeyCode key) => false;
         public static bool GetButtonDown(string name) => down.Contains(name.ToLowerInvariant());
-        public static bool GetButton(string name) => GetButtonDown(name);
         public static bool GetMouseButtonDown(int button) => down.Contains("mouse " + button);
         public static float GetAxis(string name) => axes.TryGetValue(name, out float v) ? v : 0f;
-        public static float GetAxisRaw(string name) => GetAxis(name);
-        public static int touchCount => 0;
     }
 
     public static class Debug
@@ -72,7 +64,6 @@ namespace UnityEngine
     }
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum RuntimePlatform { WindowsPlayer, WindowsEditor, OSXPlayer, LinuxPlayer, Android, IPhonePlayer, WebGLPlayer }
 
     public static class Application
     {
@@ -88,13 +79,7 @@ namespace UnityEngine
                 return p;
             }
         }
-        public static string dataPath => persistentDataPath;
         public static string version = "1.0";
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static bool isMobilePlatform => false;
-        public static bool isEditor => false;
-        public static int targetFrameRate = -1;
-        public static bool runInBackground;
         public static NetworkReachability internetReachability =>
             string.IsNullOrEmpty(Environment.GetEnvironmentVariable(Networking.UnityWebRequest.BackendVariable))
                 ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -135,8 +120,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float d = 0f) => Values.TryGetValue(key, out var v) && v[0] == 'f' ? float.Parse(v.Substring(1), CultureInfo.InvariantCulture) : d;
         public static string GetString(string key, string d = "") => Values.TryGetValue(key, out var v) && v[0] == 's' ? v.Substring(1) : d;
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
     }
 
     public static class Resources
@@ -149,7 +132,6 @@ namespace UnityEngine
     {
         public static int width = 1920, height = 1080;
         public static int sleepTimeout;
-        public static bool fullScreen = true;
     }
     public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
 
@@ -167,7 +149,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int a, int b) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.All)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
@@ -179,16 +160,9 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name;
-        public int buildIndex;
-    }
-    public enum LoadSceneMode { Single, Additive }
     public static class SceneManager
     {
         public static void LoadScene(string name) => Engine.LoadScene(name);
         public static void LoadScene(int index) => Engine.LoadScene(index.ToString());
-        public static Scene GetActiveScene() => new Scene { name = Engine.ActiveScene };
     }
 }
