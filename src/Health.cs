@@ -17,9 +17,6 @@ public class Health : MonoBehaviour
 	public Vector3 respawnPoint;
 	public Quaternion respawnRotation;
 
-	public GameObject fx;
-	public AudioClip sfx;
-
 	private PlayerExtras pe;
 
 	void Awake()
@@ -35,31 +32,22 @@ public class Health : MonoBehaviour
 		currentHealth = Mathf.Min(currentHealth + value, healthMax);
 	}
 
-	public void Damage(int damage)
+	/// <summary>
+	/// A hit from the given position (TriggerDamage); it counts as any other hit.
+	/// </summary>
+	public void Damage(int damage, Vector3 position)
 	{
-		Damage(damage, transform.position);
+		Damage(damage);
 	}
 
 	/// <summary>
-	/// The hit's effect and sound play at position. Nothing happens while invincible.
+	/// Nothing happens while invincible.
 	/// </summary>
-	public void Damage(int damage, Vector3 position)
+	public void Damage(int damage)
 	{
 		if (invincibility)
 		{
 			return;
-		}
-
-		if(fx)
-		{
-			GameObject newfx = (GameObject)Instantiate(fx);
-			newfx.transform.position = position;
-		}
-
-		if(sfx != null)
-		{
-			GameObject.Find ("Sound Handler").GetComponent<AudioSource>().clip = sfx;
-			GameObject.Find ("Sound Handler").GetComponent<AudioSource> ().Play ();
 		}
 
 		currentHealth -= damage;
