@@ -103,14 +103,6 @@ namespace ANT_Managed_Library
         }
 
         /// <summary>The search timeout in 2.5 s units; 255 searches forever. The default is 10 (25 s).</summary>
-        public bool setChannelSearchTimeout(byte searchTimeout, uint responseWaitTime)
-        {
-            if (!Assigned())
-                return false;
-            this.searchTimeout = searchTimeout;
-            return true;
-        }
-
         public bool openChannel(uint responseWaitTime)
         {
             if (device.shutDown || status != BasicChannelStatusCode.ASSIGNED_0x1)

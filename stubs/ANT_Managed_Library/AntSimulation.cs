@@ -23,7 +23,6 @@ namespace ANT_Managed_Library
         /// <summary>The simulated time in seconds, as last given to Advance.</summary>
         public static double Now { get; private set; }
 
-        public static IReadOnlyList<AntSensor> Sensors => sensors;
 
         /// <summary>
         /// Puts a sensor in range. deviceType is one of the *Type constants; a transmission type of 0 takes the

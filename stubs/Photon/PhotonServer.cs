@@ -18,7 +18,6 @@ internal static class PhotonServer
     internal static Room room;
     internal static bool connecting, connected, insideLobby, joining, leaving, roomsChanged;
     internal static bool reachable = true;
-    internal static readonly Dictionary<int, object[]> serialized = new Dictionary<int, object[]>();
 
     static readonly List<Action> queue = new List<Action>();
     static readonly Action<float> hook = Dispatch;
@@ -27,7 +26,7 @@ internal static class PhotonServer
 
     internal static void Reset()
     {
-        queue.Clear(); rooms.Clear(); serialized.Clear();
+        queue.Clear(); rooms.Clear();
         roomList = new RoomInfo[0];
         room = null;
         connecting = connected = insideLobby = joining = leaving = roomsChanged = false;
@@ -266,8 +265,6 @@ internal static class PhotonServer
             var stream = new PhotonStream(true, null);
             foreach (var mb in view.GetComponents<MonoBehaviour>())
                 if (mb != view) Engine.Call(mb, "OnPhotonSerializeView", stream, new PhotonMessageInfo());
-            object[] data = stream.ToArray();
-            if (data.Length > 0) serialized[view.viewID] = data;
         }
     }
 }

@@ -15,9 +15,6 @@ public static class PhotonSimulation
         set => PhotonServer.reachable = value;
     }
 
-    /// <summary>The values that each local view wrote on its last send tick, by view ID.</summary>
-    public static IReadOnlyDictionary<int, object[]> Serialized => PhotonServer.serialized;
-
     /// <summary>A room made by other people, with these players in joining order (the first is its master client).</summary>
     public static Room AddRoom(string name, byte maxPlayers, params string[] nickNames)
     {

@@ -114,7 +114,6 @@ public class PhotonStream
     public bool isWriting { get; }
     public void SendNext(object obj) => data.Add(obj);
     public object ReceiveNext() => data[next++];
-    internal object[] ToArray() => data.ToArray();
 }
 
 public struct PhotonMessageInfo { }
