@@ -334,12 +334,11 @@ public static class RaceScene
         mmc.changeUserDefaultButton = Button("changeLogInButton", ch, "Log in", () => { mmc.hideChangeUserPanel(); mmc.showLogInUserPanel(); });
         Button("changeCreateButton", ch, "New user", () => { mmc.hideChangeUserPanel(); mmc.showCreateUserPanel(); });
         Button("changeReplayButton", ch, "Replay", mmc.forceReplayLocalGame);
-        var clientLogIn = Panel("clientLogInPanel", t, "Client log-in").transform;
-        cig.mailLogInIF = Field("clientMail", clientLogIn);
-        cig.passLogInIF = Field("clientPass", clientLogIn);
-        cig.autoLoginT = UI("clientAutoLogin", clientLogIn, typeof(Toggle)).GetComponent<Toggle>();
-        cig.newsletterAgreeCreationT = UI("clientNewsletter", clientLogIn, typeof(Toggle)).GetComponent<Toggle>();
-        Button("clientLogInButton", clientLogIn, "Log in", cig.wantToLogIn);
+        // The client's log-in stands on the same panel; once logged in, the client is asked for the user's.
+        cig.mailLogInIF = Field("clientMail", ch);
+        cig.passLogInIF = Field("clientPass", ch);
+        cig.autoLoginT = UI("clientAutoLogin", ch, typeof(Toggle)).GetComponent<Toggle>();
+        Button("clientLogInButton", ch, "Client log-in", cig.wantToLogIn);
         cig.connectionText = UI("connectionText", hud, typeof(Text)).GetComponent<Text>();
     }
 

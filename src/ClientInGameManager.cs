@@ -111,10 +111,10 @@ public class ClientInGameManager : MonoBehaviour
         if (www.isNetworkError)
         {
             this.clientAlreadyExist = false;
-            this.GetComponent<MenuControl>().afficheInfo("Error during Log In");
+            this.GetComponent<MainMenuControl>().afficherInGameInfo("Error during Log In");
             if (result["message"] != null)
             {
-                this.GetComponent<MenuControl>().afficheInfo(result["message"].Value);
+                this.GetComponent<MainMenuControl>().afficherInGameInfo(result["message"].Value);
             }
         }
         else
@@ -122,7 +122,7 @@ public class ClientInGameManager : MonoBehaviour
             if (result["message"] != null)
             {
                 this.clientAlreadyExist = false;
-                this.GetComponent<MenuControl>().afficheInfo((string)result["message"]);
+                this.GetComponent<MainMenuControl>().afficherInGameInfo((string)result["message"]);
             }
             else
             {
@@ -131,13 +131,13 @@ public class ClientInGameManager : MonoBehaviour
                 PlayerPrefs.SetString("WindowsPass", passt);
                 Preferences.Instance.windowsClientLoggedIn = true;
                 Preferences.Instance.tordalorClientToken = www.GetResponseHeader("Authorization");
-                this.GetComponent<MenuControl>().hideClientLogInPanel();
+                this.GetComponent<MainMenuControl>().hideChangeUserPanel();
                 if (result["company"] != null &&!result["company"].Equals(""))
                 {
                     connectionText.text = "Connected with " + (string)result["company"] + " client account";
                     Preferences.Instance.tordalorClientName = (string)result["company"];
                     if (PlayerPrefs.GetInt("WindowsAutoLogin", 0) == 1)
-                        this.GetComponent<MenuControl>().afficheInfo("Connected with " + (string)result["company"] + " client account", 2f);
+                        this.GetComponent<MainMenuControl>().afficherInGameInfo("Connected with " + (string)result["company"] + " client account", 2f);
                     Preferences.Instance.tordalorClientCompany = (string)result["company"];
                 }
                 else
@@ -145,18 +145,18 @@ public class ClientInGameManager : MonoBehaviour
                     connectionText.text = "Connected with " + (string)result["firstname"] + " " + (string)result["name"] + " client account";
                     Preferences.Instance.tordalorClientName = (string)result["firstname"] + " " + (string)result["name"];
                     if (PlayerPrefs.GetInt("WindowsAutoLogin", 0) == 1)
-                        this.GetComponent<MenuControl>().afficheInfo("Connected with " + (string)result["firstname"] + " " + (string)result["name"] + " client account", 2f);
+                        this.GetComponent<MainMenuControl>().afficherInGameInfo("Connected with " + (string)result["firstname"] + " " + (string)result["name"] + " client account", 2f);
 
                 }
                 PlayerPrefs.SetInt("WindowsAutoLogin", autolog ? 1 : 0);
 
                 if (PlayerPrefs.GetInt("askForPlayerSelection", 0) == 1 || PlayerPrefs.GetInt("numberOfPlayers", 0) == 0 || Preferences.Instance.proVersion)
                 {
-                    GetComponent<NavigationMenuPrincipal>().invitationAuLoginUser();
+                    GetComponent<MainMenuControl>().showLogInUserPanel();
                 }
                 else
                 {
-                    GetComponent<NavigationMenuPrincipal>().invitationAuLoginUser();
+                    GetComponent<MainMenuControl>().showLogInUserPanel();
                 }
             }
         }
@@ -166,17 +166,17 @@ public class ClientInGameManager : MonoBehaviour
     {
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
-            this.GetComponent<MenuControl>().afficheInfo("No web connexion!");
+            this.GetComponent<MainMenuControl>().afficherInGameInfo("No web connexion!");
             return;
         }
         if (firstNameCreationIF.text.Length <= 2)
         {
-            this.GetComponent<MenuControl>().afficheInfo("You need to specify firstname!");
+            this.GetComponent<MainMenuControl>().afficherInGameInfo("You need to specify firstname!");
             return;
         }
         if (nameCreationIF.text.Length <= 2)
         {
-            this.GetComponent<MenuControl>().afficheInfo("You need to specify name!");
+            this.GetComponent<MainMenuControl>().afficherInGameInfo("You need to specify name!");
             return;
         }
         StartCoroutine(createClient());
@@ -213,22 +213,22 @@ public class ClientInGameManager : MonoBehaviour
         JSONNode result = JSON.Parse(www.downloadHandler.text);
         if (www.isNetworkError)
         {
-            this.GetComponent<MenuControl>().afficheInfo(www.error);
+            this.GetComponent<MainMenuControl>().afficherInGameInfo(www.error);
             passCreationIF.text = "";
         }
         else
         {
             if (result["message"] != null)
             {
-                this.GetComponent<MenuControl>().afficheInfo((string)result["message"]);
+                this.GetComponent<MainMenuControl>().afficherInGameInfo((string)result["message"]);
                 passCreationIF.text = "";
             }
             else
             {
-                this.GetComponent<MenuControl>().afficheInfo((string)result["mail"] + " account successfully created");
+                this.GetComponent<MainMenuControl>().afficherInGameInfo((string)result["mail"] + " account successfully created");
                 mailLogInIF.text = (string)result["mail"];
                 passLogInIF.text = passCreationIF.text;
-                this.GetComponent<MenuControl>().hideClientCreatePanel();
+                this.GetComponent<MainMenuControl>().hideChangeUserPanel();
                 passCreationIF.text = "";
             }
         }

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net.Http;
 using System.Reflection;
 using System.Runtime.InteropServices;
-using System.Text;
 using System.Text.Json.Nodes;
 using ANT_Managed_Library;
 using UnityEngine;
@@ -34,17 +32,6 @@ public abstract class MenuWorld : HostWorld
         Assert.Empty(Engine.Exceptions);
         Assert.DoesNotContain(Log, l => l.StartsWith("Error:") || l.StartsWith("! "));
     }
-
-    /// <summary>An account made on the back end as another program (the web site, a race) would.</summary>
-    protected void Post(string host, string path, string json)
-    {
-        using var http = new HttpClient();
-        var request = new HttpRequestMessage(HttpMethod.Post, "http://127.0.0.1:" + server.Port + path) { Content = new StringContent(json, Encoding.UTF8, "application/json") };
-        request.Headers.Host = host;
-        http.Send(request).EnsureSuccessStatusCode();
-    }
-
-    protected void Client(string mail, string pass) => Post("tordalor.example", "/api/clients", "{\"mail\":\"" + mail + "\",\"pass\":\"" + pass + "\",\"firstname\":\"Ann\",\"name\":\"Smith\"}");
 
     protected JsonObject Stored(string list, int index) => JsonNode.Parse(File.ReadAllText(Path.Combine(BackendDir, list + ".json")))[index].AsObject();
 

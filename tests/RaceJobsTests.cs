@@ -271,6 +271,25 @@ public class RaceJobsTests : RaceWorld
         Assert.Empty(Engine.Exceptions);
     }
 
+    [Fact] // 29
+    public void Job29_InRaceClientLogInAsksForTheUser()
+    {
+        StartBackend();
+        Client("ann@example.org", "pw");
+        FootpodRace("Track100");
+        Do("call Interface MainMenuControl showChangeUserPanel", "wait 1",
+           "type clientMail ann@example.org", "type clientPass wrong", "call Interface ClientInGameManager wantToLogIn", "wait 0.5");
+        Assert.False(Preferences.Instance.windowsClientLoggedIn);
+        Assert.True(Shown("inGameInfoPanel"));
+        Assert.NotEqual("", TextOf("inGameInfoText"));
+        Do("type clientPass pw", "call Interface ClientInGameManager wantToLogIn", "wait 0.5");
+        Assert.True(Preferences.Instance.windowsClientLoggedIn);
+        Assert.Equal("Connected with Ann Smith client account", TextOf("connectionText"));
+        Assert.False(Shown("changeUserPanel"));
+        Assert.True(Shown("logInUserPanel"));
+        NoErrors();
+    }
+
     [Fact] // 30
     public void Job30_OnlineRaceSpawnSynchronisedStartAIInEmptySlotsAndFinish()
     {

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net.Http;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Text;
 using ANT_Managed_Library;
 using UnityEngine.UI;
 using UnityEngine;
@@ -76,6 +78,17 @@ public abstract class HostWorld : World
         server = Backend.Server.Start(0, BackendDir);
         Environment.SetEnvironmentVariable(UnityEngine.Networking.UnityWebRequest.BackendVariable, "http://127.0.0.1:" + server.Port);
     }
+
+    /// <summary>An account made on the back end as another program (the web site, a race) would.</summary>
+    protected void Post(string host, string path, string json)
+    {
+        using var http = new HttpClient();
+        var request = new HttpRequestMessage(HttpMethod.Post, "http://127.0.0.1:" + server.Port + path) { Content = new StringContent(json, Encoding.UTF8, "application/json") };
+        request.Headers.Host = host;
+        http.Send(request).EnsureSuccessStatusCode();
+    }
+
+    protected void Client(string mail, string pass) => Post("tordalor.example", "/api/clients", "{\"mail\":\"" + mail + "\",\"pass\":\"" + pass + "\",\"firstname\":\"Ann\",\"name\":\"Smith\"}");
 
     protected static T Get<T>(string name) => Commands.Find(name).GetComponent<T>();
     protected static string TextOf(string name) => Get<InputField>(name)?.text ?? Get<Text>(name).text;
