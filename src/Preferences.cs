@@ -349,13 +349,7 @@ public class Preferences
 	{
 		switch (selectedPlayer)
 		{
-			// When a Windows client is logged in, player 1's name key gets the client id appended,
-			// so each client keeps its own player 1. Slots 2–4 are shared.
 			case 1:
-				if (Instance.windowsClientLoggedIn)
-				{
-					return PlayerPrefs.GetString("Player1Name" + Instance.tordalorClientId.ToString(), "Create Player");
-				}
 				return PlayerPrefs.GetString("Player1Name", "Create Player");
 			case 2:
 				return PlayerPrefs.GetString("Player2Name", "Create Player");

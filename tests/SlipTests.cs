@@ -38,6 +38,20 @@ public class MenuSlipTests : MenuWorld
     }
 
     [Fact]
+    public void PlayerOneMadeWithAClientLoggedInKeepsItsName()
+    {
+        StartBackend();
+        Client("ann@example.org", "secret");
+        Start();
+        LogInClient("ann@example.org", "secret");
+        Assert.True(Preferences.Instance.windowsClientLoggedIn);
+        Do("call Interface MenuControl PROCheckPreSettings", "call usersTab Button Select", "call player0 PlayerSelector selectionnePlayer",
+           "type createPInputField Alice", "call settingsPanel SettingsScript createPlayer", "call player0 PlayerSelector selectionnePlayer");
+        Assert.Equal("Alice", Preferences.selectedPlayerToNom(1));
+        Assert.Equal("Alice", TextOf("selectedPlayerText"));
+    }
+
+    [Fact]
     public void ANewScanDoesNotFindASensorThatIsOff()
     {
         PlayerPrefs.SetInt("strideType", 0);
