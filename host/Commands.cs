@@ -17,9 +17,10 @@ get OBJECT COMPONENT FIELD   a field or property of a component (COMPONENT may b
 new NAME [PARENT] | add OBJECT COMPONENT | set OBJECT COMPONENT FIELD VALUE   (VALUE: a number, x,y,z, an object's name)
 type OBJECT TEXT | toggle OBJECT on|off | choose OBJECT INDEX | slide OBJECT VALUE
 key NAME (return, escape, up, down, i, Cancel, xButton, ...) | axis NAME VALUE
-wait SECONDS | show [OBJECT] | load SCENE (MenuPrincipal, Track400, Steeple1000, ...)
+wait SECONDS | show [OBJECT]
 ant stick on|off | ant footpod M/S [SPM] | ant hr BPM | ant power W [RPM] | ant fec M/S W [RPM] | ant off TYPE | ant resistance
 ble dongle on|off | ble device on|off | ble speed M/S | ble hr BPM | ble cadence RPM | ble type N | ble resistance
+ble moonrun JUMPS SQUATS RIGHT-TURNS LEFT-TURNS | ble moonrun off | ble direction N
 photon room NAME MAX [PLAYER...] | photon player ROOM NAME | photon server on|off
 quit";
 
@@ -46,7 +47,6 @@ quit";
         {
             case "help": return Help;
             case "call": return Call(Find(w[1]), w[2], w[3], w.Skip(4).ToArray());
-            case "load": UnityEngine.SceneManagement.SceneManager.LoadScene(w[1]); return null;
             case "get": return Get(Find(w[1]), w[2], w[3]);
             case "new": new GameObject(w[1]).transform.SetParent(w.Length > 2 ? Find(w[2]).transform : null, false); return null;
             case "add": Find(w[1]).AddComponent(ComponentType(w[2])); return null;
@@ -57,7 +57,7 @@ quit";
             case "slide": Find(w[1]).GetComponent<Slider>().value = F(w[2]); return null;
             case "key": Input.Press(string.Join(" ", w.Skip(1))); return null;
             case "axis": Input.SetAxis(w[1], F(w[2])); return null;
-            case "wait": Engine.Run(F(w[1])); return null;
+            case "wait": Wait(F(w[1])); return null;
             case "show": return Show(w.Length > 1 ? Find(w[1]) : null);
             case "ant": return Ant(w);
             case "ble": return Ble(w);
@@ -82,6 +82,23 @@ quit";
     }
 
     static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+    /// <summary>When set (the host program), `wait` runs the loop at the wall clock's pace, as the engine does;
+    /// tests leave it off and run the simulated clock as fast as it goes.</summary>
+    public static bool Paced;
+
+    static void Wait(float seconds)
+    {
+        if (!Paced) { Engine.Run(seconds); return; }
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        int frames = Math.Max(1, (int)Math.Round(seconds / Engine.FrameStep));
+        for (int i = 1; i <= frames; i++)
+        {
+            Engine.Step();
+            int ahead = (int)(i * Engine.FrameStep * 1000 - clock.ElapsedMilliseconds);
+            if (ahead > 0) System.Threading.Thread.Sleep(ahead);
+        }
+    }
 
     /// <summary>An object of the scene by name or path, active or not.</summary>
     public static GameObject Find(string name)
@@ -108,9 +125,9 @@ quit";
     static string Call(GameObject go, string component, string method, string[] args)
     {
         var c = Part(go, component);
-        var m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+        var m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public)
                  .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length)
-                ?? throw new ArgumentException("no method " + component + "." + method + " with " + args.Length + " arguments");
+                ?? throw new ArgumentException("no public method " + component + "." + method + " with " + args.Length + " arguments");
         var ps = m.GetParameters();
         var values = ps.Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
         object r = m.Invoke(c, values);
@@ -126,11 +143,15 @@ quit";
         return "= " + Format(m is FieldInfo f ? f.GetValue(c) : ((PropertyInfo)m).GetValue(c));
     }
 
-    /// <summary>Sets a field or property of a component, as the inspector does.</summary>
+    /// <summary>Sets what the inspector shows: a public or [SerializeField] field of a component, or a public property
+    /// of the engine's own (Transform.position, BoxCollider.size, GameObject.tag, ...).</summary>
     static string Set(GameObject go, string component, string member, string value)
     {
         var c = Part(go, component);
-        var m = Member(c, member) ?? throw new ArgumentException("no field " + component + "." + member);
+        var m = Member(c, member);
+        bool shown = m is FieldInfo fi ? fi.IsPublic || fi.IsDefined(typeof(SerializeField))
+                   : m is PropertyInfo pi && pi.SetMethod?.IsPublic == true && pi.DeclaringType.Assembly != typeof(Niveau).Assembly;
+        if (!shown) throw new ArgumentException("no field " + component + "." + member + " in the inspector");
         if (m is FieldInfo f) f.SetValue(c, Convert(value, f.FieldType));
         else ((PropertyInfo)m).SetValue(c, Convert(value, ((PropertyInfo)m).PropertyType));
         return null;
@@ -225,6 +246,8 @@ quit";
     [DllImport("VisualBGLibExe")] static extern void sim_setCadence(int cadence);
     [DllImport("VisualBGLibExe")] static extern void sim_setHR(int hr);
     [DllImport("VisualBGLibExe")] static extern int sim_getResistanceTrainer();
+    [DllImport("VisualBGLibExe")] static extern void sim_setMoonRun(int found, int jumps, int squats, int rightTurns, int leftTurns);
+    [DllImport("VisualBGLibExe")] static extern void sim_setDirection(int direction);
 
     static string Ble(string[] w)
     {
@@ -237,7 +260,12 @@ quit";
             case "resistance": return "FTMS trainer resistance: " + sim_getResistanceTrainer();
             case "cadence": sim_setCadence(int.Parse(w[2])); break;
             case "type": sim_setDetectedType(int.Parse(w[2])); break;
-            default: return "! ble dongle|device|speed|hr|cadence|type";
+            case "moonrun": // the motion sensor's counts of jumps, squats and turns since it was found
+                if (w[2] == "off") sim_setMoonRun(0, 0, 0, 0, 0);
+                else sim_setMoonRun(1, int.Parse(w[2]), int.Parse(w[3]), int.Parse(w[4]), int.Parse(w[5]));
+                break;
+            case "direction": sim_setDirection(int.Parse(w[2])); break;
+            default: return "! ble dongle|device|speed|hr|cadence|type|moonrun|direction";
         }
         return null;
     }

@@ -1,5 +1,5 @@
 // The start: does the engine's part for a player. Loads MenuPrincipal, runs the player loop on the simulated
-// clock and reads commands from standard input, one a line (see Commands.cs and the README).
+// clock at the wall clock's pace and reads commands from standard input, one a line (see Commands.cs and the README).
 using System;
 using UnityEngine;
 
@@ -7,6 +7,7 @@ public static class Program
 {
     public static int Main(string[] args)
     {
+        Commands.Paced = true;
         Scenes.Start();
         Console.WriteLine("Ready. Type 'help' for the commands.");
         string line;

@@ -53,7 +53,7 @@ public static class RaceScene
         var niv = parametres.AddComponent<Niveau>();
         parametres.AddComponent<NiveauGoogle>();
         niv.numero = numero;
-        niv.distanceTour = float.Parse(Distances[dist]);
+        niv.distanceTour = c.L;
         niv.distanceEntreJoueurs = LaneGap;
         niv.waypoints = Enumerable.Range(0, Lanes).Select(i => Lane(c, i)).ToArray();
         niv.playerPrefabs = solo;
@@ -208,7 +208,8 @@ public static class RaceScene
         var go = new GameObject(name) { tag = tag };
         var cc = go.AddComponent<CharacterController>();
         cc.center = new Vector3(0, 1, 0);
-        go.AddComponent<Animator>();
+        var anim = go.AddComponent<Animator>();
+        if (bike) anim.currentState = "Ride"; // the riders' default state
         var pe = go.AddComponent<PlayerExtras>();
         pe.kSpeed = 1f; pe.kJump = 1f; pe.kEndurance = 1f; pe.kRecovery = 3f;
         pe.shirts = new Material[0]; pe.helmets = new Material[0]; pe.dossards = new TMP_Text[0];
@@ -422,7 +423,9 @@ public static class RaceScene
         screen2.frames = new Sprite[4];
         screen2.frames2 = new Sprite[6];
         screen2.gameObject.tag = "LiteObject";
-        Scenery("Trophy", decor, c.Straight(6, 0, -5), typeof(rotationY), typeof(ObjectRescaler));
+        var trophy = Scenery("Trophy", decor, c.Straight(6, 0, -5), typeof(rotationY), typeof(ObjectRescaler)).GetComponent<ObjectRescaler>();
+        trophy.normalScale = 1f;
+        trophy.rescaledScale = 0.6f;
         Scenery("Fan", decor, c.Straight(8, 3, -5), typeof(rotationSimple));
         UI("Logo", decor, typeof(Image), typeof(modifyTransparency)).GetComponent<modifyTransparency>().alpha = 0.5f;
         UI("Counter", decor, typeof(Text), typeof(Counter));
@@ -456,11 +459,11 @@ public static class RaceScene
             rabbits.temps = 10f;
             rabbits.xx = 60f;
         }
-        if (type >= 2) // Trail, Castle and Space: enemies that run at the racers
-        {
+        if (type >= 2) // Trail, Castle and Space: enemies that run at the racers; on the Trail, short of the rabbits'
+        {              // run, since a rabbit reads the parent of what it touches, which an enemy has not
             var enemies = new GameObject("EnemyGenerator").AddComponent<EnemyGenerator>();
             enemies.transform.SetParent(decor, false);
-            enemies.transform.position = c.Straight(Mathf.Min(80, c.S - 10));
+            enemies.transform.position = c.Straight(type == 2 ? 36 : Mathf.Min(80, c.S - 10));
             enemies.enemy = Critter("Enemy", typeof(moveToStart), typeof(RespawnPoint), typeof(EnemyAttack));
             enemies.jumper = Engine.AsAsset(() => new GameObject("Jumper", typeof(FollowEnemy)));
             enemies.intervaleCreation = 6f;
@@ -519,6 +522,7 @@ public static class RaceScene
         }
         foreach (var t in components) go.AddComponent(t);
         if (name == "Enemy") go.GetComponent<RespawnPoint>().ennemyMobile = true;
+        if (name == "Enemy") go.GetComponent<Animator>().transitions["mourir"] = "Mort";
         return go;
     });
 }

@@ -20,7 +20,7 @@ public class Niveau : MonoBehaviour {
 	public bool routeElevee;
 	public bool ligneDroite;
 	public float distanceEntreJoueurs = -1f;	// -1 : écart par défaut entre les couloirs
-	public float distanceTour;				// longueur d'un tour, en mètres
+	public float distanceTour;				// longueur d'un tour, en unités du monde (3 par mètre de course)
 	public int nbHaies;
 	public int nbRabbitMax;
 	public GameObject[] playerPrefabs;		// un prefab par personnage (Preferences.joueurChoisi)

@@ -28,7 +28,7 @@ public class RaceJobsTests : RaceWorld
         Assert.InRange(Niv.ftemps_course, 4.5f, 5f);
         Assert.Equal("12.6", TextOf("Speedjl"));
         Assert.Equal(Enumerable.Range(1, 6), Niv.TableauJoueur.Select(p => p.rang).OrderBy(r => r));
-        Assert.InRange(Local.distanceParcourue, 14f, 18f);
+        Assert.InRange(Local.distanceParcourue, 42f, 54f); // world units, 3 a metre
 
         Do("wait 35");
         Assert.True(Niv.finJoueur[0]);
@@ -48,19 +48,22 @@ public class RaceJobsTests : RaceWorld
     public void Job17_BluetoothSensorRaceThroughTheBLED112Library()
     {
         Settings(("strideType", 4));
-        Do("ble dongle on", "ble device on", "ble speed 3.5", "ble hr 140", "ble cadence 85", "load Track100", "wait 3");
+        Do("ble dongle on", "ble device on", "ble speed 3.5", "ble hr 140", "ble cadence 85");
+        Load("Track100");
+        Do("wait 3");
         Assert.True(Niv.depart_donne);
         Assert.Equal("140", TextOf("HRjl"));
         Assert.Equal("85", TextOf("Cadjl"));
         Assert.Equal("12.6", TextOf("Speedjl"));
-        Assert.InRange(Local.distanceParcourue, 6f, 12f);
+        Assert.InRange(Local.distanceParcourue, 18f, 36f);
         NoErrors();
     }
 
     [Fact] // 18
     public void Job18_RaceWithoutASensorAtTheManualSpeed()
     {
-        Do("load Track100", "wait 1", "call Interface MainMenuControl playWithoutSensorButtonClick", "wait 1");
+        Load("Track100");
+        Do("wait 1", "call Interface MainMenuControl playWithoutSensorButtonClick", "wait 1");
         Assert.True(Niv.depart_donne);
         Assert.Equal(2.777f, Sensor.valeurSpeed);
         Do("key up", "key up", "key down");
@@ -121,7 +124,9 @@ public class RaceJobsTests : RaceWorld
     public void Job22_VirtualPowerFromHeartRateAlone()
     {
         Settings(("strideType", 1), ("HRActive", 1));
-        Do("ant stick on", "ant hr 150", "load Track100", "wait 8");
+        Do("ant stick on", "ant hr 150");
+        Load("Track100");
+        Do("wait 8");
         Assert.True(Niv.depart_donne);
         Assert.Equal("150", TextOf("HRjl"));
         Assert.True(Player.GetComponent<VirtualPowerCalc>().power > 0);
@@ -166,11 +171,41 @@ public class RaceJobsTests : RaceWorld
         NoErrors();
     }
 
+    [Fact] // 17: the Bluetooth motion sensor's jump
+    public void AMotionSensorJumpMakesTheRunnerJump()
+    {
+        Settings(("strideType", 4), ("firstJumpDone", 1));
+        Do("ble dongle on", "ble device on", "ble speed 3.5", "ble moonrun 0 0 0 0");
+        Load("Track100");
+        Do("wait 2", "ble moonrun 1 0 0 0", "wait 0.2");
+        Assert.True(Player.transform.position.y > 1f);
+        NoErrors();
+    }
+
+    [Fact] // 19, 31: a ride on the Trail
+    public void AnEnemyEndsItsRunAndABikeAnimatesAtItsSpeed()
+    {
+        Preferences.Instance.ridingMode = true;
+        Settings(("strideType", 8));
+        Do("ant stick on", "ant fec 0 0");
+        Load("Trail100");
+        WaitUntil(() => Engine.Scene().Any(g => g.GetComponent<moveToStart>() != null), 7);
+        var enemy = Engine.Scene().First(g => g.GetComponent<moveToStart>() != null);
+        Do("wait 22"); // before the start, nothing stops it: its run of 100 units at 5 a second ends before its lifetime
+        Assert.True(enemy == null);
+        Do("ant fec 8 200 80", "wait 3");
+        Assert.Equal(Mathf.Abs(Player.GetComponent<MoveOnPath3>().speed * 3.6f / 5f), Player.GetComponent<Animator>().speed, 3);
+        Assert.NotEqual(1f, Player.GetComponent<Animator>().speed);
+        NoErrors();
+    }
+
     [Fact] // 24
     public void Job24_SmartTrainerResistanceFollowsTheSlope()
     {
         Settings(("strideType", 8));
-        Do("ant stick on", "ant fec 0 0", "load Trail100", "wait 1", "ant fec 8 200 80", "wait 3");
+        Do("ant stick on", "ant fec 0 0");
+        Load("Trail100");
+        Do("wait 1", "ant fec 8 200 80", "wait 3");
         var trainer = AntSimulation.FindSensor(AntSimulation.FitnessEquipmentType);
         Assert.True(Niv.depart_donne);
         Assert.Equal(20.0, trainer.ResistancePercent); // flat: the default resistance
@@ -319,6 +354,7 @@ public class RaceJobsTests : RaceWorld
         Assert.Equal("0.1k to go", Get<DotMatrix>("dotMatrixDisplayInScene").GetController().Text);
         Assert.NotNull(Get<Image>("Screen").sprite);
         Assert.NotEqual(Quaternion.identity, Commands.Find("Trophy").transform.rotation);
+        Assert.Equal(0.6f, Commands.Find("Trophy").transform.localScale.x); // the level's rescaled size
         Assert.Equal(0.5f, Get<Image>("Logo").color.a);
         Assert.False(Get<MeshRenderer>("WaypointMarker").enabled);
         Assert.Equal(1f / 1.8f, Player.transform.localScale.x, 3);
@@ -329,7 +365,8 @@ public class RaceJobsTests : RaceWorld
     [Fact] // 32
     public void Job32_AnalyticsStartThroughTheFirebaseStandIn()
     {
-        Do("load Track100", "wait 1");
+        Load("Track100");
+        Do("wait 1");
         Assert.True(Commands.Find("Analytics").GetComponent<CrashlyticsInit>().isActiveAndEnabled);
         Assert.DoesNotContain(Log, l => l.Contains("Could not resolve all Firebase dependencies"));
         NoErrors();
@@ -342,7 +379,8 @@ public class RaceJobsTests : RaceWorld
     {
         foreach (string name in RaceScene.Names)
         {
-            Do("load " + name, "wait 0.04");
+            Load(name);
+            Do("wait 0.04");
             Assert.Equal(name, Engine.ActiveScene);
             string distance = name.Substring(name.IndexOfAny("0123456789".ToCharArray()));
             string type = name.Substring(0, name.Length - distance.Length);
@@ -370,7 +408,9 @@ public class RaceJobsTests : RaceWorld
     public void AnAntFootpodWithoutAStickShowsTheNoStickPanelAndNoStart()
     {
         Settings(("strideType", 0));
-        Do("ant footpod 3.5", "load Track100", "wait 2");
+        Do("ant footpod 3.5");
+        Load("Track100");
+        Do("wait 2");
         Assert.True(Shown("noANTUSBPanel"));
         Assert.False(Niv.depart_donne);
         Assert.Empty(Engine.Exceptions);
@@ -380,7 +420,8 @@ public class RaceJobsTests : RaceWorld
     public void ABluetoothSensorWithoutTheDongleShowsItsPanel()
     {
         Settings(("strideType", 4));
-        Do("load Track100", "wait 4");
+        Load("Track100");
+        Do("wait 4");
         Assert.False(Shown("noBLED112Panel"));
         Do("wait 2");
         Assert.True(Shown("noBLED112Panel"));
@@ -395,7 +436,8 @@ public class RaceJobsTests : RaceWorld
     [InlineData(1, 25, 0f)]
     public void ManualSpeedStepsStayBetweenZeroAndTheLimit(int ups, int downs, float expected)
     {
-        Do("load Track100", "wait 0.1", "call Interface MainMenuControl playWithoutSensorButtonClick");
+        Load("Track100");
+        Do("wait 0.1", "call Interface MainMenuControl playWithoutSensorButtonClick");
         Sensor.valeurSpeed = 0;
         for (int i = 0; i < ups; i++) Mmc.increaseSpeedManual();
         for (int i = 0; i < downs; i++) Mmc.dicreaseSpeedManual();
@@ -476,7 +518,9 @@ public class RaceJobsTests : RaceWorld
     public void TheFtmsBikeGetsTheResistanceOfTheSlope()
     {
         Settings(("strideType", 9));
-        Do("ble dongle on", "ble device on", "ble speed 3.5", "load Trail100", "wait 2");
+        Do("ble dongle on", "ble device on", "ble speed 3.5");
+        Load("Trail100");
+        Do("wait 2");
         Assert.Equal(20, sim_getResistanceTrainer());
         WaitUntil(() => Player.GetComponent<MoveOnPath3>().pente > 5f, 30);
         Do("wait 1.2");

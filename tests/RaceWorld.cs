@@ -28,7 +28,9 @@ public abstract class RaceWorld : HostWorld
     protected void FootpodRace(string scene, float speed = 0f)
     {
         Settings(("strideType", 0));
-        Do("ant stick on", "ant footpod " + speed.ToString(System.Globalization.CultureInfo.InvariantCulture), "load " + scene, "wait 0.5");
+        Do("ant stick on", "ant footpod " + speed.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        Load(scene);
+        Do("wait 0.5");
     }
 
     /// <summary>Runs the loop until the condition holds (at most the given simulated seconds).</summary>

@@ -71,7 +71,9 @@ public class RaceSlipTests : RaceWorld
     {
         Settings(("strideType", 1), ("HRActive", 1));
         PlayerPrefs.SetFloat("FTPValue", 300f);
-        Do("ant stick on", "ant hr 150", "load Track100", "wait 1");
+        Do("ant stick on", "ant hr 150");
+        Load("Track100");
+        Do("wait 1");
         Assert.Equal(300, Player.GetComponent<VirtualPowerCalc>().ftp);
     }
 
@@ -118,7 +120,9 @@ public class RaceSlipTests : RaceWorld
     public void TheTrainerStartsAtTheDefaultResistance()
     {
         Settings(("strideType", 8));
-        Do("ant stick on", "ant fec 0 0", "load Trail100", "wait 1");
+        Do("ant stick on", "ant fec 0 0");
+        Load("Trail100");
+        Do("wait 1");
         Assert.Equal(20.0, AntSimulation.FindSensor(AntSimulation.FitnessEquipmentType).ResistancePercent);
     }
 }

@@ -23,7 +23,8 @@ public class ToolsJobsTests : RaceWorld
     [Fact] // 33: the waypoints of lane 2, made from lane 0
     public void Job33_WaypointGeneratorCopiesALaneNumberGapsToItsRight()
     {
-        Do("load Track400", "new LanePoint", "add Chemin0 WaypointGenerator", "set Chemin0 WaypointGenerator prefabToCreate LanePoint",
+        Load("Track400");
+        Do("new LanePoint", "add Chemin0 WaypointGenerator", "set Chemin0 WaypointGenerator prefabToCreate LanePoint",
            "set Chemin0 WaypointGenerator dstEntreJoueurs 2", "set Chemin0 WaypointGenerator number 2", "call Chemin0 WaypointGenerator GeneratePrefabs");
         Transform lane = Get<Transform>("Chemin0"), copy = Get<Transform>("LanePoint(Clone)");
         Assert.Null(copy.parent);
@@ -36,7 +37,8 @@ public class ToolsJobsTests : RaceWorld
     [Fact] // 33: rough points drawn round the first bend, put on the curve through lane 0's waypoints
     public void Job33_SplineComputerModifierPutsTheSplinePointsOnTheCurveThroughTheWaypoints()
     {
-        Do("load Track400", "new Spline", "add Spline SplineComputer",
+        Load("Track400");
+        Do("new Spline", "add Spline SplineComputer",
            "call Spline SplineComputer SetPoints \"-200,0,-37;200,0,-40;268,0,-32;281,1,4;265,0,33;200,0,41\" World",
            "add Spline SplineComputerModifier", "set Spline SplineComputerModifier Waypoint Chemin0",
            "set Spline SplineComputerModifier splineComputer Spline", "set Spline SplineComputerModifier distanceEntreWaypoints 30",
@@ -55,7 +57,8 @@ public class ToolsJobsTests : RaceWorld
     [Fact] // 33: a point nearest waypoint 0 is put on the curve that ends there, not left unplaced
     public void TheSplinePointsNearTheFirstWaypointArePlacedToo()
     {
-        Do("load Track400", "new Spline", "add Spline SplineComputer");
+        Load("Track400");
+        Do("new Spline", "add Spline SplineComputer");
         Vector3 w1 = Get<Transform>("Chemin0").GetChild(1).position;
         Do("call Spline SplineComputer SetPoints \"" + (w1.x - 29) + ",0," + w1.z + ";" + (w1.x + 30) + ",0," + w1.z + "\" World",
            "add Spline SplineComputerModifier", "set Spline SplineComputerModifier Waypoint Chemin0",
@@ -70,7 +73,8 @@ public class ToolsJobsTests : RaceWorld
     [InlineData("MoveOnPath2")]
     public void Job34_TheEarlierMoversDriveARigidbodyRoundTheWaypointsPath(string mover)
     {
-        Do("load Track100", "set Chemin3 GameObject tag Waypoints", "new Cart", "add Cart BoxCollider", "set Cart BoxCollider center 0,0.5,0",
+        Load("Track100");
+        Do("set Chemin3 GameObject tag Waypoints", "new Cart", "add Cart BoxCollider", "set Cart BoxCollider center 0,0.5,0",
            "add Cart Rigidbody", "add Cart " + mover, "set Cart " + mover + " speed 10", "wait 20");
         Transform cart = Get<Transform>("Cart");
         Vector3 start = Get<Transform>("Chemin3").GetChild(0).position;      // (-S/2, 0, -r) of lane 3
@@ -88,7 +92,7 @@ public class ToolsJobsTests : RaceWorld
     {
         FootpodRace("Track400");
         Do("new Cam", "add Cam " + camera, "set Cam " + camera + " target " + Player.name, "ant footpod 3.5", "wait 5");
-        Assert.InRange(Local.distanceParcourue, 10f, 20f);
+        Assert.InRange(Local.distanceParcourue, 30f, 60f);
         Near(Player.transform.position + new Vector3(dx, dy, dz), Get<Transform>("Cam").position);
         Assert.Equal(yaw, Get<Transform>("Cam").eulerAngles.y, 1);
         NoErrors();
@@ -97,7 +101,8 @@ public class ToolsJobsTests : RaceWorld
     [Fact] // 34: a character on the Motor runs at its speed, and its Animator follows the ground and the wall it meets
     public void Job34_AdvancedMovementAndAdditionalAnimationSupportRunTheMotorAndSetItsAnimator()
     {
-        Do("load Track100", "new Wall", "add Wall BoxCollider", "set Wall BoxCollider size 1,4,6", "set Wall Transform position 10,2,-28",
+        Load("Track100");
+        Do("new Wall", "add Wall BoxCollider", "set Wall BoxCollider size 1,4,6", "set Wall Transform position 10,2,-28",
            "new Runner", "set Runner Transform position -20,0,-28", "add Runner BoxCollider", "set Runner BoxCollider center 0,0.5,0",
            "add Runner Animator", "add Runner AdvancedMovement", "add Runner AdditionalAnimationSupport", "wait 2");
         var anim = Get<Animator>("Runner");

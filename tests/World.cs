@@ -72,6 +72,13 @@ public abstract class HostWorld : World
         }
     }
 
+    /// <summary>A scene opened as the game opens it (the host's commands reach a race only from the menu).</summary>
+    protected static void Load(string scene)
+    {
+        UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
+        Engine.Step();
+    }
+
     protected void StartBackend()
     {
         BackendDir = Path.Combine(Path.GetTempPath(), "fitness-race-tests", "backend-" + Guid.NewGuid().ToString("N"));

@@ -65,16 +65,22 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
-        readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
+        [NonSerialized] readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
+        [NonSerialized] readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
         public float speed = 1f;
         public int layerCount = 1;
-        /// <summary>The state on show; the stand-in sets it from the last trigger or Play.</summary>
+        /// <summary>The state on show: the controller's default state, then the one its transitions lead to.</summary>
         public string currentState = "";
+        /// <summary>The controller's transitions: a bool or trigger parameter set to true leads to the named state.</summary>
+        public Dictionary<string, string> transitions = new Dictionary<string, string>();
 
         public static int StringToHash(string name) => name == null ? 0 : StringComparer.Ordinal.GetHashCode(name) ^ name.Length * 16777619;
-        public void SetBool(string name, bool v) => parameters[StringToHash(name)] = v;
-        public void SetBool(int id, bool v) => parameters[id] = v;
+        public void SetBool(string name, bool v) => SetBool(StringToHash(name), v);
+        public void SetBool(int id, bool v)
+        {
+            parameters[id] = v;
+            if (v) foreach (var t in transitions) if (StringToHash(t.Key) == id) currentState = t.Value;
+        }
         public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => parameters.TryGetValue(id, out var v) && v is bool b && b;
         public void SetFloat(string name, float v) => parameters[StringToHash(name)] = v;
@@ -82,11 +88,7 @@ namespace UnityEngine
         public void SetFloat(string name, float v, float dampTime, float deltaTime) => SetFloat(name, v);
         public float GetFloat(string name) => GetFloat(StringToHash(name));
         public float GetFloat(int id) => parameters.TryGetValue(id, out var v) && v is float f ? f : 0f;
-        public void SetTrigger(string name) { parameters[StringToHash(name)] = true; currentState = name; }
-        public void SetTrigger(int id) => parameters[id] = true;
-        public void Play(string state) { currentState = state; }
-        public void Play(string state, int layer) { currentState = state; }
-        public void Play(string state, int layer, float normalizedTime) { currentState = state; }
+        public void SetTrigger(string name) => SetBool(name, true);
         public void SetLayerWeight(int layer, float w) => layerWeights[layer] = w;
         public float GetLayerWeight(int layer) => layerWeights.TryGetValue(layer, out var w) ? w : layer == 0 ? 1f : 0f;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo { hash = StringToHash(currentState), time = 1f };

@@ -158,8 +158,6 @@ void sim_setMoonRun(int found, int jumps, int squats, int rightTurns, int leftTu
 
 /* The last value given to setwvaleurResistanceTrainer, or -1. */
 GETTER(int, sim_getResistanceTrainer, resistance)
-/* How many wstartBandService calls are still blocked. */
-GETTER(int, sim_getRunningServices, running_services)
 
 /* Back to nothing: no dongle, no device, no readings; running services are stopped. */
 void sim_reset(void)
