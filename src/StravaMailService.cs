@@ -96,7 +96,7 @@ public class StravaMailService : MonoBehaviour
 		WWWForm form = new WWWForm();
 		form.AddBinaryData("file", uploadData, "Activity1.fit", "application/octet-stream");
 		form.AddField("data_type", "fit");
-		form.AddField("name", "Arcade Fitness " + Preferences.Instance.levelType + " " + Preferences.Instance.levelDistance);
+		form.AddField("name", Preferences.Instance.levelType + " " + Preferences.Instance.levelDistance);
 
 		Dictionary<string, string> entetes = form.headers;
 		entetes["Authorization"] = "Bearer " + PlayerPrefs.GetString("stravaToken" + PlayerPrefs.GetInt("selectedPlayer", 0), "");

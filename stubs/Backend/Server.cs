@@ -81,7 +81,6 @@ namespace Backend
                     case "PUT workouts.example/api/users": await UpdateUser(context, dataDir, StatsFields, true); return;
                     case "POST workouts.example/api/workouts": await UploadWorkout(context, dataDir); return;
                     case "GET fitness-game.example/Arcade_Fitness_Version.txt": await Text(context, 200, (string)Store.Settings(dataDir)["version"]); return;
-                    case "GET fitness-game.example/": await Text(context, 200, "Arcade Fitness"); return;
                     case "GET comments.example/commentaire-Arcade-Fitness": await Text(context, 200, (string)Store.Settings(dataDir)["comment"]); return;
                     case "POST mail.example/send": await SendMail(context, dataDir); return;
                     case "POST strava.example/api/v3/uploads": await StravaUpload(context, dataDir); return;

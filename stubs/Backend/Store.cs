@@ -14,7 +14,7 @@ namespace Backend
     {
         // The game's own version (NavigationMenuPrincipal.CheckVersion), so no update panel shows.
         public const string DefaultVersion = "6.1";
-        public const string DefaultComment = "Welcome to Arcade Fitness!";
+        public const string DefaultComment = "Welcome to the race!";
 
         internal static readonly object Gate = new object();
         static readonly JsonSerializerOptions Indented = new JsonSerializerOptions { WriteIndented = true };
