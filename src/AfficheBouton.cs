@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Aide à l'écran sur les boutons de course (saut, demi-tour, changement de couloir). Elle est
-/// montrée tant que le joueur ne s'en est jamais servi, et cachée dès la première utilisation
+/// Shows the race buttons' help (jump, U-turn, lane change) until the player first uses one
 /// (PlayerPrefs firstJumpDone).
 /// </summary>
 public class AfficheBouton : MonoBehaviour {

@@ -1,9 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Sur le panneau d'information du menu (MenuControl.infoPanel) : affiche le panneau pendant
-/// tempsAffichage secondes puis le cache. MenuControl peut changer tempsAffichage pendant
-/// l'affichage.
+/// Shows the menu's info panel (MenuControl.infoPanel) for tempsAffichage seconds, then hides it.
 /// </summary>
 public class AfficheurPanel : MonoBehaviour {
 

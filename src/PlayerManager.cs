@@ -5,11 +5,8 @@ using UnityEngine.Networking;
 using SimpleJSON;
 
 /// <summary>
-/// Compte utilisateur dans le menu principal (objet "Interface") : connexion, déconnexion,
-/// connexion automatique et sauvegarde des réglages du joueur sur le serveur.
-/// Jumeau de PlayerInGameManager pour le menu : les coroutines de PlayerInGameManager
-/// affichent leurs messages par MainMenuControl et mettent à jour le StravaMailService du
-/// joueur, qui n'existent que dans une course ; celles-ci passent par MenuControl.
+/// The menu's user account: log-in, log-out, auto-login and the player's settings saved to the
+/// server. PlayerInGameManager does the same in a race; this one reports through MenuControl.
 /// </summary>
 public class PlayerManager : MonoBehaviour
 {
@@ -33,9 +30,8 @@ public class PlayerManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Appelé à la déconnexion du compte client, après la remise à zéro du compte
-	/// (NavigationMenuPrincipal.resetAccount) : la connexion automatique est coupée et le joueur
-	/// sera demandé au prochain lancement.
+	/// Called on the client account's log-out (NavigationMenuPrincipal.resetAccount): auto-login
+	/// stops and the player is asked for on the next start.
 	/// </summary>
 	public void wantToLogOut()
 	{
@@ -49,8 +45,7 @@ public class PlayerManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Le texte est écrit à la frame suivante : MenuControl l'appelle depuis son Start, avant que
-	/// l'interface ne soit prête.
+	/// Writes the text on the next frame, since MenuControl calls it from Start before the UI is ready.
 	/// </summary>
 	public IEnumerator majPlayerText(string texte)
 	{
@@ -122,7 +117,7 @@ public class PlayerManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Réglages et progression du compte rapportés du serveur.
+	/// Takes the account's settings and progress from the server's reply.
 	/// </summary>
 	public void majPlayerWithJSON(SimpleJSON.JSONNode monNode)
 	{

@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Sur un champ de saisie du menu : le bouton qui prend le focus quand on appuie sur Cancel
-/// dans le champ (MenuControl.cancelPressed).
+/// On a menu input field: the button that gets the focus when Cancel is pressed in the field
+/// (MenuControl.cancelPressed).
 /// </summary>
 public class SelectCustomButton : MonoBehaviour {
 

@@ -5,9 +5,8 @@ using System.IO;
 using SimpleJSON;
 
 /// <summary>
-/// Sur le joueur : envoie le fichier .FIT de la course (écrit par sauvegarderFIT) par mail et sur
-/// Strava, et marque les témoins de l'écran de fin (RotateSample) quand chaque envoi est terminé.
-/// mail et strava suivent les réglages mailAuto et stravaAuto (SettingsScript, compte utilisateur).
+/// Sends the race's .FIT file (from sauvegarderFIT) by mail and to Strava, and marks each send as
+/// done for the end screen (RotateSample). mail and strava follow the mailAuto and stravaAuto settings.
 /// </summary>
 public class StravaMailService : MonoBehaviour
 {
@@ -128,8 +127,8 @@ public class StravaMailService : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Bouton Strava de l'écran de fin (MainMenuControl.uploadOnStravaWithoutAuthorization) quand
-	/// l'envoi automatique n'est pas activé.
+	/// The end screen's Strava button (MainMenuControl.uploadOnStravaWithoutAuthorization) when
+	/// auto-upload is off.
 	/// </summary>
 	public void connectToStravaWithUploadInGame()
 	{
@@ -143,10 +142,8 @@ public class StravaMailService : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Le joueur quitte une course commencée avec l'envoi automatique Strava
-	/// (MainMenuControl.verifierSiEnregistrerStrava) : la course en cours est enregistrée et
-	/// envoyée, puis la scène est quittée (Update). Si l'envoi est déjà fait ou en cours, on quitte
-	/// dès qu'il est terminé.
+	/// Quitting a started race with Strava auto-upload on (MainMenuControl.verifierSiEnregistrerStrava):
+	/// the race is saved and sent, and Update leaves the scene once the upload is done.
 	/// </summary>
 	public void stravaEnCoursUpload()
 	{

@@ -1,9 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Sélecteur d'entraînement (MenuControl.trainingSelectorPanel) : une liste d'entraînements par
-/// distance. Le choix est gardé dans Preferences.Instance.entrainementChoisi, que TrainingIndicator
-/// lit en course, et la partie démarre.
+/// The training selector (MenuControl.trainingSelectorPanel): a list of trainings per distance. The
+/// choice goes to Preferences.Instance.entrainementChoisi, which TrainingIndicator reads in the race.
 /// </summary>
 public class TrainingSelectorMenuControl : MonoBehaviour
 {
@@ -23,8 +22,7 @@ public class TrainingSelectorMenuControl : MonoBehaviour
 	private static int visibleVariable = Animator.StringToHash("Visible");
 
 	/// <summary>
-	/// À l'ouverture du sélecteur : l'entraînement automatique est choisi par défaut et la liste
-	/// de la distance choisie s'affiche (MenuControl.hideTrainingSelectorPanel la referme).
+	/// Selects the automatic training and shows the list of the chosen distance.
 	/// </summary>
 	public void selectAutomaticTraning()
 	{
@@ -66,8 +64,8 @@ public class TrainingSelectorMenuControl : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Bouton d'un entraînement de la liste : numeroEntrainement est son indice dans
-	/// TrainingIndicator.tableauEntrainement. La partie démarre comme depuis le menu.
+	/// A training's button: numeroEntrainement indexes TrainingIndicator.tableauEntrainement. The game
+	/// starts as from the menu.
 	/// </summary>
 	public void selectTraining(int numeroEntrainement)
 	{
