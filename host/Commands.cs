@@ -206,6 +206,7 @@ quit";
             if (gone != null) AntSimulation.RemoveSensor(gone);
             return null;
         }
+        if (type == 0) return "! ant stick|footpod|hr|power|fec|off";
         var s = AntSimulation.FindSensor(type) ?? AntSimulation.AddSensor(type, (ushort)(1000 + type));
         switch (w[1])
         {
@@ -213,7 +214,6 @@ quit";
             case "hr": s.HeartRate = F(w[2]); break;
             case "power": s.Power = F(w[2]); if (w.Length > 3) s.Cadence = F(w[3]); break;
             case "fec": s.Speed = F(w[2]); s.Power = F(w[3]); if (w.Length > 4) s.Cadence = F(w[4]); break;
-            default: return "! ant stick|footpod|hr|power|fec|off";
         }
         return "sensor " + s.DeviceType + " #" + s.DeviceNumber + " in range";
     }

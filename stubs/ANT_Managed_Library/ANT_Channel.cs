@@ -14,6 +14,7 @@ namespace ANT_Managed_Library
 
         const byte SensorRadioFrequency = 57;   // ANT+ sensors transmit on 2457 MHz
         const int MissesBeforeSearch = 8;
+        const double SearchTimeoutSeconds = 25;  // the default search timeout, 10 units of 2.5 s
 
         readonly ANT_Device device;
         readonly byte number;
@@ -22,7 +23,6 @@ namespace ANT_Managed_Library
         ANT_ChannelID id;
         byte frequency;
         ushort period;
-        byte searchTimeout;
         double nextSlot;
         double searchStart;
         internal AntSensor tracked;
@@ -43,7 +43,6 @@ namespace ANT_Managed_Library
             id = new ANT_ChannelID();
             frequency = 66;
             period = 8192;
-            searchTimeout = 10;
             tracked = null;
             outgoing.Clear();
         }
@@ -102,7 +101,6 @@ namespace ANT_Managed_Library
             return true;
         }
 
-        /// <summary>The search timeout in 2.5 s units; 255 searches forever. The default is 10 (25 s).</summary>
         public bool openChannel(uint responseWaitTime)
         {
             if (device.shutDown || status != BasicChannelStatusCode.ASSIGNED_0x1)
@@ -177,7 +175,7 @@ namespace ANT_Managed_Library
 
         bool Matches(AntSensor sensor)
         {
-            return sensor.InRange && frequency == SensorRadioFrequency
+            return frequency == SensorRadioFrequency
                 && (id.deviceNumber == 0 || id.deviceNumber == sensor.DeviceNumber)
                 && (id.deviceTypeID == 0 || id.deviceTypeID == sensor.DeviceType)
                 && (id.transmissionTypeID == 0 || id.transmissionTypeID == sensor.TransmissionType);
@@ -204,7 +202,7 @@ namespace ANT_Managed_Library
                 }
                 else
                 {
-                    bool timedOut = searchTimeout != 255 && AntSimulation.Now - searchStart >= searchTimeout * 2.5;
+                    bool timedOut = AntSimulation.Now - searchStart >= SearchTimeoutSeconds;
                     FailOutgoing();
                     if (timedOut)
                     {
@@ -216,7 +214,7 @@ namespace ANT_Managed_Library
                 }
             }
             AntSensor sensor = tracked;
-            if (sensor.InRange && AntSimulation.sensors.Contains(sensor))
+            if (AntSimulation.sensors.Contains(sensor))
             {
                 misses = 0;
                 (byte[] data, bool acknowledged) sent = (null, false);
@@ -229,7 +227,7 @@ namespace ANT_Managed_Library
                 if (sent.acknowledged)
                     device.Deliver(this, Event(ANTEventID.EVENT_TRANSFER_TX_COMPLETED_0x05));
             }
-            else
+            else // the tracked sensor was taken away (RemoveSensor): missed, then searched for again
             {
                 FailOutgoing();
                 device.Deliver(this, Event(ANTEventID.EVENT_RX_FAIL_0x02));

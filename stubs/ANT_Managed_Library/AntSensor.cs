@@ -14,9 +14,6 @@ namespace ANT_Managed_Library
         public readonly ushort DeviceNumber;
         public readonly byte TransmissionType;
 
-        /// <summary>Out of range, a sensor is not heard (tracking channels miss it, then search again).</summary>
-        public bool InRange = true;
-
         double speed, cadence, heartRate, power;
 
         readonly double start;

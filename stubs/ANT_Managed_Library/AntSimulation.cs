@@ -25,17 +25,12 @@ namespace ANT_Managed_Library
 
 
         /// <summary>
-        /// Puts a sensor in range. deviceType is one of the *Type constants; a transmission type of 0 takes the
+        /// Puts a sensor in range. deviceType is one of the *Type constants; the transmission type is the
         /// profile's usual one (5 for power and fitness equipment, 1 otherwise).
         /// </summary>
-        public static AntSensor AddSensor(byte deviceType, ushort deviceNumber, byte transmissionType = 0)
+        public static AntSensor AddSensor(byte deviceType, ushort deviceNumber)
         {
-            if (deviceType != FootpodType && deviceType != HeartRateType && deviceType != PowerType && deviceType != FitnessEquipmentType)
-                throw new ArgumentException("Unsupported ANT+ device type " + deviceType);
-            if (deviceNumber == 0)
-                throw new ArgumentException("A sensor's device number is 1 to 65535");
-            if (transmissionType == 0)
-                transmissionType = (byte)(deviceType == PowerType || deviceType == FitnessEquipmentType ? 5 : 1);
+            byte transmissionType = (byte)(deviceType == PowerType || deviceType == FitnessEquipmentType ? 5 : 1);
             AntSensor sensor = new AntSensor(deviceType, deviceNumber, transmissionType, Now);
             sensors.Add(sensor);
             return sensor;
@@ -52,7 +47,6 @@ namespace ANT_Managed_Library
             return sensors.Find(s => s.DeviceType == deviceType);
         }
 
-        /// <summary>Back to nothing: no stick, no sensors, open devices forgotten, time 0.</summary>
         /// <summary>Whether an open channel of a device in use hears the sensor.</summary>
         public static bool IsHeard(AntSensor sensor)
         {
@@ -63,6 +57,7 @@ namespace ANT_Managed_Library
             return false;
         }
 
+        /// <summary>Back to nothing: no stick, no sensors, open devices forgotten, time 0.</summary>
         public static void Reset()
         {
             foreach (ANT_Device device in devices.ToArray())
