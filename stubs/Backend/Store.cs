@@ -19,8 +19,7 @@ namespace Backend
         internal static readonly object Gate = new object();
         static readonly JsonSerializerOptions Indented = new JsonSerializerOptions { WriteIndented = true };
 
-        // Gives an account what no HTTP request can: "licence" (full_licence), "pro" (PRO version
-        // and a year of PRO subscription), "pass" (a year of multiplayer pass), "jason" (the bull).
+        // Gives an account what no HTTP request can: "pro" (PRO version and a year of PRO subscription).
         // The account is a client found by mail, else a user found by pseudo or mail.
         public static void Grant(string dataDir, string mailOrPseudo, string flag)
         {
@@ -40,10 +39,7 @@ namespace Backend
                 long inAYear = DateTimeOffset.UtcNow.AddDays(365).ToUnixTimeSeconds();
                 switch (flag)
                 {
-                    case "licence": account["full_licence"] = true; break;
                     case "pro": account["pro_version"] = true; account["p_r_o_version_subscription_validity"] = inAYear; break;
-                    case "pass": account["multiplayer_validity_pass"] = inAYear; break;
-                    case "jason": account["jason"] = true; break;
                     default: throw new ArgumentException("Unknown flag " + flag);
                 }
                 Save(dataDir, list, accounts);

@@ -18,14 +18,14 @@ namespace UnityEngine
         internal static void Reset() { time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0; timeScale = 1f; frameCount = 0; fixedDeltaTime = Engine.FrameStep; }
     }
 
-    public enum KeyCode { None, Return, Escape, Space, UpArrow, DownArrow, LeftArrow, RightArrow, LeftShift, RightShift, J, V, I }
+    public enum KeyCode { None, Return, Escape, Space, UpArrow, DownArrow, LeftShift, RightShift, J, V }
 
     public static class Input
     {
         static readonly HashSet<string> pending = new HashSet<string>(), down = new HashSet<string>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
-        /// <summary>Presses a key ("down", "return", "i", "joystick button 0") or a button ("Cancel") for the next frame.</summary>
+        /// <summary>Presses a key ("down", "return", "j", "joystick button 0") or a button ("Cancel") for the next frame.</summary>
         public static void Press(string name) { pending.Add(name.ToLowerInvariant()); }
         /// <summary>Holds an axis ("Vertical", "Horizontal") at a value until it is set again.</summary>
         public static void SetAxis(string name, float value) { axes[name] = value; }
@@ -39,8 +39,6 @@ namespace UnityEngine
             {
                 case KeyCode.UpArrow: return "up";
                 case KeyCode.DownArrow: return "down";
-                case KeyCode.LeftArrow: return "left";
-                case KeyCode.RightArrow: return "right";
                 case KeyCode.LeftShift: return "left shift";
                 case KeyCode.RightShift: return "right shift";
                 default: return k.ToString().ToLowerInvariant();
@@ -79,7 +77,6 @@ namespace UnityEngine
                 return p;
             }
         }
-        public static string version = "1.0";
         public static NetworkReachability internetReachability =>
             string.IsNullOrEmpty(Environment.GetEnvironmentVariable(Networking.UnityWebRequest.BackendVariable))
                 ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;

@@ -89,7 +89,6 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class Selectable : UIBehaviour
     {
-        public bool interactable = true;
         public ColorBlock colors = ColorBlock.defaultColorBlock;
         public Graphic targetGraphic;
         public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
