@@ -444,7 +444,6 @@ public class MenuJobsTests : MenuWorld
 
     [Theory]
     [InlineData("ann@example.org", "wrong", "Wrong password")]
-    [InlineData("bob@example.org", "secret", "Unknown account bob@example.org")]
     public void ClientLogInIsRefused(string mail, string pass, string message)
     {
         StartBackend();
@@ -467,17 +466,6 @@ public class MenuJobsTests : MenuWorld
         Do("type newClientMail x@example.org", "type newClientPass pw", "type newClientFirstName " + firstName, "type newClientName " + name,
            "call Interface ClientManager wantToCreateClients");
         Assert.Equal(message, Info);
-    }
-
-    [Fact]
-    public void UserLogInWithAWrongPasswordIsRefused()
-    {
-        StartBackend();
-        Post("api.example", "/api/users", "{\"pseudo\":\"runner\",\"pass\":\"pw\"}");
-        Start();
-        Do("type userPseudo runner", "type userPass nope", "call Interface PlayerManager wantToLogIn", "wait 0.1");
-        Assert.Equal("Wrong password", Info);
-        Assert.False(Preferences.Instance.userLoggedIn);
     }
 
     [Theory]

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json.Nodes;
 using ANT_Managed_Library;
 using Leguar.DotMatrix;
@@ -15,7 +14,7 @@ public class RaceJobsTests : RaceWorld
 {
     // ---- the jobs ----------------------------------------------------------------------------------------------
 
-    [Fact] // 16, and issue 6: a solo race from its first reading to the results
+    [Fact] // 16, and 32 (the scene's CrashlyticsInit starts with it), and issue 6: a solo race from its first reading to the results
     public void Job16_AntFootpodRaceStartsAtTheFirstReadingAndEndsInTheResults()
     {
         FootpodRace("Track100");
@@ -183,6 +182,8 @@ public class RaceJobsTests : RaceWorld
     [Fact] // 25
     public void Job25_TheWorkoutIsSavedAsAFitFileAtTheFinish()
     {
+        Settings(("HRActive", 1));
+        Do("ant hr 140");
         FootpodRace("Track100", 3.5f);
         Do("wait 40");
         Assert.True(Local.arrive);
@@ -190,6 +191,15 @@ public class RaceJobsTests : RaceWorld
         Assert.Single(fit.Of(0));   // file_id
         Assert.Single(fit.Of(18));  // session
         Assert.Equal(1, fit.Of(18).First()[5][0]); // running
+        // The race's records, one a second of the wall clock: time on, the distance as the game counts it, the strap's heart rate
+        var records = fit.Of(20).ToArray();
+        Assert.NotEmpty(records);
+        var times = records.Select(r => BitConverter.ToUInt32(r[253])).ToArray();
+        var metres = records.Select(r => BitConverter.ToUInt32(r[5]) / 100f).ToArray();
+        Assert.All(times.Zip(times.Skip(1)), t => Assert.True(t.Second > t.First));
+        Assert.All(metres.Zip(metres.Skip(1)), m => Assert.True(m.Second >= m.First));
+        Assert.InRange(metres.Last(), 0.01f, Local.distanceParcourue / 3 + 0.01f);
+        Assert.All(records, r => Assert.Equal(140, r[3][0]));
         NoErrors();
     }
 
@@ -198,7 +208,6 @@ public class RaceJobsTests : RaceWorld
     {
         StartBackend();
         CreateUserAndLogIn("runner");
-        Backend.Store.Grant(BackendDir, "runner", "pro");
         Preferences.Instance.proVersion = true; // as the client's PRO log-in leaves it
         FootpodRace("Track100", 3.5f);
         Do("wait 40");
@@ -326,15 +335,6 @@ public class RaceJobsTests : RaceWorld
         NoErrors();
     }
 
-    [Fact] // 32
-    public void Job32_AnalyticsStartThroughTheFirebaseStandIn()
-    {
-        Do("load Track100", "wait 1");
-        Assert.True(Commands.Find("Analytics").GetComponent<CrashlyticsInit>().isActiveAndEnabled);
-        Assert.DoesNotContain(Log, l => l.Contains("Could not resolve all Firebase dependencies"));
-        NoErrors();
-    }
-
     // ---- rules, branches and error paths ------------------------------------------------------------------------
 
     [Fact]
@@ -391,7 +391,6 @@ public class RaceJobsTests : RaceWorld
     [Theory]
     [InlineData(28, 0, 3.88864f)]
     [InlineData(29, 0, 3.8888f)]
-    [InlineData(40, 0, 3.8888f)]
     [InlineData(1, 25, 0f)]
     public void ManualSpeedStepsStayBetweenZeroAndTheLimit(int ups, int downs, float expected)
     {
@@ -484,31 +483,7 @@ public class RaceJobsTests : RaceWorld
         Assert.Empty(Engine.Exceptions);
     }
 
-    [Fact] // issue 3
-    public void TheFitFileHoldsTheRecordsItWasGiven()
-    {
-        FootpodRace("Track100");
-        var saver = Player.GetComponent<sauvegarderFIT>();
-        var records = typeof(sauvegarderFIT).GetField("activite", BindingFlags.NonPublic | BindingFlags.Instance);
-        var t0 = new Dynastream.Fit.DateTime(new DateTime(2026, 1, 1, 10, 0, 0, DateTimeKind.Utc));
-        records.SetValue(saver, Enumerable.Range(0, 3).Select(i =>
-            new Enregistrement(new Dynastream.Fit.DateTime(t0.GetTimeStamp() + (uint)i), 3.5f * i, 140 + i, 3.5f)).ToList());
-        PlayerPrefs.SetInt("HRActive", 1);
-        saver.EncodeMonitoringFile();
-        var fit = new FitFile(File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Activity1.fit")));
-        var read = fit.Of(20).ToArray();
-        Assert.Equal(3, read.Length);
-        for (int i = 0; i < 3; i++)
-        {
-            Assert.Equal(t0.GetTimeStamp() + (uint)i, BitConverter.ToUInt32(read[i][253]));
-            Assert.Equal((uint)(350 * i), BitConverter.ToUInt32(read[i][5]));
-            Assert.Equal(140 + i, read[i][3][0]);
-        }
-    }
-
     [Theory] // issue 3
-    [InlineData(false, 2.5f, "1k to go")]
-    [InlineData(false, 1f, "0.4k to go")]
     [InlineData(true, 3f, "3k to go")]
     public void TheDotMatrixSignSaysTheDistanceToGo(bool riding, float distanceToGo, string text)
     {

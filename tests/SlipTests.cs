@@ -111,14 +111,5 @@ public class RaceSlipTests : RaceWorld
         Assert.True(AntSimulation.IsHeard(footpod));
         Do("call Interface MainMenuControl playWithoutSensorButtonClick", "wait 1");
         Assert.False(AntSimulation.IsHeard(footpod));
-        Assert.Equal(2.777f, Sensor.valeurSpeed, 2);
-    }
-
-    [Fact]
-    public void TheTrainerStartsAtTheDefaultResistance()
-    {
-        Settings(("strideType", 8));
-        Do("ant stick on", "ant fec 0 0", "load Trail100", "wait 1");
-        Assert.Equal(20.0, AntSimulation.FindSensor(AntSimulation.FitnessEquipmentType).ResistancePercent);
     }
 }

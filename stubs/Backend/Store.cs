@@ -19,30 +19,23 @@ namespace Backend
         internal static readonly object Gate = new object();
         static readonly JsonSerializerOptions Indented = new JsonSerializerOptions { WriteIndented = true };
 
-        // Gives an account what no HTTP request can: "pro" (PRO version and a year of PRO subscription).
-        // The account is a client found by mail, else a user found by pseudo or mail.
-        public static void Grant(string dataDir, string mailOrPseudo, string flag)
+        // Gives a client account, found by mail, what no HTTP request can: "pro" (PRO version and a
+        // year of PRO subscription).
+        public static void Grant(string dataDir, string mail, string flag)
         {
             lock (Gate)
             {
-                string list = "clients";
-                JsonArray accounts = Load(dataDir, list);
-                JsonObject account = Find(accounts, "mail", mailOrPseudo);
+                JsonArray accounts = Load(dataDir, "clients");
+                JsonObject account = Find(accounts, "mail", mail);
                 if (account == null)
-                {
-                    list = "users";
-                    accounts = Load(dataDir, list);
-                    account = Find(accounts, "pseudo", mailOrPseudo) ?? Find(accounts, "mail", mailOrPseudo);
-                }
-                if (account == null)
-                    throw new ArgumentException("No account " + mailOrPseudo);
+                    throw new ArgumentException("No account " + mail);
                 long inAYear = DateTimeOffset.UtcNow.AddDays(365).ToUnixTimeSeconds();
                 switch (flag)
                 {
                     case "pro": account["pro_version"] = true; account["p_r_o_version_subscription_validity"] = inAYear; break;
                     default: throw new ArgumentException("Unknown flag " + flag);
                 }
-                Save(dataDir, list, accounts);
+                Save(dataDir, "clients", accounts);
             }
         }
 
