@@ -14,39 +14,28 @@ namespace Backend
     {
         // The game's own version (NavigationMenuPrincipal.CheckVersion), so no update panel shows.
         public const string DefaultVersion = "6.1";
-        public const string DefaultComment = "Welcome to Arcade Fitness!";
+        public const string DefaultComment = "Welcome to the race!";
 
         internal static readonly object Gate = new object();
         static readonly JsonSerializerOptions Indented = new JsonSerializerOptions { WriteIndented = true };
 
-        // Gives an account what no HTTP request can: "licence" (full_licence), "pro" (PRO version
-        // and a year of PRO subscription), "pass" (a year of multiplayer pass), "jason" (the bull).
-        // The account is a client found by mail, else a user found by pseudo or mail.
-        public static void Grant(string dataDir, string mailOrPseudo, string flag)
+        // Gives a client account, found by mail, what no HTTP request can: "pro" (PRO version and a
+        // year of PRO subscription).
+        public static void Grant(string dataDir, string mail, string flag)
         {
             lock (Gate)
             {
-                string list = "clients";
-                JsonArray accounts = Load(dataDir, list);
-                JsonObject account = Find(accounts, "mail", mailOrPseudo);
+                JsonArray accounts = Load(dataDir, "clients");
+                JsonObject account = Find(accounts, "mail", mail);
                 if (account == null)
-                {
-                    list = "users";
-                    accounts = Load(dataDir, list);
-                    account = Find(accounts, "pseudo", mailOrPseudo) ?? Find(accounts, "mail", mailOrPseudo);
-                }
-                if (account == null)
-                    throw new ArgumentException("No account " + mailOrPseudo);
+                    throw new ArgumentException("No account " + mail);
                 long inAYear = DateTimeOffset.UtcNow.AddDays(365).ToUnixTimeSeconds();
                 switch (flag)
                 {
-                    case "licence": account["full_licence"] = true; break;
                     case "pro": account["pro_version"] = true; account["p_r_o_version_subscription_validity"] = inAYear; break;
-                    case "pass": account["multiplayer_validity_pass"] = inAYear; break;
-                    case "jason": account["jason"] = true; break;
                     default: throw new ArgumentException("Unknown flag " + flag);
                 }
-                Save(dataDir, list, accounts);
+                Save(dataDir, "clients", accounts);
             }
         }
 
