@@ -20,7 +20,9 @@ key NAME (return, escape, up, down, i, Cancel, xButton, ...) | axis NAME VALUE
 wait SECONDS | show [OBJECT] | load SCENE (MenuPrincipal, Track400, Steeple1000, ...)
 ant stick on|off | ant footpod M/S [SPM] | ant hr BPM | ant power W [RPM] | ant fec M/S W [RPM] | ant off TYPE | ant resistance
 ble dongle on|off | ble device on|off | ble speed M/S | ble hr BPM | ble cadence RPM | ble type N | ble resistance
-photon room NAME MAX [PLAYER...] | photon player ROOM NAME | photon server on|off
+photon room NAME MAX [PLAYER...] | photon player ROOM NAME [CHARACTER [FITLEV]] | photon server on|off
+photon spawn NAME (their avatar) | photon state VIEW X,Y,Z SENSDIRECT WAYPOINT TI SPEED JUMP DIST TIME PERCENT
+photon rpc VIEW METHOD [ARGS] (VIEW: an ID or an object, e.g. PUNManager) | photon sent (what went to the others)
 quit";
 
     /// <summary>Runs one command line and one frame after it; returns what it has to say.</summary>
@@ -160,7 +162,11 @@ quit";
     {
         if (t == typeof(string)) return s;
         if (t.IsArray) { var parts = s.Split(';'); var a = Array.CreateInstance(t.GetElementType(), parts.Length); for (int i = 0; i < parts.Length; i++) a.SetValue(Convert(parts[i], t.GetElementType()), i); return a; }
-        if (t == typeof(Vector3)) { var x = s.Split(',').Select(F).ToArray(); return new Vector3(x[0], x[1], x[2]); }
+        if (t == typeof(Vector3) || t == typeof(Quaternion))
+        {
+            var x = s.Split(',').Select(F).ToArray();
+            return t == typeof(Vector3) ? new Vector3(x[0], x[1], x[2]) : (object)new Quaternion(x[0], x[1], x[2], x[3]);
+        }
         if (t.IsValueType && !t.IsPrimitive && !t.IsEnum && t.GetConstructors().FirstOrDefault(k => k.GetParameters().Length == 1) is ConstructorInfo ctor)
             return ctor.Invoke(new[] { Convert(s, ctor.GetParameters()[0].ParameterType) }); // e.g. a SplinePoint from x,y,z
         if (t == typeof(bool)) return s == "true" || s == "on" || s == "1";
@@ -242,14 +248,55 @@ quit";
         return null;
     }
 
+    /// <summary>The values that NetworkPlayer.OnPhotonSerializeView writes, in that order.</summary>
+    static readonly Type[] AvatarState = { typeof(Vector3), typeof(bool), typeof(int), typeof(float), typeof(float), typeof(bool), typeof(float), typeof(float), typeof(double) };
+
+    /// <summary>The other people online: their rooms, and what their own clients do as PUNMenu and
+    /// PUNMultiplayerManager would (properties on joining, the avatar, its state, RPCs); what the local client sent.</summary>
     static string PhotonCommand(string[] w)
     {
         switch (w[1])
         {
-            case "room": PhotonSimulation.AddRoom(w[2], byte.Parse(w[3]), w.Skip(4).ToArray()); return null;
-            case "player": PhotonSimulation.AddPlayer(w[2], w[3]); return null;
+            case "room": PhotonSimulation.AddRoom(w[2], byte.Parse(w[3]), Joined(0, 3), w.Skip(4).ToArray()); return null;
+            case "player": PhotonSimulation.AddPlayer(w[2], w[3], Joined(w.Length > 4 ? int.Parse(w[4]) : 0, w.Length > 5 ? int.Parse(w[5]) : 3)); return null;
             case "server": PhotonSimulation.ServerReachable = w[2] == "on"; return null;
-            default: return "! photon room|player|server";
+            case "spawn": return Spawn(PhotonNetwork.otherPlayers.FirstOrDefault(p => p.NickName == w[2]) ?? throw new ArgumentException("no other player '" + w[2] + "' in the room"));
+            case "state": PhotonSimulation.SendState(ViewID(w[2]), AvatarState.Select((t, i) => Convert(w[3 + i], t)).ToArray()); return null;
+            case "rpc": return Rpc(ViewID(w[2]), w[3], w.Skip(4).ToArray());
+            case "sent":
+                return string.Join("\n", PhotonSimulation.SentRpcs.Select(r => "RPC " + r.method + "(" + string.Join(", ", r.args.Select(Format)) + ") to " + r.target + " on view " + r.view)
+                    .Concat(PhotonSimulation.SentStates.Select(v => "view " + v.Key + " state: " + string.Join(", ", v.Value.Select(Format)))));
+            default: return "! photon room|player|server|spawn|state|rpc|sent";
         }
     }
+
+    /// <summary>What a player's PUNMenu sets on joining a room: the start slot of the newest player, character, fitness level.</summary>
+    static Func<int, ExitGames.Client.Photon.Hashtable> Joined(int character, int fitlev) => count =>
+        new ExitGames.Client.Photon.Hashtable { { "spawn", Preferences.num2MultiplayerPosition(count - 1) }, { "character", character }, { "fitlev", fitlev } };
+
+    /// <summary>What another player's PUNMultiplayerManager does at the race's start: its character's prefab of the level
+    /// (named as Niveau's), on the first waypoint of its slot's lane.</summary>
+    static string Spawn(PhotonPlayer p)
+    {
+        Niveau niv = Find("Parametres").GetComponent<Niveau>();
+        int slot = (int)p.CustomProperties["spawn"];
+        Transform at = niv.waypoints[slot].targets[0];
+        string prefab = niv.playerPrefabs[(int)p.CustomProperties["character"]].name;
+        int[] views = PhotonSimulation.Instantiate(p, prefab, at.position, at.rotation);
+        return p.NickName + ": " + prefab + " in slot " + slot + " at " + at.position + ", view " + string.Join(", ", views);
+    }
+
+    /// <summary>Another client calls the [PunRPC] method of the view's object, with the arguments typed for its parameters.</summary>
+    static string Rpc(int viewID, string method, string[] args)
+    {
+        GameObject go = Engine.Scene().FirstOrDefault(g => g.GetComponents<PhotonView>().Any(v => v.viewID == viewID)) ?? throw new ArgumentException("no view " + viewID);
+        MethodInfo m = go.GetComponents<MonoBehaviour>().SelectMany(mb => mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            .FirstOrDefault(x => x.Name == method && x.IsDefined(typeof(PunRPC), true) && x.GetParameters().Length == args.Length)
+            ?? throw new ArgumentException("no [PunRPC] " + method + " with " + args.Length + " arguments on view " + viewID);
+        PhotonSimulation.RPC(viewID, method, m.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray());
+        return null;
+    }
+
+    /// <summary>A view's ID as typed, or the view of the named object.</summary>
+    static int ViewID(string s) => int.TryParse(s, out int id) ? id : Find(s).GetComponent<PhotonView>().viewID;
 }

@@ -44,7 +44,7 @@ public static class PhotonNetwork
     /// <summary>Round trip of the in-process server: an answer comes one frame after its operation.</summary>
     public static int GetPing() => Mathf.RoundToInt(Engine.FrameStep * 1000f);
 
-    public static int AllocateViewID() => PhotonServer.AllocateViewID();
+    public static int AllocateViewID() => PhotonServer.AllocateViewID(player);
 
     /// <summary>Instantiates a prefab of Resources for the local player, each of its views getting an ID of its own.</summary>
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group)
@@ -66,12 +66,7 @@ public static class PhotonNetwork
             Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Prefab must have a PhotonView component.");
             return null;
         }
-        // The IDs are put on the prefab for the copy, so the copy's Awake already sees them.
-        int[] kept = views.Select(v => v.viewID).ToArray();
-        foreach (var v in views) v.viewID = AllocateViewID();
-        GameObject go = Object.Instantiate(prefab, position, rotation);
-        for (int i = 0; i < views.Length; i++) views[i].viewID = kept[i];
-        return go;
+        return PhotonServer.Instantiate(prefab, position, rotation, views.Select(v => AllocateViewID()).ToArray());
     }
 
     public static void LoadLevel(string levelName) => SceneManager.LoadScene(levelName);

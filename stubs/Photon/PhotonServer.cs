@@ -2,7 +2,8 @@
 // their players and master clients, and a queue of what the server sends back: answers to the client's
 // operations and the events of other (simulated) players. The player loop dispatches that queue once a frame
 // (Engine.FrameHooks), as PUN does in its Update, unless PhotonNetwork.isMessageQueueRunning is off; then the
-// room list is sent while in the lobby, and the local views are serialized on each send tick.
+// room list is sent while in the lobby, and the local views are serialized on each send tick. What the local
+// client sends to the others (RPCs, the state of its views) is kept here, since nobody else runs to receive it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,21 +19,22 @@ internal static class PhotonServer
     internal static Room room;
     internal static bool connecting, connected, insideLobby, joining, leaving, roomsChanged;
     internal static bool reachable = true;
+    internal static readonly List<(int view, string method, PhotonTargets target, object[] args)> sentRpcs = new List<(int, string, PhotonTargets, object[])>();
+    internal static readonly Dictionary<int, object[]> sentStates = new Dictionary<int, object[]>();
 
     static readonly List<Action> queue = new List<Action>();
     static readonly Action<float> hook = Dispatch;
     static float nextSerialize;
-    static int lastViewSubId;
 
     internal static void Reset()
     {
-        queue.Clear(); rooms.Clear();
+        queue.Clear(); rooms.Clear(); sentRpcs.Clear(); sentStates.Clear();
         roomList = new RoomInfo[0];
         room = null;
         connecting = connected = insideLobby = joining = leaving = roomsChanged = false;
         reachable = true;
         local = new PhotonPlayer(-1, "");
-        nextSerialize = 0; lastViewSubId = 0;
+        nextSerialize = 0;
     }
 
     /// <summary>Something the server sends back; the client dispatches it on a later frame.</summary>
@@ -199,7 +201,7 @@ internal static class PhotonServer
         r.Join(local);
         room = r;
         roomsChanged = true;
-        lastViewSubId = 0;
+        local.lastViewSubId = 0;
     }
 
     internal static bool LeaveRoom()
@@ -244,12 +246,27 @@ internal static class PhotonServer
     static IEnumerable<PhotonView> Views() =>
         Engine.Scene().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<PhotonView>());
 
-    internal static int AllocateViewID()
+    internal static PhotonView View(int viewID) => Views().FirstOrDefault(v => v.viewID == viewID);
+
+    /// <summary>A view ID of the player's own range (its actor number times 1000, plus a count) that no view has.</summary>
+    internal static int AllocateViewID(PhotonPlayer owner)
     {
         var used = new HashSet<int>(Views().Select(v => v.viewID));
         int id;
-        do id = local.ID * PhotonView.MaxViewIds + ++lastViewSubId; while (used.Contains(id));
+        do id = owner.ID * PhotonView.MaxViewIds + ++owner.lastViewSubId; while (used.Contains(id));
         return id;
+    }
+
+    /// <summary>A copy of the prefab whose views get these IDs, in order. The IDs are put on the prefab for the copy,
+    /// so the copy's Awake already sees them.</summary>
+    internal static GameObject Instantiate(GameObject prefab, Vector3 position, Quaternion rotation, int[] viewIDs)
+    {
+        PhotonView[] views = prefab.GetComponentsInChildren<PhotonView>(true);
+        int[] kept = views.Select(v => v.viewID).ToArray();
+        for (int i = 0; i < views.Length; i++) views[i].viewID = viewIDs[i];
+        GameObject go = UnityEngine.Object.Instantiate(prefab, position, rotation);
+        for (int i = 0; i < views.Length; i++) views[i].viewID = kept[i];
+        return go;
     }
 
     /// <summary>On each send tick, the local client's views write their state (what the server forwards to the others).</summary>
@@ -265,6 +282,8 @@ internal static class PhotonServer
             var stream = new PhotonStream(true, null);
             foreach (var mb in view.GetComponents<MonoBehaviour>())
                 if (mb != view) Engine.Call(mb, "OnPhotonSerializeView", stream, new PhotonMessageInfo());
+            object[] data = stream.ToArray();
+            if (data.Length > 0) sentStates[view.viewID] = data;
         }
     }
 }

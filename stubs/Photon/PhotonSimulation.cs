@@ -1,6 +1,9 @@
 // Stand-in for Photon: not a PUN API. The control that the host and tests use over the in-process server:
-// rooms and players that stand for other people, whether the server can be reached, what the local views
-// sent, and a reset. Changes reach the local client on the next dispatch, as the server's events would.
+// rooms and players that stand for other people, and what their own clients do (set their properties,
+// instantiate their avatar, send its state, call RPCs); whether the server can be reached; what the local
+// client sent to the others; and a reset. What other people do reaches the local client on the next dispatch,
+// as the server's events would.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using ExitGames.Client.Photon;
@@ -15,8 +18,16 @@ public static class PhotonSimulation
         set => PhotonServer.reachable = value;
     }
 
-    /// <summary>A room made by other people, with these players in joining order (the first is its master client).</summary>
-    public static Room AddRoom(string name, byte maxPlayers, params string[] nickNames)
+    /// <summary>The RPCs that the local client sent to the others, in order: view ID, method, target and arguments.</summary>
+    public static IReadOnlyList<(int view, string method, PhotonTargets target, object[] args)> SentRpcs => PhotonServer.sentRpcs;
+
+    /// <summary>The values that each local view wrote on its last send tick, by view ID.</summary>
+    public static IReadOnlyDictionary<int, object[]> SentStates => PhotonServer.sentStates;
+
+    /// <summary>A room made by other people, with these players in joining order (the first is its master client).
+    /// On joining, each one's client sets the properties that <paramref name="joined"/> gives for the number of
+    /// players in the room then.</summary>
+    public static Room AddRoom(string name, byte maxPlayers, Func<int, Hashtable> joined, params string[] nickNames)
     {
         var room = new Room(name, maxPlayers);
         var players = nickNames.Select(n => new PhotonPlayer(-1, n)).ToArray();
@@ -27,18 +38,22 @@ public static class PhotonSimulation
                 Debug.LogWarning("PhotonSimulation.AddRoom: a room named " + name + " exists already.");
                 return;
             }
-            foreach (var p in players) room.Join(p);
+            foreach (var p in players)
+            {
+                room.Join(p);
+                p.SetCustomProperties(joined(room.players.Count));
+            }
             PhotonServer.rooms.Add(room);
             PhotonServer.roomsChanged = true;
         });
         return room;
     }
 
-    /// <summary>Another person joins the named room (OnPhotonPlayerConnected if the local client is in it).</summary>
-    public static PhotonPlayer AddPlayer(string roomName, string nickName, Hashtable properties = null)
+    /// <summary>Another person joins the named room (OnPhotonPlayerConnected if the local client is in it); then their
+    /// client sets the properties that <paramref name="joined"/> gives for the number of players in the room.</summary>
+    public static PhotonPlayer AddPlayer(string roomName, string nickName, Func<int, Hashtable> joined)
     {
         var player = new PhotonPlayer(-1, nickName);
-        if (properties != null) foreach (var kv in properties) player.CustomProperties[kv.Key] = kv.Value;
         PhotonServer.Enqueue(() =>
         {
             Room room = PhotonServer.rooms.FirstOrDefault(r => r.Name == roomName);
@@ -55,8 +70,47 @@ public static class PhotonSimulation
             room.Join(player);
             PhotonServer.roomsChanged = true;
             if (room == PhotonServer.room) PhotonServer.Callback("OnPhotonPlayerConnected", player);
+            player.SetCustomProperties(joined(room.players.Count));
         });
         return player;
+    }
+
+    /// <summary>Another person's client instantiates a prefab of Resources: a copy whose views that person owns.
+    /// Returns the view IDs that their client gives it.</summary>
+    public static int[] Instantiate(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation)
+    {
+        GameObject prefab = Resources.Load<GameObject>(prefabName);
+        int[] ids = prefab.GetComponentsInChildren<PhotonView>(true).Select(v => PhotonServer.AllocateViewID(owner)).ToArray();
+        PhotonServer.Enqueue(() => PhotonServer.Instantiate(prefab, position, rotation, ids));
+        return ids;
+    }
+
+    /// <summary>The owner of a view sends its state: the view's behaviours read these values with OnPhotonSerializeView.</summary>
+    public static void SendState(int viewID, params object[] values)
+    {
+        PhotonServer.Enqueue(() =>
+        {
+            PhotonView view = PhotonServer.View(viewID);
+            if (view == null || view.isMine)
+            {
+                Debug.LogWarning("PhotonSimulation.SendState: no view " + viewID + " of another player.");
+                return;
+            }
+            var stream = new PhotonStream(false, values);
+            foreach (var mb in view.GetComponents<MonoBehaviour>())
+                if (mb != view) Engine.Call(mb, "OnPhotonSerializeView", stream, new PhotonMessageInfo());
+        });
+    }
+
+    /// <summary>Another person's client calls an RPC on a view, for targets that include the local client.</summary>
+    public static void RPC(int viewID, string methodName, params object[] parameters)
+    {
+        PhotonServer.Enqueue(() =>
+        {
+            PhotonView view = PhotonServer.View(viewID);
+            if (view == null) Debug.LogWarning("PhotonSimulation.RPC: no view " + viewID + " for \"" + methodName + "\".");
+            else view.Execute(methodName, parameters);
+        });
     }
 
     /// <summary>Another person leaves their room (OnPhotonPlayerDisconnected, and OnMasterClientSwitched if they were the master).</summary>

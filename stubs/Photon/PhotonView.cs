@@ -1,7 +1,8 @@
 // Stand-in for PUN classic's PhotonView and RPC types: PhotonView, PunRPC, PhotonTargets, PhotonStream and
 // PhotonMessageInfo. A view's ID tells its owner (viewID / 1000 is the owner's actor number, 0 a scene view
 // that the master client controls). RPCs reach the [PunRPC] methods of the local view's object when the target
-// includes the local client; OnPhotonSerializeView is called on the local client's views on each send tick.
+// includes the local client, and are kept as sent when it includes others; OnPhotonSerializeView is called on the
+// local client's views on each send tick.
 using System.Collections;
 using System.Linq;
 using System.Reflection;
@@ -49,6 +50,7 @@ public class PhotonView : MonoBehaviour
             Debug.LogError("Illegal view ID 0 for RPC \"" + methodName + "\" on " + gameObject.name);
             return;
         }
+        if (target != PhotonTargets.MasterClient || !PhotonNetwork.isMasterClient) PhotonServer.sentRpcs.Add((id, methodName, target, parameters));
         switch (target)
         {
             case PhotonTargets.All:
@@ -61,13 +63,11 @@ public class PhotonView : MonoBehaviour
             case PhotonTargets.AllViaServer:
                 PhotonServer.Enqueue(() => { if (this != null) Execute(methodName, parameters); });
                 break;
-            case PhotonTargets.Others:
-                break; // the other players are simulated: nobody here receives it
         }
     }
 
     /// <summary>Calls the [PunRPC] method of that name, whose parameters fit, on each MonoBehaviour of the object.</summary>
-    void Execute(string methodName, object[] args)
+    internal void Execute(string methodName, object[] args)
     {
         bool found = false;
         foreach (var mb in GetComponents<MonoBehaviour>())
@@ -114,6 +114,7 @@ public class PhotonStream
     public bool isWriting { get; }
     public void SendNext(object obj) => data.Add(obj);
     public object ReceiveNext() => data[next++];
+    internal object[] ToArray() => data.ToArray();
 }
 
 public struct PhotonMessageInfo { }

@@ -66,6 +66,8 @@ public class PhotonPlayer
 {
     /// <summary>Actor number in the room, -1 outside a room.</summary>
     internal int ID;
+    /// <summary>The count of the view IDs that the player's client has allocated in its room.</summary>
+    internal int lastViewSubId;
 
     internal PhotonPlayer(int id, string nickName)
     {
