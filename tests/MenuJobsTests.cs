@@ -637,7 +637,7 @@ public class MenuJobsTests : MenuWorld
            "call roomButton0 RoomJoiner Join", "wait 0.5");
         Assert.Equal(!joined, Shown("multiBuyInvitePanel"));
         Assert.Equal(joined, Shown("multiplayerLobbyRoomPanel"));
-        if (joined) Assert.Equal("100", TextOf("RoomDstInfo(Clone)/label"));
+        if (joined) Assert.Equal(new[] { "100", "Zoe", "Alice" }, new[] { TextOf("RoomDstInfo(Clone)/label"), TextOf("playerMenu0/name"), TextOf("playerMenu1/name") });
     }
 
     [Fact]

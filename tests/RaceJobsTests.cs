@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using ANT_Managed_Library;
 using Leguar.DotMatrix;
 using UnityEngine;
@@ -290,26 +291,42 @@ public class RaceJobsTests : RaceWorld
         NoErrors();
     }
 
-    [Fact] // 30
-    public void Job30_OnlineRaceSpawnSynchronisedStartAIInEmptySlotsAndFinish()
+    [Fact] // 30, and issue 18: from the lobby, with two other people in the room
+    public void Job30_OnlineRaceWithTwoOtherPeopleFromTheLobbyToTheFinish()
     {
-        JoinRoomAsMaster();
-        FootpodRace("Track100");
-        Assert.Equal(1, Niv.nbJoueurs);
-        Assert.Equal(Player, Niv.joueurLocal);
-        Do("ant footpod 3.5", "wait 1");
-        Assert.True(Niv.force_depart && Niv.depart_donne);
-        Assert.Equal(PhotonNetwork.GetPing() / 2000f, Niv.decalageDepart);
+        foreach (var key in new[] { "ArcadeRunningPolicy", "ArcadeRunningSettings", "oneLevelFinished" }) PlayerPrefs.SetInt(key, 1);
+        Settings(("strideType", 11), ("isTrainingModeOn", 0));
+        Do("load MenuPrincipal", "wait 0.1");
+        Preferences.Instance.windowsClientLoggedIn = Preferences.Instance.userLoggedIn = true;
+        Do("call Interface NavigationMenuPrincipal onPlayMultiplayerGame", "wait 0.5", "call Interface MenuControl createNewMultiplayerRoom",
+           "call Interface NavigationMenuPrincipal onPlayGame", "wait 0.5");
+        string room = "\"" + PhotonNetwork.room.Name + "\"";
+        Do("photon player " + room + " Tom 2", "photon player " + room + " Lea 5 4", "wait 0.1", "call Interface PUNMenu CallLoadRace", "wait 1");
+        Do("photon spawn Tom", "photon spawn Lea", "photon rpc PUNManager reponseDecalageDepart 4 0.01", "photon rpc PUNManager reponseDecalageDepart 5 0.01", "wait 0.2");
+        Assert.True(Niv.depart_donne); // every player answered: no 25 s wait
         Assert.Equal(6, Niv.nbJoueurs);
+        Assert.Equal(new[] { "Tom", "Lea" }, new[] { 3, 4 }.Select(i => Niv.TableauJoueur[i].nom));
+
+        Do("wait 3.5", "photon state 2001 " + Xyz(Niv.waypoints[3].targets[5].position) + " true 5 0 5 false 20.8 4 0",
+           "photon state 3001 " + Xyz(Niv.waypoints[4].targets[1].position) + " true 1 0 1 false 4.2 4 0", "wait 1");
+        Assert.InRange(Niv.TableauJoueur[3].distanceParcourue, 20.8f, 25f); // lane 3 at waypoint 5 of 24, then on at 5 m/s
+        string[] banner = Get<InfoJoueursRace>("BandeauBas").lignes.Select(l => l.text).ToArray();
+        Assert.Matches(@"^1\. Tom  \+\d+ m$", banner[0]);
+        Assert.Contains(banner, l => Regex.IsMatch(l, @"^\d\. Lea  -\d+ m$"));
+
         Preferences.Instance.nbBombes = 1;
-        Do("wait 10", "key Petard", "wait 0.1"); // a firecracker at most every 10 s
-        Assert.Contains(Engine.Scene(), g => g.GetComponent<Petard>() != null && g.GetComponent<Petard>().createur == PhotonNetwork.player.NickName);
-        Do("wait 35");
-        Assert.True(Local.arrive);
-        Assert.True(Shown("finJeuPanel"));
-        Assert.False(Commands.Find("replayButton").activeSelf);
+        Do("photon rpc PUNManager instanciePetard " + Xyz(Player.transform.position) + " Tom 2002 0,0,0,1", "wait 0.1", "photon rpc 2002 explodeMulti 2003",
+           "photon rpc 2001 arriveeJoueur 4 20.5", "wait 5", "key Petard");
+        Assert.Equal(1, Niv.TableauJoueur[3].classementFinal);
+        WaitUntil(() => Local.arrive, 40);
+        Assert.True(Shown("finJeuPanel") && !Commands.Find("replayButton").activeSelf);
+        Do("photon sent");
+        Assert.Contains(Log, l => l.Contains("RPC impactPositifPetard(Tom, " + PhotonNetwork.playerName + ") to Others") && l.Contains("RPC instanciePetard(")
+            && l.Contains("RPC arriveeJoueur(3, " + Local.ftempsFinal + ") to Others on view 1001") && l.Contains("view 1001 state: "));
         NoErrors();
     }
+
+    static string Xyz(Vector3 v) => FormattableString.Invariant($"{v.x},{v.y},{v.z}");
 
     [Fact] // 31
     public void Job31_SceneryRunsSignImagesSpinnersAndLifetimes()
@@ -554,20 +571,5 @@ public class RaceJobsTests : RaceWorld
         }
         Do("type userPseudo " + pseudo, "type userPass secret", "call Interface PlayerManager wantToLogIn", "wait 0.5");
         Assert.True(Preferences.Instance.userLoggedIn);
-    }
-
-    /// <summary>The lobby's part (PUNMenu): connected, in a room of its own as master, with its spawn and character.</summary>
-    void JoinRoomAsMaster()
-    {
-        PhotonNetwork.ConnectUsingSettings("1");
-        Engine.Run(0.1f);
-        PhotonNetwork.JoinLobby();
-        Engine.Run(0.1f);
-        PhotonNetwork.CreateRoom("Track;100;me;", new RoomOptions { MaxPlayers = 6 }, TypedLobby.Default);
-        Engine.Run(0.1f);
-        PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "spawn", Preferences.num2MultiplayerPosition(0) }, { "character", 0 }, { "fitlev", 3 } });
-        Engine.Run(0.1f);
-        RetainedUserPicksScript.Instance.multiplayerGame = true;
-        Assert.True(PhotonNetwork.isMasterClient);
     }
 }
