@@ -34,6 +34,7 @@ public static class RaceScene
         foreach (var f in new[] { "Niveau.joueurLocal", "Niveau.TableauJoueur", "MainMenuControl.ant_stride", "MobileInput.input", "InfoJoueursRace.joueurLocal",
                                   "SmoothFollow2D.target", "MoveOnPath3._antStride", "MoveOnPath3.follower", "ANT_Mobile_Stride_HR.sensor" })
             Fill.LeftEmpty.Add(f);
+        Fill.LeftEmpty.Add("Niveau.haies"); // the Steeple scenes' hurdles are always there
     }
 
     public static void Build(string sceneName)
@@ -94,7 +95,7 @@ public static class RaceScene
         new GameObject("Sound Handler", typeof(AudioSource));
         new GameObject("Analytics").AddComponent<CrashlyticsInit>();
 
-        niv.nbHaies = Environment(type, c);
+        niv.nbHaies = Environment(type, c, niv);
         pn.nbHaies = niv.nbHaies;
         Fill.All(); // inside the build, so that every field is set before the first Awake
     }
@@ -379,7 +380,7 @@ public static class RaceScene
 
     /// <summary>The obstacles, pickups, generators and scenery: on the bottom straight, in the player's lane
     /// (lane 0) unless they cross the track. Returns the number of hurdles.</summary>
-    static int Environment(int type, Course c)
+    static int Environment(int type, Course c, Niveau niv)
     {
         var decor = new GameObject("Decor").transform;
 
@@ -434,14 +435,17 @@ public static class RaceScene
 
         // What each environment holds besides.
         int hurdles = 0;
-        if (type == 1) // Steeple: a hurdle in each lane, on both straights
+        var haies = new GameObject("Haies").transform;
+        haies.SetParent(decor, false);
+        if (type == 0) niv.haies = haies.gameObject; // the Track's, which Niveau shows for a steeple only
+        if (type <= 1) // Track and Steeple: a hurdle in each lane, on both straights
             for (float x = 40; x < c.S - 5; x += 40)
                 foreach (bool top in new[] { false, true })
                 {
                     for (int lane = 0; lane < Lanes; lane++)
                     {
                         var haie = new GameObject("Haie" + hurdles + "-" + lane, typeof(Animator)).transform;
-                        haie.SetParent(decor, false);
+                        haie.SetParent(haies, false);
                         haie.position = top ? new Vector3(c.S / 2 - x, 0, c.R0 + LaneGap * lane) : c.Straight(x, 0, LaneGap * lane);
                         Box("barre", haie, haie.position + new Vector3(0, 0.5f, 0), new Vector3(0.3f, 1, LaneGap)).gameObject.AddComponent<ContactHaie>();
                     }

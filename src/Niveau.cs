@@ -22,6 +22,7 @@ public class Niveau : MonoBehaviour {
 	public float distanceEntreJoueurs = -1f;	// -1 : écart par défaut entre les couloirs
 	public float distanceTour;				// longueur d'un tour, en unités du monde (3 par mètre de course)
 	public int nbHaies;
+	public GameObject haies;				// les haies d'une piste (Track) : montrées et comptées en steeple seulement
 	public int nbRabbitMax;
 	public GameObject[] playerPrefabs;		// un prefab par personnage (Preferences.joueurChoisi)
 	public float decalageDepart;			// délai réseau de ce joueur au départ synchronisé
@@ -62,6 +63,12 @@ public class Niveau : MonoBehaviour {
 		ftemps_course = 0f;
 
 		_mmc = GameObject.Find ("Interface").GetComponent<MainMenuControl> ();
+
+		// Le steeple se court sur la piste avec ses haies (Preferences.isSteeple, choisi au menu ou par la salle en ligne)
+		if (haies != null && !Preferences.Instance.isSteeple) {
+			haies.SetActive (false);
+			nbHaies = 0;
+		}
 
 		// Les IA de la scène ; les coureurs en réseau (NetworkPlayer) n'en font pas partie
 		List<PlayerExtras> ia = new List<PlayerExtras> ();

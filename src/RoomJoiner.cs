@@ -39,6 +39,8 @@ public class RoomJoiner : MonoBehaviour {
 			} else {
 				Preferences.Instance.isSteeple = false;
 			}
+		} else {
+			Preferences.Instance.isSteeple = false;
 		}
 
 		// Track100 without the steeple flag can always be joined; other rooms need multiplayerOk,

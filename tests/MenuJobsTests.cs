@@ -629,6 +629,18 @@ public class MenuJobsTests : MenuWorld
     }
 
     [Fact]
+    public void AFreeTrack100RoomCanBeJoinedAfterASteepleRoomWasTried()
+    {
+        OnlineReady();
+        Do("photon room \"Track;100;Zoe;obs\" 6 Zoe", "photon room \"Track;100;Max;\" 6 Max", "call Interface NavigationMenuPrincipal onPlayMultiplayerGame",
+           "wait 0.5", "call roomButton0 RoomJoiner Join", "wait 0.5");
+        Assert.True(Shown("multiBuyInvitePanel"));
+        Do("call Interface MenuControl hideMultiplayerBuyInvitePanel", "call roomButton1 RoomJoiner Join", "wait 0.5");
+        Assert.True(Shown("multiplayerLobbyRoomPanel"));
+        Assert.False(Preferences.Instance.isSteeple);
+    }
+
+    [Fact]
     public void RoomsAreListedFifteenAPage()
     {
         OnlineReady();

@@ -25,6 +25,7 @@ public class RaceJobsTests : RaceWorld
 
         Do("ant footpod 3.5", "wait 5");
         Assert.True(Niv.depart_donne);
+        Assert.True(Niv.nbHaies == 0 && !Commands.Find("Haies").activeInHierarchy); // a Track race, not a steeple
         Assert.InRange(Niv.ftemps_course, 4.5f, 5f);
         Assert.Equal("12.6", TextOf("Speedjl"));
         Assert.Equal(Enumerable.Range(1, 6), Niv.TableauJoueur.Select(p => p.rang).OrderBy(r => r));
@@ -405,7 +406,7 @@ public class RaceJobsTests : RaceWorld
             Assert.Equal(6, Niv.waypoints.Length);
             Assert.Equal(6, Engine.Scene().Count(g => g.GetComponent<ArriveeCollider>() != null));
             Assert.Equal(6, Niv.TableauJoueur.Count(p => p != null));
-            Assert.Equal(name.StartsWith("Steeple") ? Niv.nbHaies * 6 : 0, Engine.Scene().Count(g => g.GetComponent<ContactHaie>() != null)); // a hurdle in each lane
+            Assert.Equal(name.StartsWith("Steeple") ? Niv.nbHaies * 6 : 0, Engine.Scene().Count(g => g.activeInHierarchy && g.GetComponent<ContactHaie>() != null)); // a hurdle in each lane; the Track's for a steeple only
         }
         Assert.Empty(Engine.Exceptions);
     }
@@ -483,12 +484,16 @@ public class RaceJobsTests : RaceWorld
         Assert.Empty(Engine.Exceptions);
     }
 
-    [Fact]
-    public void AHurdleCountsOneContactAndAJumpClearsIt()
+    [Fact] // the menu's Steeple: the Track with its hurdles
+    public void TheSteepleRunsTheTrackWithItsHurdlesAJumpClearsOne()
     {
-        Settings(("firstJumpDone", 1));
-        FootpodRace("Steeple100", 3.5f);
-        WaitUntil(() => Local.nbContactHaie == 1, 8); // the first hurdle
+        Settings(("ArcadeRunningPolicy", 1), ("strideType", 0), ("isTrainingModeOn", 0), ("firstJumpDone", 1));
+        Load("MenuPrincipal");
+        Do("ant stick on", "ant footpod 0", "call Interface NavigationMenuPrincipal selectSteeple", "call Interface NavigationMenuPrincipal onPlayGame", "wait 1");
+        Assert.Equal("Track400", Engine.ActiveScene);
+        Assert.True(Niv.nbHaies > 0 && Commands.Find("Haies").activeInHierarchy);
+        Do("ant footpod 3.5");
+        WaitUntil(() => Local.nbContactHaie == 1, 12); // the first hurdle
         float x = Player.transform.position.x;
         WaitUntil(() => Player.transform.position.x > x + 40 - 5, 8); // before the second
         Do("key Jump", "wait 2");
