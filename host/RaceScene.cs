@@ -525,8 +525,11 @@ public static class RaceScene
             go.AddComponent<DureeVie>().dureeVie = 30f;
         }
         foreach (var t in components) go.AddComponent(t);
-        if (name == "Enemy") go.GetComponent<RespawnPoint>().ennemyMobile = true;
-        if (name == "Enemy") go.GetComponent<Animator>().transitions["mourir"] = "Mort";
+        if (name == "Enemy")
+        {
+            go.GetComponent<RespawnPoint>().ennemyMobile = true;
+            go.GetComponent<Animator>().transitions["mourir"] = "Mort";
+        }
         return go;
     });
 }

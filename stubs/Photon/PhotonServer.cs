@@ -280,8 +280,7 @@ internal static class PhotonServer
         {
             if (!view.isMine) continue;
             var stream = new PhotonStream(true, null);
-            foreach (var mb in view.GetComponents<MonoBehaviour>())
-                if (mb != view) Engine.Call(mb, "OnPhotonSerializeView", stream, new PhotonMessageInfo());
+            view.Serialize(stream);
             object[] data = stream.ToArray();
             if (data.Length > 0) sentStates[view.viewID] = data;
         }

@@ -96,9 +96,7 @@ public static class PhotonSimulation
                 Debug.LogWarning("PhotonSimulation.SendState: no view " + viewID + " of another player.");
                 return;
             }
-            var stream = new PhotonStream(false, values);
-            foreach (var mb in view.GetComponents<MonoBehaviour>())
-                if (mb != view) Engine.Call(mb, "OnPhotonSerializeView", stream, new PhotonMessageInfo());
+            view.Serialize(new PhotonStream(false, values));
         });
     }
 

@@ -66,6 +66,13 @@ public class PhotonView : MonoBehaviour
         }
     }
 
+    /// <summary>The object's behaviours write their state to the stream, or read it, with OnPhotonSerializeView.</summary>
+    internal void Serialize(PhotonStream stream)
+    {
+        foreach (var mb in GetComponents<MonoBehaviour>())
+            if (mb != this) Engine.Call(mb, "OnPhotonSerializeView", stream, new PhotonMessageInfo());
+    }
+
     /// <summary>Calls the [PunRPC] method of that name, whose parameters fit, on each MonoBehaviour of the object.</summary>
     internal void Execute(string methodName, object[] args)
     {
