@@ -124,9 +124,14 @@ quit";
             .SelectMany(a => a.GetExportedTypes()).FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t))
         ?? throw new ArgumentException("no component type " + name);
 
+    /// <summary>What the store calls once a payment went through; no button calls them.</summary>
+    static readonly string[] StoreCallbacks = { "addBombPack", "addPieces", "addPROPass", "addDaysMultiPass", "add1YearMultiPass", "add6MonthsMultiPass" };
+
     static string Call(GameObject go, string component, string method, string[] args)
     {
         var c = Part(go, component);
+        if (c is NiveauGoogle && StoreCallbacks.Contains(method))
+            throw new ArgumentException("NiveauGoogle." + method + " is called by the store after a payment, not by a button");
         var m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public)
                  .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length)
                 ?? throw new ArgumentException("no public method " + component + "." + method + " with " + args.Length + " arguments");
@@ -233,7 +238,7 @@ quit";
             if (gone != null) AntSimulation.RemoveSensor(gone);
             return null;
         }
-        if (type == 0) return "! ant stick|footpod|hr|power|fec|off";
+        if (type == 0) return "! ant stick|footpod|hr|power|fec|off|resistance";
         var s = AntSimulation.FindSensor(type) ?? AntSimulation.AddSensor(type, (ushort)(1000 + type));
         switch (w[1])
         {
@@ -271,7 +276,7 @@ quit";
                 else sim_setMoonRun(1, int.Parse(w[2]), int.Parse(w[3]), int.Parse(w[4]), int.Parse(w[5]));
                 break;
             case "direction": sim_setDirection(int.Parse(w[2])); break;
-            default: return "! ble dongle|device|speed|hr|cadence|type|moonrun|direction";
+            default: return "! ble dongle|device|speed|hr|cadence|type|resistance|moonrun|direction";
         }
         return null;
     }

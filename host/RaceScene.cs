@@ -173,12 +173,18 @@ public static class RaceScene
     {
         return Engine.AsAsset(() =>
         {
-            var zone = Box("PetardZone", null, Vector3.zero, new Vector3(24, 4, 4)).gameObject;
-            zone.tag = "Enemy";
-            zone.AddComponent<Rigidbody>().isKinematic = true; // so that it meets what stands in it
-            zone.AddComponent<PhotonView>();
-            zone.AddComponent<impactPetard>();
-            zone.AddComponent<DureeVie>().dureeVie = 5f;
+            GameObject Blast(string name, bool fromLevel)
+            {
+                var blastZone = Box(name, null, Vector3.zero, new Vector3(24, 4, 4)).gameObject;
+                blastZone.tag = "Enemy";
+                blastZone.AddComponent<Rigidbody>().isKinematic = true; // so that it meets what stands in it
+                blastZone.AddComponent<PhotonView>();
+                blastZone.AddComponent<impactPetard>().fromLevel = fromLevel;
+                blastZone.AddComponent<DureeVie>().dureeVie = 5f;
+                return blastZone;
+            }
+            var zone = Blast("PetardZone", false);
+            Engine.Resources["LevelBlastZone"] = Blast("LevelBlastZone", true); // a level's item gives no point
             var blast = new GameObject("Explosion");
             blast.AddComponent<DureeVie>().dureeVie = 1f;
             var petard = Box("Petard", null, Vector3.zero, Vector3.one * 0.5f, true).gameObject;
@@ -190,7 +196,6 @@ public static class RaceScene
             p.particules = blast;
             p.colliderZone = zone;
             Engine.Resources["Petard"] = petard;
-            Engine.Resources["PetardZone"] = zone;
             for (int n = 0; n < 28; n++)
             {
                 bool bike = n % 14 >= 7;
@@ -408,7 +413,7 @@ public static class RaceScene
         caisse.models = new[] { "Crate", "SpaceCrate" }.Select(n => Model(n, caisse.transform)).ToArray();
         caisse.materials = new Material[2];
         var destructible = Box("Destructible", decor, c.Straight(50, 1, 0.8f), new Vector3(1, 2, 0.8f), true).gameObject.AddComponent<Descructible>();
-        destructible.colliderZone = (GameObject)Engine.Resources["PetardZone"];
+        destructible.colliderZone = (GameObject)Engine.Resources["LevelBlastZone"];
 
         // Scenery: the sign with the distance to go, a screen, spinning and rescaled objects, the waypoint marker.
         var sign = new GameObject("DotMatrixSign", typeof(SpriteRenderer)).AddComponent<DotMatrixDisplayClignotant>();
@@ -463,8 +468,10 @@ public static class RaceScene
             rabbits.temps = 10f;
             rabbits.xx = 60f;
         }
-        if (type >= 2) // Trail, Castle and Space: enemies that run at the racers; on the Trail, short of the rabbits'
-        {              // run, since a rabbit reads the parent of what it touches, which an enemy has not
+        // Trail, Castle and Space: enemies that run at the racers; on the Trail, short of the rabbits' run, since a
+        // rabbit reads the parent of what it touches, which an enemy has not
+        if (type >= 2)
+        {
             var enemies = new GameObject("EnemyGenerator").AddComponent<EnemyGenerator>();
             enemies.transform.SetParent(decor, false);
             enemies.transform.position = c.Straight(type == 2 ? 36 : Mathf.Min(80, c.S - 10));

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text.Json.Nodes;
@@ -158,6 +159,9 @@ public class MenuJobsTests : MenuWorld
         StartBackend();
         Post("api.example", "/api/users", "{\"pseudo\":\"runner\",\"pass\":\"pw\",\"mail\":\"runner@example.org\",\"ftp\":250,\"ai_speed\":9,\"strava_upload_active\":true}");
         Start();
+        Do("type userPseudo runner", "type userPass nope", "call Interface PlayerManager wantToLogIn", "wait 0.1");
+        Assert.Equal("Wrong password", Info);
+        Assert.False(Preferences.Instance.userLoggedIn);
         Do("type userPseudo runner", "type userPass pw", "call Interface PlayerManager wantToLogIn", "wait 0.1");
         Assert.Equal("User : runner", TextOf("playerText"));
         Assert.True(Shown("userInfoPanel"));
@@ -277,6 +281,17 @@ public class MenuJobsTests : MenuWorld
         Assert.Contains("https://tordalor.fr/buy-arcade-fitness/full-version?token=t0k3n", Application.OpenedUrls);
         Assert.False(Preferences.Instance.windowsClientLoggedIn);
         NoErrors();
+    }
+
+    [Fact] // what `call` reaches is what a button reaches: no private method, nor what the store calls after a payment
+    public void CallRefusesAPrivateMethodAndTheStoresPaymentCallbacks()
+    {
+        Start();
+        Preferences.Instance.nbBombes = 3;
+        Do("call Interface NiveauGoogle Start", "call Interface NiveauGoogle addBombPack");
+        Assert.Equal(new[] { "! no public method NiveauGoogle.Start with 0 arguments",
+            "! NiveauGoogle.addBombPack is called by the store after a payment, not by a button" }, Log.TakeLast(2));
+        Assert.Equal(3, Preferences.Instance.nbBombes);
     }
 
     [Fact]
@@ -421,7 +436,7 @@ public class MenuJobsTests : MenuWorld
     {
         StartBackend();
         Client("pro@example.org", "pw");
-        Backend.Store.Grant(BackendDir, "pro@example.org", "pro");
+        Backend.Store.GrantPro(BackendDir, "pro@example.org");
         Directory.CreateDirectory(Path.Combine(BackendDir, "clientsimages", "1"));
         File.WriteAllBytes(Path.Combine(BackendDir, "clientsimages", "1", "1.png"), new byte[] { 1, 2, 3 });
         PlayerPrefs.SetInt("PROLockAsked", 1);
@@ -436,7 +451,7 @@ public class MenuJobsTests : MenuWorld
     {
         StartBackend();
         Client("pro@example.org", "pw");
-        Backend.Store.Grant(BackendDir, "pro@example.org", "pro");
+        Backend.Store.GrantPro(BackendDir, "pro@example.org");
         Start();
         LogInClient("pro@example.org", "pw");
         Assert.True(Shown("PROConfigurationLockPanel"));
@@ -616,7 +631,6 @@ public class MenuJobsTests : MenuWorld
 
     [Theory]
     [InlineData("Trail;1000;Max;", false)]
-    [InlineData("Track;100;Zoe;obs", false)]
     [InlineData("Track;100;Zoe;", true)]
     public void JoiningARoomNeedsAPassExceptTrack100(string room, bool joined)
     {

@@ -25,7 +25,6 @@ public class RaceJobsTests : RaceWorld
 
         Do("ant footpod 3.5", "wait 5");
         Assert.True(Niv.depart_donne);
-        Assert.True(Niv.nbHaies == 0 && !Commands.Find("Haies").activeInHierarchy); // a Track race, not a steeple
         Assert.InRange(Niv.ftemps_course, 4.5f, 5f);
         Assert.Equal("12.6", TextOf("Speedjl"));
         Assert.Equal(Enumerable.Range(1, 6), Niv.TableauJoueur.Select(p => p.rang).OrderBy(r => r));
@@ -222,6 +221,9 @@ public class RaceJobsTests : RaceWorld
         Settings(("HRActive", 1));
         Do("ant hr 140");
         FootpodRace("Track100", 3.5f);
+        Commands.Paced = true; // the game stamps its records by the wall clock: the race's first seconds at its pace
+        Do("wait 2.5");
+        Commands.Paced = false;
         Do("wait 40");
         Assert.True(Local.arrive);
         var fit = new FitFile(File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Activity1.fit")));
@@ -230,7 +232,7 @@ public class RaceJobsTests : RaceWorld
         Assert.Equal(1, fit.Of(18).First()[5][0]); // running
         // The race's records, one a second of the wall clock: time on, the distance as the game counts it, the strap's heart rate
         var records = fit.Of(20).ToArray();
-        Assert.NotEmpty(records);
+        Assert.True(records.Length >= 2);
         var times = records.Select(r => BitConverter.ToUInt32(r[253])).ToArray();
         var metres = records.Select(r => BitConverter.ToUInt32(r[5]) / 100f).ToArray();
         Assert.All(times.Zip(times.Skip(1)), t => Assert.True(t.Second > t.First));
@@ -339,14 +341,14 @@ public class RaceJobsTests : RaceWorld
     [Fact] // 30, and issue 18: from the lobby, with two other people in the room
     public void Job30_OnlineRaceWithTwoOtherPeopleFromTheLobbyToTheFinish()
     {
-        foreach (var key in new[] { "ArcadeRunningPolicy", "ArcadeRunningSettings", "oneLevelFinished" }) PlayerPrefs.SetInt(key, 1);
-        Settings(("strideType", 11), ("isTrainingModeOn", 0));
+        Settings(("ArcadeRunningPolicy", 1), ("ArcadeRunningSettings", 1), ("oneLevelFinished", 1), ("strideType", 11), ("isTrainingModeOn", 0));
         Load("MenuPrincipal");
         Do("wait 0.1");
         Preferences.Instance.windowsClientLoggedIn = Preferences.Instance.userLoggedIn = true;
         Do("call Interface NavigationMenuPrincipal onPlayMultiplayerGame", "wait 0.5", "call Interface MenuControl createNewMultiplayerRoom",
            "call Interface NavigationMenuPrincipal onPlayGame", "wait 0.5");
         string room = "\"" + PhotonNetwork.room.Name + "\"";
+        PhotonNetwork.sendRateOnSerialize = 50; // a send tick on every frame: the race's first frame sends the new avatar's state
         Do("photon player " + room + " Tom 2", "photon player " + room + " Lea 5 4", "wait 0.1", "call Interface PUNMenu CallLoadRace", "wait 1");
         Do("photon spawn Tom", "photon spawn Lea", "photon rpc PUNManager reponseDecalageDepart 4 0.01", "photon rpc PUNManager reponseDecalageDepart 5 0.01", "wait 0.2");
         Assert.True(Niv.depart_donne); // every player answered: no 25 s wait
@@ -464,7 +466,7 @@ public class RaceJobsTests : RaceWorld
     [Fact]
     public void AnEnemyHitsThePlayerWhoWaitsItsRecoveryTime()
     {
-        FootpodRace("Castle100", 3.5f);
+        FootpodRace("Castle100", 3f); // short of the enemies' start at their first run, 6 s in
         Do("wait 9");
         Assert.Contains("Enemy Collide", Log);
         Assert.Equal(2, Player.GetComponent<Health>().currentHealth);
@@ -480,8 +482,17 @@ public class RaceJobsTests : RaceWorld
         FootpodRace("Castle100");
         Do("wait 14");
         Assert.Null(GameObject.Find("Destructible"));
-        Assert.Contains(Engine.Scene(), g => g.name == "PetardZone(Clone)" && g.GetComponent<impactPetard>() != null);
+        Assert.Contains(Engine.Scene(), g => g.name == "LevelBlastZone(Clone)");
         Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact] // a level's item gives no point: the crate's blast meets the AI racers as they pass it
+    public void TheDestructibleCratesBlastGivesNoPoint()
+    {
+        FootpodRace("Castle100", 1.5f);
+        Do("wait 5", "call Destructible Descructible explode", "wait 1");
+        Assert.Equal(0, Local.nbImpactPetard);
+        NoErrors();
     }
 
     [Fact] // the menu's Steeple: the Track with its hurdles

@@ -51,7 +51,7 @@ public abstract class RaceWorld : HostWorld
     protected void NoErrors()
     {
         Assert.Empty(Engine.Exceptions);
-        Assert.DoesNotContain(Log, l => l.StartsWith("! ") || l.Contains("Exception"));
+        Assert.DoesNotContain(Log, l => l.StartsWith("Error:") || l.StartsWith("! ") || l.Contains("Exception"));
     }
 }
 

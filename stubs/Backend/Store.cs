@@ -19,9 +19,9 @@ namespace Backend
         internal static readonly object Gate = new object();
         static readonly JsonSerializerOptions Indented = new JsonSerializerOptions { WriteIndented = true };
 
-        // Gives a client account, found by mail, what no HTTP request can: "pro" (PRO version and a
-        // year of PRO subscription).
-        public static void Grant(string dataDir, string mail, string flag)
+        // Gives a client account, found by mail, what no HTTP request can: the PRO version and a year
+        // of PRO subscription.
+        public static void GrantPro(string dataDir, string mail)
         {
             lock (Gate)
             {
@@ -30,11 +30,8 @@ namespace Backend
                 if (account == null)
                     throw new ArgumentException("No account " + mail);
                 long inAYear = DateTimeOffset.UtcNow.AddDays(365).ToUnixTimeSeconds();
-                switch (flag)
-                {
-                    case "pro": account["pro_version"] = true; account["p_r_o_version_subscription_validity"] = inAYear; break;
-                    default: throw new ArgumentException("Unknown flag " + flag);
-                }
+                account["pro_version"] = true;
+                account["p_r_o_version_subscription_validity"] = inAYear;
                 Save(dataDir, "clients", accounts);
             }
         }

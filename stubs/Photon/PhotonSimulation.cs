@@ -90,6 +90,7 @@ public static class PhotonSimulation
     {
         PhotonServer.Enqueue(() =>
         {
+            if (InNoRoom("SendState")) return;
             PhotonView view = PhotonServer.View(viewID);
             if (view == null || view.isMine)
             {
@@ -105,10 +106,19 @@ public static class PhotonSimulation
     {
         PhotonServer.Enqueue(() =>
         {
+            if (InNoRoom("RPC")) return;
             PhotonView view = PhotonServer.View(viewID);
             if (view == null) Debug.LogWarning("PhotonSimulation.RPC: no view " + viewID + " for \"" + methodName + "\".");
             else view.Execute(methodName, parameters);
         });
+    }
+
+    /// <summary>Another client's state and RPCs reach the local client only in its room.</summary>
+    static bool InNoRoom(string what)
+    {
+        if (PhotonServer.room != null) return false;
+        Debug.LogWarning("PhotonSimulation." + what + ": the local client is in no room.");
+        return true;
     }
 
     /// <summary>Another person leaves their room (OnPhotonPlayerDisconnected, and OnMasterClientSwitched if they were the master).</summary>

@@ -160,8 +160,10 @@ namespace UnityEngine
             Time.realtimeSinceStartup += FrameStep;
             Time.frameCount++;
 
-            var live = Behaviours();
-            foreach (var mb in live) if (!mb.started && mb.isActiveAndEnabled) { mb.started = true; Call(mb, "Start"); }
+            // A behaviour made during another's Start starts in the same frame, before any Update.
+            List<MonoBehaviour> fresh;
+            while ((fresh = Behaviours().Where(mb => !mb.started && mb.isActiveAndEnabled).ToList()).Count > 0)
+                foreach (var mb in fresh) if (!mb.started && mb.isActiveAndEnabled) { mb.started = true; Call(mb, "Start"); }
             if (dt > 0)
             {
                 float keep = Time.deltaTime; Time.deltaTime = Time.fixedDeltaTime * Time.timeScale;
