@@ -28,12 +28,6 @@ public abstract class MenuWorld : HostWorld
 
     protected static string Info => Shown("infoPanel") ? TextOf("infoText") : null;
 
-    protected void NoErrors()
-    {
-        Assert.Empty(Engine.Exceptions);
-        Assert.DoesNotContain(Log, l => l.StartsWith("Error:") || l.StartsWith("! "));
-    }
-
     protected JsonObject Stored(string list, int index) => JsonNode.Parse(File.ReadAllText(Path.Combine(BackendDir, list + ".json")))[index].AsObject();
 
     protected void LogInClient(string mail, string pass) =>

@@ -47,12 +47,6 @@ public abstract class RaceWorld : HostWorld
     protected static PlayerExtras Local => Player.GetComponent<PlayerExtras>();
     protected static ANT_Mobile_Stride_HR Sensor => Player.GetComponent<ANT_Mobile_Stride_HR>();
     protected static MainMenuControl Mmc => GameObject.Find("Interface").GetComponent<MainMenuControl>();
-
-    protected void NoErrors()
-    {
-        Assert.Empty(Engine.Exceptions);
-        Assert.DoesNotContain(Log, l => l.StartsWith("Error:") || l.StartsWith("! ") || l.Contains("Exception"));
-    }
 }
 
 /// <summary>Reads a FIT file back: checks its header, its CRCs and gives its messages (global number, fields).</summary>

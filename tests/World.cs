@@ -63,6 +63,13 @@ public abstract class HostWorld : World
         Application.OpenedUrls.Clear();
     }
 
+    /// <summary>No exception, error line or refused command.</summary>
+    protected void NoErrors()
+    {
+        Assert.Empty(Engine.Exceptions);
+        Assert.DoesNotContain(Log, l => l.StartsWith("Error:") || l.StartsWith("! ") || l.Contains("Exception"));
+    }
+
     protected void Do(params string[] lines)
     {
         foreach (string line in lines)
