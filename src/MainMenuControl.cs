@@ -285,7 +285,7 @@ public class MainMenuControl : MonoBehaviour
         {
             // Restores the saved music setting when the scene starts, reading the same key that
             // rendreMuet writes.
-            GameObject.Find("Music Handler").GetComponent<AudioSource>().mute = (PlayerPrefs.GetInt("musiqueActive", 1) == 1);
+            GameObject.Find("Music Handler").GetComponent<AudioSource>().mute = (PlayerPrefs.GetInt("musiqueActive", 0) == 1);
         }
         isShowingNoSensorPanel = false;
         isShowingNoANTUSBPanel = false;

@@ -610,7 +610,7 @@ public class MenuControl : MonoBehaviour {
         if(isShowingDownloadPanel)
         {
             ToggleDownloadPanel();
-            StartCoroutine(selectSelectable(downloadDefaultButton));
+            StartCoroutine(selectSelectable(mainMenuSelectedButton));
             isShowingDownloadPanel = false;
         }
     }

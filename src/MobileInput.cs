@@ -70,7 +70,7 @@ public class MobileInput : MonoBehaviour {
 
 		// Looked up every LateUpdate while null, so either object may appear after this one;
 		// nothing is handled until a "Player" exists.
-		if(mmc == null) 
+		if(mmc == null && GameObject.Find ("Interface") != null) 
 		{
 			mmc = GameObject.Find ("Interface").GetComponent<MainMenuControl>();
 		}

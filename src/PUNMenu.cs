@@ -417,9 +417,9 @@ public class PUNMenu : PunBehaviour
 
 	public override void OnPhotonPlayerConnected(PhotonPlayer newPlayer){			//called when a player connects by another device
 		if (PhotonNetwork.isMasterClient) {
-			// The master assigns the newcomer's slot; character 0 is a placeholder until that
-			// player sends their own choice through multiplayerCharacterUpdate.
-			SetCustomProperties (newPlayer, 0, Preferences.num2MultiplayerPosition (PhotonNetwork.playerList.Length - 1), PlayerPrefs.GetInt ("FitnessLevel", 3));
+			// The master assigns the newcomer's slot only; the newcomer sets its own character and
+			// fitness level in OnJoinedRoom.
+			newPlayer.SetCustomProperties (new ExitGames.Client.Photon.Hashtable { { "spawn", Preferences.num2MultiplayerPosition (PhotonNetwork.playerList.Length - 1) } });
 			shareStartTime ();
 		}
 	}

@@ -16,16 +16,16 @@ public class SettingsPanelDown : MonoBehaviour
     {
         if (Input.GetKeyDown("down"))
         {
-            // currentSelectedGameObject can be null when nothing has focus, so calling Equals on
-            // it would throw; the show methods do nothing if their panel is already selected.
-            if (EventSystem.current.currentSelectedGameObject.Equals(settingsMenu.HRFlicDefaultSelectable.gameObject))
+            // currentSelectedGameObject is null when nothing has focus; the show methods do
+            // nothing if their panel is already selected.
+            if (EventSystem.current.currentSelectedGameObject == settingsMenu.HRFlicDefaultSelectable.gameObject)
             {
                 settingsMenu.showHRFlicPanel();
             }
         }
         if (Input.GetKeyDown("down"))
         {
-            if (EventSystem.current.currentSelectedGameObject.Equals(settingsMenu.sensorDefaultSelectable.gameObject))
+            if (EventSystem.current.currentSelectedGameObject == settingsMenu.sensorDefaultSelectable.gameObject)
             {
                 settingsMenu.showSensorPanel();
             }
@@ -33,7 +33,7 @@ public class SettingsPanelDown : MonoBehaviour
 
         if (Input.GetKeyDown("down"))
         {
-            if (EventSystem.current.currentSelectedGameObject.Equals(settingsMenu.UploadDefaultSelectable.gameObject))
+            if (EventSystem.current.currentSelectedGameObject == settingsMenu.UploadDefaultSelectable.gameObject)
             {
                 settingsMenu.showUploadPanel();
             }
@@ -41,7 +41,7 @@ public class SettingsPanelDown : MonoBehaviour
 
         if (Input.GetKeyDown("down"))
         {
-            if (EventSystem.current.currentSelectedGameObject.Equals(settingsMenu.usersDefaultSelectable.gameObject))
+            if (EventSystem.current.currentSelectedGameObject == settingsMenu.usersDefaultSelectable.gameObject)
             {
                 settingsMenu.showUsersPanel();
             }

@@ -603,7 +603,7 @@ public class SettingsScript : MonoBehaviour
         }
         catch
         {
-            print("Unable to convert FTP in float value");
+            menuC.afficheInfo("WARNING : Invalid FTP value. It must be a number...");
         }
 
 

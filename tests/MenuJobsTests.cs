@@ -292,6 +292,8 @@ public class MenuJobsTests : MenuWorld
     public void Job14_KeysMoveFocusSubmitAndCloseOrAskToQuit()
     {
         Start();
+        Do("key down");
+        Assert.Null(EventSystem.current.currentSelectedGameObject);
         Do("call Interface MenuControl AcceptPolicy", "wait 1", "type clientMail ann@example.org", "call clientPass InputField Select", "key Cancel", "wait 1");
         Assert.Same(Commands.Find("clientLogInButton"), EventSystem.current.currentSelectedGameObject);
         Do("key return");
