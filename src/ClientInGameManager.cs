@@ -103,9 +103,10 @@ public class ClientInGameManager : MonoBehaviour
     {
         this.wantToCheckClientExist = true;
         this.clientAlreadyExist = true;
-        UnityWebRequest www = UnityWebRequest.Get("https://tordalor.example/api/clients?mail=" + UnityWebRequest.EscapeURL(mailt ?? "") + "&pass=" + UnityWebRequest.EscapeURL(passt ?? ""));
+        using UnityWebRequest www = UnityWebRequest.Get("https://tordalor.example/api/clients?mail=" + UnityWebRequest.EscapeURL(mailt ?? ""));
         passLogInIF.text = "";
         www.SetRequestHeader("Content-Type", "application/json");
+        www.SetRequestHeader("Authorization", Preferences.basicAuthorization(mailt, passt));
         yield return www.SendWebRequest();
         JSONNode result = JSON.Parse(www.downloadHandler.text);
         if (www.isNetworkError)
@@ -128,7 +129,7 @@ public class ClientInGameManager : MonoBehaviour
             {
                 majPreferencesWithJson(result);
                 PlayerPrefs.SetString("WindowsMail", mailt);
-                PlayerPrefs.SetString("WindowsPass", passt);
+                PlayerPrefs.SetString("WindowsToken", www.GetResponseHeader("Authorization"));
                 Preferences.Instance.windowsClientLoggedIn = true;
                 Preferences.Instance.tordalorClientToken = www.GetResponseHeader("Authorization");
                 this.GetComponent<MainMenuControl>().hideChangeUserPanel();
@@ -206,7 +207,7 @@ public class ClientInGameManager : MonoBehaviour
         clientAenvoyer.nb_max_user_created = 4;
         string json = JsonUtility.ToJson(clientAenvoyer);
         byte[] body1 = System.Text.Encoding.UTF8.GetBytes(json);
-        var www = UnityWebRequest.Put("https://tordalor.example/api/clients", body1);
+        using var www = UnityWebRequest.Put("https://tordalor.example/api/clients", body1);
         www.method = "POST";
         www.SetRequestHeader("Content-Type", "application/json");
         yield return www.SendWebRequest();

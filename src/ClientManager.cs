@@ -138,7 +138,7 @@ public class ClientManager : MonoBehaviour
     {
         for (var i = 1; i <= 3; i++)
         {
-            UnityWebRequest uwr = new UnityWebRequest("https://tordalor.example/api/clientsimages/" + i);
+            using UnityWebRequest uwr = new UnityWebRequest("https://tordalor.example/api/clientsimages/" + i);
             uwr.method = "GET";
             uwr.SetRequestHeader("Content-Type", "application/json");
             uwr.SetRequestHeader("Authorization", Preferences.Instance.tordalorClientToken);
@@ -171,9 +171,10 @@ public class ClientManager : MonoBehaviour
     {
         this.wantToCheckClientExist = true;
         this.clientAlreadyExist = true;
-        UnityWebRequest www = UnityWebRequest.Get("https://tordalor.example/api/clients?mail=" + UnityWebRequest.EscapeURL(mailt ?? "") + "&pass=" + UnityWebRequest.EscapeURL(passt ?? ""));
+        using UnityWebRequest www = UnityWebRequest.Get("https://tordalor.example/api/clients?mail=" + UnityWebRequest.EscapeURL(mailt ?? ""));
         passLogInIF.text = "";
         www.SetRequestHeader("Content-Type", "application/json");
+        www.SetRequestHeader("Authorization", Preferences.basicAuthorization(mailt, passt));
         yield return www.SendWebRequest();
         JSONNode result = JSON.Parse(www.downloadHandler.text);
         if (www.isNetworkError)
@@ -197,7 +198,7 @@ public class ClientManager : MonoBehaviour
             {
                 majPreferencesWithJson(result);
                 PlayerPrefs.SetString("WindowsMail", mailt);
-                PlayerPrefs.SetString("WindowsPass", passt);
+                PlayerPrefs.SetString("WindowsToken", www.GetResponseHeader("Authorization"));
                 Preferences.Instance.windowsClientLoggedIn = true;
                 this.GetComponent<MenuControl>().setClientGreenLed();
                 Preferences.Instance.tordalorClientToken = www.GetResponseHeader("Authorization");
@@ -286,7 +287,7 @@ public class ClientManager : MonoBehaviour
         clientAenvoyer.nb_max_user_created = 4;
         string json = JsonUtility.ToJson(clientAenvoyer);
         byte[] body1 = System.Text.Encoding.UTF8.GetBytes(json);
-        var www = UnityWebRequest.Put("https://tordalor.example/api/clients", body1);
+        using var www = UnityWebRequest.Put("https://tordalor.example/api/clients", body1);
         www.method = "POST";
         www.SetRequestHeader("Content-Type", "application/json");
         yield return www.SendWebRequest();

@@ -135,7 +135,7 @@ public class DataBaseManager : MonoBehaviour
 
         byte[] data_byte = System.Text.Encoding.UTF8.GetBytes(jsonStringCrypted);
 
-        UnityWebRequest www = UnityWebRequest.Put(url, data_byte); //pas de formulaire a fournir
+        using UnityWebRequest www = UnityWebRequest.Put(url, data_byte); //pas de formulaire a fournir
 
         www.method = "PUT";
         www.SetRequestHeader("Content-Type", "application/json");

@@ -94,7 +94,7 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
     private IEnumerator CheckVersion()
     {
 
-        WWW w = new WWW("https://fitness-game.example/Arcade_Fitness_Version.txt");
+        using WWW w = new WWW("https://fitness-game.example/Arcade_Fitness_Version.txt");
         yield return w;
         String reponseFirebase = w.text;
         reponseFirebase = w.text.Trim();
@@ -204,13 +204,12 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
         }
         else
         {
+            RetainedUserPicksScript.Instance.multiplayerGame = false;
+            niveauACharger = Preferences.Instance.levelType + Preferences.Instance.levelDistance;
 #if UNITY_WEBGL
             launchGame();
             return;
 #endif
-
-            RetainedUserPicksScript.Instance.multiplayerGame = false;
-            niveauACharger = Preferences.Instance.levelType + Preferences.Instance.levelDistance;
 
             if (PlayerPrefs.GetInt("isTrainingModeOn", 1) == 0)
             {
@@ -288,7 +287,7 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
             if (PlayerPrefs.GetInt("PlayerAutoLogin", 0) == 1)
             {
                 GetComponent<PlayerManager>().pseudoLogInIF.text = PlayerPrefs.GetString("PlayerDefaultPseudo", "");
-                GetComponent<PlayerManager>().passLogInIF.text = PlayerPrefs.GetString("PlayerDefaultPass", "");
+                GetComponent<PlayerManager>().passLogInIF.text = PlayerPrefs.GetString("PlayerDefaultToken", "");
                 GetComponent<PlayerManager>().wantToLogIn();
             }
             else
@@ -526,6 +525,7 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
             Preferences.Instance.windowsClientLoggedIn = false;
             GetComponent<MenuControl>().afficheInfo("Successfully signed out !");
             PlayerPrefs.SetInt("WindowsAutoLogin", 0);
+            PlayerPrefs.SetString("WindowsToken", "");
             resetAccount();
 
             GameObject.Find("Interface").GetComponent<MenuControl>().afficheInfo("You are logged out, your game and scores will not be saved...");
@@ -898,7 +898,7 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
                 ClientManager cltManager = GetComponent<ClientManager>();
                 GetComponent<MenuControl>().afficheInfo("Logging in to Arcade Fitness...");
                 Debug.Log("Logging in to Arcade Fitness");
-                cltManager.wantToLogIn(PlayerPrefs.GetString("WindowsMail", ""), PlayerPrefs.GetString("WindowsPass", ""));
+                cltManager.wantToLogIn(PlayerPrefs.GetString("WindowsMail", ""), PlayerPrefs.GetString("WindowsToken", ""));
             }
             else if (!Preferences.Instance.windowsClientLoggedIn)
             {

@@ -337,7 +337,7 @@ public class PlayerInGameManager : MonoBehaviour
         else
         {
             PlayerPrefs.SetInt("stravaAuto", 0);
-            if (GameObject.FindGameObjectsWithTag("Player") != null)
+            if (GameObject.FindGameObjectWithTag("Player") != null)
             {
                 GameObject.FindGameObjectWithTag("Player").GetComponent<StravaMailService>().strava = false;
             }
@@ -379,7 +379,8 @@ public class PlayerInGameManager : MonoBehaviour
         wantToCheckUserExist = true;
         userAlreadyExist = true;
         // Chargement du site web
-        var www = UnityWebRequest.Get("https://api.example/api/users?pseudo=" + UnityWebRequest.EscapeURL(pseudoLogInIF.text) + "&pass=" + UnityWebRequest.EscapeURL(passLogInIF.text));
+        var www = UnityWebRequest.Get("https://api.example/api/users?pseudo=" + UnityWebRequest.EscapeURL(pseudoLogInIF.text));
+        www.SetRequestHeader("Authorization", Preferences.basicAuthorization(pseudoLogInIF.text, passLogInIF.text));
         passLogInIF.text = "";
         www.SetRequestHeader("Content-Type", "application/json");
         yield return www.SendWebRequest();
@@ -389,7 +390,10 @@ public class PlayerInGameManager : MonoBehaviour
         {
             userAlreadyExist = false;
             GetComponent<MainMenuControl>().afficherInGameInfo("Error during Log In");
-            GetComponent<MainMenuControl>().afficherInGameInfo(monNode["message"].Value ); 
+            if (monNode["message"] != null)
+            {
+                GetComponent<MainMenuControl>().afficherInGameInfo(monNode["message"].Value);
+            }
         }
         else
         {
@@ -430,8 +434,9 @@ public class PlayerInGameManager : MonoBehaviour
 
         wantToCheckUserLogin = true;
         // Chargement du site web
-        var www = UnityWebRequest.Get("https://api.example/api/users?pseudo=" + UnityWebRequest.EscapeURL(pseudo) + "&pass=" + UnityWebRequest.EscapeURL(pass));
+        var www = UnityWebRequest.Get("https://api.example/api/users?pseudo=" + UnityWebRequest.EscapeURL(pseudo));
         www.SetRequestHeader("Content-Type", "application/json");
+        www.SetRequestHeader("Authorization", Preferences.basicAuthorization(pseudo, pass));
         yield return www.SendWebRequest();
         GetComponent<MainMenuControl>().afficherInGameInfo(www.downloadHandler.text);
     }

@@ -37,7 +37,7 @@ public class PlayerManager : MonoBehaviour
 	{
 		PlayerPrefs.SetInt("askForPlayerSelection", 1);
 		PlayerPrefs.SetInt("PlayerAutoLogin", 0);
-		PlayerPrefs.SetString("PlayerDefaultPass", "");
+		PlayerPrefs.SetString("PlayerDefaultToken", "");
 		passLogInIF.text = "";
 		autoLoginT.isOn = false;
 		GetComponent<MenuControl>().setUserRedLed();
@@ -56,9 +56,10 @@ public class PlayerManager : MonoBehaviour
 	public IEnumerator logIn(string pseudo, string pass, bool depuisPanneau, bool autolog)
 	{
 		// Chargement du site web
-		var www = UnityWebRequest.Get("https://api.example/api/users?pseudo=" + UnityWebRequest.EscapeURL(pseudo) + "&pass=" + UnityWebRequest.EscapeURL(pass));
+		var www = UnityWebRequest.Get("https://api.example/api/users?pseudo=" + UnityWebRequest.EscapeURL(pseudo));
 		passLogInIF.text = "";
 		www.SetRequestHeader("Content-Type", "application/json");
+		www.SetRequestHeader("Authorization", Preferences.basicAuthorization(pseudo, pass));
 		yield return www.SendWebRequest();
 		var monNode = SimpleJSON.JSON.Parse(www.downloadHandler.text);
 
@@ -97,7 +98,7 @@ public class PlayerManager : MonoBehaviour
 				{
 					PlayerPrefs.SetInt("PlayerAutoLogin", autolog ? 1 : 0);
 					PlayerPrefs.SetString("PlayerDefaultPseudo", pseudo);
-					PlayerPrefs.SetString("PlayerDefaultPass", autolog ? pass : "");
+					PlayerPrefs.SetString("PlayerDefaultToken", autolog ? www.GetResponseHeader("Authorization") : "");
 				}
 
 				GetComponent<MenuControl>().hideProLogInPanel();

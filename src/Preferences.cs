@@ -306,6 +306,12 @@ public class Preferences
 	public static string getSmallToken(string s) => s.Substring(7);
 
 	/// <summary>
+	/// A log-in's Authorization header: the account name and its password, or the token kept for
+	/// the automatic log-in, as HTTP Basic credentials, so that no password goes in a URL.
+	/// </summary>
+	public static string basicAuthorization(string name, string pass) => "Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(name + ":" + pass));
+
+	/// <summary>
 	/// Sensor types 5, 6, 8 and 9 always give power. Type 11 gives power only in riding mode.
 	/// </summary>
 	public static bool estAvecPuissance(int type)

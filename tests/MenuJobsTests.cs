@@ -128,6 +128,7 @@ public class MenuJobsTests : MenuWorld
     public void Job06_ClientAccountIsCreatedLoggedInRememberedAndLoggedOut()
     {
         StartBackend();
+        Post("api.example", "/api/users", "{\"pseudo\":\"runner\",\"pass\":\"runnerpass\",\"mail\":\"runner@example.org\"}");
         Start();
         Do("call Interface MenuControl showClientCreatePanel", "type newClientMail ann@example.org", "type newClientPass secret",
            "type newClientFirstName Ann", "type newClientName Smith", "call Interface ClientManager wantToCreateClients");
@@ -135,16 +136,22 @@ public class MenuJobsTests : MenuWorld
         Do("toggle clientAutoLogin on", "call Interface ClientManager wantToLogIn", "wait 0.1");
         Assert.Equal("Connected with Ann Smith client account", TextOf("connectionText"));
         Assert.False(Commands.Find("PROIndicator").activeSelf);
+        Do("type userPseudo runner", "type userPass runnerpass", "toggle userAutoLogin on", "call Interface PlayerManager wantToLogIn", "wait 0.1");
+        Assert.Equal("User : runner", TextOf("playerText"));
+        Assert.DoesNotContain("secret", PrefsFile); // the auto-login keeps the tokens, not the passwords
+        Assert.DoesNotContain("runnerpass", PrefsFile);
         NoErrors();
 
         Restart();
         Do("wait 0.1");
         Assert.True(Preferences.Instance.windowsClientLoggedIn);
         Assert.Equal("Connected with Ann Smith client account", TextOf("connectionText"));
+        Assert.Equal("User : runner", TextOf("playerText"));
         Do("call Interface NavigationMenuPrincipal onPreSignOut");
         Assert.False(Preferences.Instance.windowsClientLoggedIn);
         Assert.Equal("Non connected", TextOf("connectionText"));
         Assert.Equal(0, PlayerPrefs.GetInt("WindowsAutoLogin"));
+        Assert.DoesNotContain("Bearer", PrefsFile);
     }
 
     [Fact]

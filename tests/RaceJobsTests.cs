@@ -319,19 +319,32 @@ public class RaceJobsTests : RaceWorld
         Assert.Empty(Engine.Exceptions);
     }
 
+    [Fact]
+    public void InRaceUserLogInWithTheServerDownSaysSo()
+    {
+        StartBackend();
+        FootpodRace("Track100");
+        server.Dispose();
+        server = null;
+        Do("type userPseudo runner", "type userPass secret", "call Interface PlayerInGameManager wantToLogIn", "wait 0.5");
+        Assert.Equal("Error during Log In", TextOf("inGameInfoText"));
+        Assert.False(Preferences.Instance.userLoggedIn);
+    }
+
     [Fact] // 29
     public void Job29_InRaceClientLogInAsksForTheUser()
     {
         StartBackend();
-        Client("ann@example.org", "pw");
+        Client("ann@example.org", "annsecret");
         FootpodRace("Track100");
         Do("call Interface MainMenuControl showChangeUserPanel", "wait 1",
            "type clientMail ann@example.org", "type clientPass wrong", "call Interface ClientInGameManager wantToLogIn", "wait 0.5");
         Assert.False(Preferences.Instance.windowsClientLoggedIn);
         Assert.True(Shown("inGameInfoPanel"));
         Assert.NotEqual("", TextOf("inGameInfoText"));
-        Do("type clientPass pw", "call Interface ClientInGameManager wantToLogIn", "wait 0.5");
+        Do("type clientPass annsecret", "call Interface ClientInGameManager wantToLogIn", "wait 0.5");
         Assert.True(Preferences.Instance.windowsClientLoggedIn);
+        Assert.DoesNotContain("annsecret", PrefsFile);
         Assert.Equal("Connected with Ann Smith client account", TextOf("connectionText"));
         Assert.False(Shown("changeUserPanel"));
         Assert.True(Shown("logInUserPanel"));

@@ -105,6 +105,7 @@ public abstract class HostWorld : World
     protected void Client(string mail, string pass) => Post("tordalor.example", "/api/clients", "{\"mail\":\"" + mail + "\",\"pass\":\"" + pass + "\",\"firstname\":\"Ann\",\"name\":\"Smith\"}");
 
     protected static T Get<T>(string name) => Commands.Find(name).GetComponent<T>();
+    protected static string PrefsFile => File.ReadAllText(Path.Combine(Application.persistentDataPath, "playerprefs.txt"));
     protected static string TextOf(string name) => Get<InputField>(name)?.text ?? Get<Text>(name).text;
     protected static bool Shown(string panel) => Get<Animator>(panel).GetBool("Visible");
 }

@@ -98,11 +98,13 @@ namespace Backend
             }
         }
 
-        // GET ?mail=&pass= (clients) or ?pseudo=&pass= (users): the account and its token in the
-        // Authorization header. A user asked for without pass only says whether the pseudo exists.
+        // GET ?mail= (clients) or ?pseudo= (users) with the password, or the token that a log-in gave,
+        // as Basic credentials in the Authorization header: the account and its token in the
+        // Authorization header. A user asked for without credentials only says whether the pseudo exists.
         static async Task LogIn(HttpContext context, string dataDir, string list, string keyField)
         {
             string name = context.Request.Query[keyField];
+            string authorization = context.Request.Headers.Authorization;
             JsonObject account;
             lock (Store.Gate)
                 account = Store.Find(Store.Load(dataDir, list), keyField, name);
@@ -111,12 +113,14 @@ namespace Backend
                 await Message(context, 404, "Unknown account " + name);
                 return;
             }
-            if (list == "users" && !context.Request.Query.ContainsKey("pass"))
+            if (list == "users" && string.IsNullOrEmpty(authorization))
             {
                 await Json(context, 200, new JsonObject { ["pseudo"] = (string)account["pseudo"] });
                 return;
             }
-            if (Store.Hash(context.Request.Query["pass"]) != (string)account["pass_sha256"])
+            string credentials = authorization != null && authorization.StartsWith("Basic ") ? Encoding.UTF8.GetString(Convert.FromBase64String(authorization.Substring(6))) : "";
+            string pass = credentials.Substring(credentials.IndexOf(':') + 1);
+            if (pass != "Bearer " + (string)account["auth_token"] && Store.Hash(pass) != (string)account["pass_sha256"])
             {
                 await Message(context, 401, "Wrong password");
                 return;
