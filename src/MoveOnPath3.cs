@@ -221,7 +221,7 @@ public class MoveOnPath3 : MonoBehaviour
     {
         // Lazy set-up for when Start ran before the player number was known: lane, targets, handle
         // length and curve are built here on first use.
-        if(pointsEntreWaypoints == null && _playerExtras.number > 0){
+        if(pointsEntreWaypoints == null && _playerExtras.number > 0 && _niveau.waypoints.Length>0){
             if(_playerExtras.number-1 != numm){
                 numm = _playerExtras.number-1;
                 if(tag.Equals("Player")){
@@ -252,6 +252,10 @@ public class MoveOnPath3 : MonoBehaviour
 
             splinePosition = targets[currentWaypoint].position;
             oldSplinePosition = targets[currentWaypoint].position;
+        }
+        // No lane to follow (a spline level without waypoints): there is no curve to search.
+        if(pointsEntreWaypoints == null){
+            return ti;
         }
         float tpari;
         float tNouv;
