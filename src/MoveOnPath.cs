@@ -209,11 +209,11 @@ public class MoveOnPath : MonoBehaviour {
 				ChangementWaypoint ((Mathf.FloorToInt (t) + currentWaypoint) % targets.Length);
 				t %= 1f;
 			} else {
-				if (currentWaypoint + Mathf.FloorToInt (t) - 1 > 0) {
-					ChangementWaypoint ((currentWaypoint + Mathf.FloorToInt (t) - 1) % targets.Length);
+				if (currentWaypoint + Mathf.FloorToInt (t) > 0) {
+					ChangementWaypoint ((currentWaypoint + Mathf.FloorToInt (t)) % targets.Length);
 				} else {
-					ChangementWaypoint ((targets.Length + currentWaypoint + Mathf.FloorToInt (t) - 1) % targets.Length);
-				} t = 1 - t - Mathf.Floor (-t);
+					ChangementWaypoint ((targets.Length + currentWaypoint + Mathf.FloorToInt (t)) % targets.Length);
+				} t = t - Mathf.Floor (t);
 			}
 
 		}
@@ -357,7 +357,7 @@ public class MoveOnPath : MonoBehaviour {
 		} else{
 			// Damping proportional to curve speed, scaled by -11 per axis, as an acceleration that
 			// ignores mass.
-			myRigidbody.AddRelativeForce (new Vector3 (-11*v.x, -11*v.y, -11*v.z), ForceMode.Acceleration);
+			myRigidbody.AddForce (new Vector3 (-11*v.x, -11*v.y, -11*v.z), ForceMode.Acceleration);
 			freiner = false;
 			float V = v.sqrMagnitude;
 			if (freiner && V <2f && !demiTourEffectue) {

@@ -220,6 +220,8 @@ public class MoveOnPath2 : MonoBehaviour {
 		if (!myRigidbody.isKinematic) {
 			sensDirect = !sensDirect;
 			ChangementWaypoint(nextWaypoint);
+			// The segment now runs the other way: the body's place on it is 1 - ti.
+			ti = 1 - ti;
 			myRigidbody.isKinematic = true;
 			freiner = true;
 			demiTourEffectue = false;
@@ -287,7 +289,7 @@ public class MoveOnPath2 : MonoBehaviour {
 	/// below, others stay level; roll is always zeroed.
 	/// </summary>
 	protected void LateUpdate () {
-		float x = transform.localEulerAngles.x;
+		float x = Mathf.DeltaAngle (0f, transform.localEulerAngles.x);
 		if (isBike) {
 			RaycastHit hit;
 			if (Physics.Raycast (transform.position, -Vector3.up, out hit, 100)) {
@@ -339,7 +341,7 @@ public class MoveOnPath2 : MonoBehaviour {
 			// clamped to ±100, so it can also slow the body down.
 			myRigidbody.AddForce (forceCelerite.normalized*Mathf.Clamp (kangleTrap * (k * speed- v.magnitude), -100, 100), ForceMode.Force);
 		} else{
-			myRigidbody.AddRelativeForce (new Vector3 (-11*v.x, -11*v.y, -11*v.z), ForceMode.Acceleration);
+			myRigidbody.AddForce (new Vector3 (-11*v.x, -11*v.y, -11*v.z), ForceMode.Acceleration);
 			freiner = false;
 			float V = v.sqrMagnitude;
 			if (freiner && V <2f && !demiTourEffectue) {

@@ -85,6 +85,47 @@ public class ToolsJobsTests : RaceWorld
         NoErrors();
     }
 
+    [Theory] // 34: the brake, ticked in the inspector as a cart runs along +x, slows it along its way, not sideways
+    [InlineData("MoveOnPath")]
+    [InlineData("MoveOnPath2")]
+    public void TheEarlierMoversBrakeAgainstTheirMotion(string mover)
+    {
+        Load("Track100");
+        Do("set Chemin3 GameObject tag Waypoints", "new Cart", "add Cart BoxCollider", "set Cart BoxCollider center 0,0.5,0",
+           "add Cart Rigidbody", "add Cart " + mover, "set Cart " + mover + " speed 10");
+        Transform cart = Get<Transform>("Cart");
+        WaitUntil(() => cart.position.x > Get<Transform>("Chemin3").GetChild(3).position.x, 5);
+        Assert.Equal(10f, Get<Rigidbody>("Cart").velocity.x, 0);
+        Do("set Cart " + mover + " freiner true");
+        Vector3 v = Get<Rigidbody>("Cart").velocity;
+        Assert.Equal(0f, v.z, 1);
+        Assert.InRange(v.x, 7f, 9f); // one step of -11 v: 10 less 2.2
+        NoErrors();
+    }
+
+    [Fact] // 34: a U-turn late in a segment (J) turns the cart where it stands, and it runs back
+    public void MoveOnPath2TurnsRoundWhereTheCartStands()
+    {
+        Load("Track100");
+        Do("set Chemin3 GameObject tag Waypoints", "new Cart", "add Cart BoxCollider", "set Cart BoxCollider center 0,0.5,0",
+           "add Cart Rigidbody", "add Cart MoveOnPath2", "set Cart MoveOnPath2 speed 10");
+        Transform cart = Get<Transform>("Cart");
+        Vector3 w4 = Get<Transform>("Chemin3").GetChild(4).position, w5 = Get<Transform>("Chemin3").GetChild(5).position;
+        WaitUntil(() => cart.position.x > w4.x + 0.8f * (w5.x - w4.x), 5);
+        Do("key j");
+        for (int i = 0; i < 10; i++)
+        {
+            float x = cart.position.x;
+            Do("wait 0.02");
+            Assert.InRange(cart.position.x, x - 0.5f, x + 0.5f); // no leap to the same t on the reversed segment
+        }
+        float turned = cart.position.x;
+        Do("wait 2");
+        Assert.True(cart.position.x < turned - 10f);
+        Assert.Equal(270f, cart.eulerAngles.y, 0);
+        NoErrors();
+    }
+
     [Theory] // 34: a camera following the player as they run down the first straight (+x), player number 1
     [InlineData("SmoothFollow", -10f, 5f, 0f, 90f)]                   // distance 10 behind, height 5, looking at them
     [InlineData("SmoothFollow2D_old", -5.86f, 3f, -0.55f, 75.29f)]    // the offset and angles for player 1
