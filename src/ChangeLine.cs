@@ -96,7 +96,7 @@ public class ChangeLine : MonoBehaviour
                     {
 						if (i < nextWayPointToConsiderWithoutSens)
 						{
-							trans[i] = nextTransforms[((i))];
+							trans[i] = nextTransforms[((i) % nextTransforms.Length)];
 						}
 						else
 						{

@@ -103,6 +103,18 @@ public class RaceJobsTests : RaceWorld
         NoErrors();
     }
 
+    [Fact] // 20: back along the track (U-turn), a lane change to a lane of fewer waypoints than the one reached
+    public void ALaneChangeRunningBackReachesAShorterLane()
+    {
+        Settings(("firstJumpDone", 1));
+        FootpodRace("Track400", 5f);
+        Do("wait 10", "key UTurn", "wait 1");
+        Assert.True(Player.GetComponent<MoveOnPath3>().currentWaypoint > 3);
+        Do("set Chemin1 Chemin targets Chemin1/Waypoint0;Chemin1/Waypoint1;Chemin1/Waypoint2", "key right shift", "wait 1.5");
+        Assert.Equal(1, Player.GetComponent<ChangeLine>().num);
+        NoErrors();
+    }
+
     [Fact] // 21
     public void Job21_ObstaclesAndPickupsOnTheWay()
     {
