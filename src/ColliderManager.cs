@@ -31,7 +31,8 @@ public class ColliderManager : MonoBehaviour {
 		//Gérer les pentes
 
 		if (niv.ligneDroite) {
-			if (hit.transform.localEulerAngles.z < 70 && hit.transform.localEulerAngles.z > -70 || hit.transform.localEulerAngles.z > 110 || hit.transform.localEulerAngles.z < -110) {
+			float angleZ = Mathf.DeltaAngle (0, hit.transform.localEulerAngles.z); // de -180 à 180, comme les tests ci-dessous l'attendent
+			if (angleZ < 70 && angleZ > -70 || angleZ > 110 || angleZ < -110) {
 				if (mop.sensDirect) {
 					mop.pente = 100*Mathf.Sin (hit.transform.localEulerAngles.z / 180 * Mathf.PI);
 				} else {

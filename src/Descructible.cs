@@ -13,6 +13,9 @@ public class Descructible : MonoBehaviour {
 	private AudioSource source;
 
 	public void explode(){
+		// Destroy waits for the end of the frame: a second contact in the same frame finds the zone made.
+		if (zoneCollision != null)
+			return;
 
 		//Google play games
 		GameObject.Find("Parametres").GetComponent<NiveauGoogle>().UnlockAchievement("YOUR_ACHIEVEMENT_ID");//achievement bombe

@@ -261,10 +261,10 @@ public class NetworkPlayer : Photon.PunBehaviour
 
                     if (!mop.sensDirect)
                     {
-                        erreur = (mop._niveau.ftemps_course - timeLastData) * estimatedSpeed;
+                        erreur = -(mop._niveau.ftemps_course - timeLastData) * estimatedSpeed;
                     }else
                     {
-                        erreur = -(mop._niveau.ftemps_course - timeLastData) * estimatedSpeed;
+                        erreur = (mop._niveau.ftemps_course - timeLastData) * estimatedSpeed;
                     }
                     mop.speed = Mathf.Clamp(sp + kp_erreur * erreur, 0.0f, 20.0f);
                 }

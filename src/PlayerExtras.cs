@@ -218,7 +218,8 @@ public class PlayerExtras : Photon.PunBehaviour
 
         if (dst >= 2 && dst < 3)
             kAero = 0.75f + (3 - dst) * 0.13f;
-        kAero = Mathf.Clamp(0.75f + dst / (maxDist - 3) * (0.25f), 0, 0.999f);
+        else
+            kAero = Mathf.Clamp(0.75f + dst / (maxDist - 3) * (0.25f), 0, 0.999f);
         
         return kAero;
     }

@@ -64,8 +64,8 @@ public class RabbitScript : MonoBehaviour
 	{
 		bool flag = false;
 		// In riding mode the player collider sits on a child, so the tag is read from the parent,
-		// which must exist.
-		flag = ((!Preferences.Instance.ridingMode) ? (C.gameObject.tag == "Player" && GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne) : (C.transform.parent.gameObject.tag.Equals("Player") && GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne));
+		// if there is one.
+		flag = ((!Preferences.Instance.ridingMode) ? (C.gameObject.tag == "Player" && GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne) : (C.transform.parent != null && C.transform.parent.gameObject.tag.Equals("Player") && GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne));
 		if (flag)
 		{
 			// The catch is counted only below nbRabbitMax and only once. The rabbit is destroyed

@@ -11,8 +11,8 @@ public class moveToStart : MonoBehaviour
     void Start()
     {
         x0 = transform.position.x;
-        // For example, temps 5 gives vv = 20 units/s.
-        vv = 100/temps;
+        // For example, xx 100 and temps 5 give vv = 20 units/s.
+        vv = xx/temps;
     }
 
 
