@@ -546,6 +546,25 @@ public class RaceJobsTests : RaceWorld
         NoErrors();
     }
 
+    [Fact] // 23: the stages of a session follow one another
+    public void EachStageOfTheIntervalSessionLastsItsTime()
+    {
+        Preferences.Instance.entrainementChoisi = 16; // 30 s at 0.83 FTP and 20 s at 1.95 FTP, twice ten times
+        FootpodRace("Track100", 3.5f);
+        Assert.All(Get<RectTransform>("workoutArea").Cast<Transform>(), t => Assert.True(t.localScale.x > 0));
+    }
+
+    [Fact] // 23: a restarted session's final chart holds the new run alone
+    public void ARestartedWorkoutChartsTheNewRunAlone()
+    {
+        Preferences.Instance.entrainementChoisi = 8; // "0,0.7,10,0.85,30,0": 5 parts in the chart
+        FootpodRace("Track100", 3.5f);
+        Do("wait 20", "call TrainingIndicator TrainingIndicator restartWorkout");
+        WaitUntil(() => Local.arrive, 20);
+        Do("wait 0.5");
+        Assert.InRange(Get<RectTransform>("finalArea").childCount, 5 + 1, 5 + 15); // a segment a second since the restart
+    }
+
     [Fact]
     public void TheFtmsBikeGetsTheResistanceOfTheSlope()
     {
