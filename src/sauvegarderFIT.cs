@@ -72,12 +72,17 @@ public class sauvegarderFIT : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears the samples and the finish latch so the next race records a new activity.
+    /// Clears the samples, the rolling sums, best values, climb and altitude baseline, and the
+    /// finish latch so the next race records a new activity.
     /// </summary>
     public void resetFit()
     {
         activite.Clear();
         arrive = false;
+        best5s = best1m = best5m = best20m = 0f;
+        current5s = current1m = current5m = current20m = 0f;
+        totalClimb = 0f;
+        firstHighSet = false;
     }
 
 
@@ -331,7 +336,9 @@ public class sauvegarderFIT : MonoBehaviour
             // Power is written for the same sensor types whose speed was converted to watts while
             // recording.
             if (_antStride.strideType == 5 || _antStride.strideType == 6
-                || _antStride.strideType == 8 || _antStride.strideType == 9 || _antStride.strideType == 1 || _antStride.strideType == 14)
+                || _antStride.strideType == 8 || _antStride.strideType == 9
+                || (_antStride.strideType == 11 && Preferences.Instance.ridingMode)
+                || _antStride.strideType == 1 || _antStride.strideType == 14)
             {
                 recordMesg.SetPower(Convert.ToUInt16(loc_records[i].speed));
             }
@@ -420,7 +427,9 @@ public class sauvegarderFIT : MonoBehaviour
                     recordMesg.SetHeartRate((byte)loc_records[i].frequenceCardiaque);
 
             if (_antStride.strideType == 5 || _antStride.strideType == 6
-                || _antStride.strideType == 8 || _antStride.strideType == 9 || _antStride.strideType == 1 || _antStride.strideType == 14)
+                || _antStride.strideType == 8 || _antStride.strideType == 9
+                || (_antStride.strideType == 11 && Preferences.Instance.ridingMode)
+                || _antStride.strideType == 1 || _antStride.strideType == 14)
             {
                 recordMesg.SetPower(Convert.ToUInt16(loc_records[i].speed));
             }

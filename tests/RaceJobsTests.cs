@@ -565,6 +565,33 @@ public class RaceJobsTests : RaceWorld
         Assert.InRange(Get<RectTransform>("finalArea").childCount, 5 + 1, 5 + 15); // a segment a second since the restart
     }
 
+    [Fact] // 25: the records start anew after resetFit
+    public void AResetFitStartsTheBestValuesAnew()
+    {
+        FootpodRace("Track100", 6f);
+        Commands.Paced = true; // records a second of the wall clock
+        Do("wait 2.2", "ant footpod 2", "wait 0.5", "call " + Player.name + " sauvegarderFIT resetFit", "wait 2.2");
+        Commands.Paced = false;
+        Assert.InRange(Player.GetComponent<sauvegarderFIT>().best5s, 0.4f, 2f); // 2 m/s for at most 4 of the 5 s
+    }
+
+    [Fact] // 25: a ride without a sensor, its speed turned into watts as it goes
+    public void ARideWithoutASensorWritesItsWattsInTheFitFile()
+    {
+        Preferences.Instance.ridingMode = true;
+        Settings(("strideType", 11));
+        Load("Track100");
+        Commands.Paced = true;
+        Do("wait 2.5");
+        Commands.Paced = false;
+        WaitUntil(() => Local.arrive, 40);
+        Do("wait 0.5");
+        var records = new FitFile(File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Activity1.fit"))).Of(20).ToArray();
+        Assert.NotEmpty(records);
+        Assert.All(records, r => Assert.Equal(177, BitConverter.ToUInt16(r[7]))); // 10 km/h at 70 kg
+        NoErrors();
+    }
+
     [Fact]
     public void TheFtmsBikeGetsTheResistanceOfTheSlope()
     {
