@@ -98,6 +98,7 @@ public class sauvegarderFIT : MonoBehaviour
             if (_niveau == null)
             {
                 dec = 0;
+                return;
             }
             else
             {
@@ -371,7 +372,7 @@ public class sauvegarderFIT : MonoBehaviour
         DateTime start = DateTime.Now;
 
 
-        FileStream fitDest = new FileStream(Application.persistentDataPath + "/" + "Activity1.fit",
+        using FileStream fitDest = new FileStream(Application.persistentDataPath + "/" + "Activity1.fit",
             FileMode.Create, FileAccess.ReadWrite, FileShare.Read);
 
         Encode encoder = new Encode();
