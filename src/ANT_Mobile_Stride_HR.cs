@@ -470,11 +470,6 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
                 valeurSpeed = sensor.valeurSpeed;
                 valeurkcal = sensor.valeurkcal;
                 strideType = sensor.strideType;
-				if (strideType==5 || strideType == 6 || strideType == 8) {
-					valeurdst += valeurSpeed * Time.deltaTime;
-				} else {					
-                	valeurdst = sensor.valeurdst;
-				}
 
 				if(sensor.nbJump > nbJump && this.gameObject.tag.Equals("Player")){
 					this.GetComponent<PlayerExtras>().onJump();

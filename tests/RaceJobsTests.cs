@@ -449,6 +449,23 @@ public class RaceJobsTests : RaceWorld
         Assert.Empty(Engine.Exceptions);
     }
 
+    [Theory] // 30: the sensor checked in the menu carries on into the online race
+    [InlineData(5, "ant power 200 80")]
+    [InlineData(0, "ant footpod 3.5")]
+    public void TheSensorCheckedForTheOnlineRaceCountsItsDistanceOnce(int type, string reading)
+    {
+        Settings(("oneLevelFinished", 1), ("strideType", type), ("isTrainingModeOn", 0));
+        Load("MenuPrincipal");
+        Do("wait 0.1");
+        Preferences.Instance.windowsClientLoggedIn = Preferences.Instance.userLoggedIn = true;
+        Do("ant stick on", reading, "call Interface NavigationMenuPrincipal onPlayMultiplayerGame", "wait 2", "call Interface MenuControl createNewMultiplayerRoom",
+           "call Interface NavigationMenuPrincipal onPlayGame", "wait 0.5", "call Interface PUNMenu CallLoadRace", "wait 1");
+        float before = Sensor.valeurdst;
+        Do("wait 5");
+        Assert.InRange(Sensor.valeurdst - before, 4.9f * Sensor.valeurSpeed, 5.1f * Sensor.valeurSpeed);
+        NoErrors();
+    }
+
     [Theory]
     [InlineData(28, 0, 3.88864f)]
     [InlineData(29, 0, 3.8888f)]
