@@ -221,7 +221,7 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
 	}
     public void _startSensorWin()
     {
-        if (strideType == 4 || strideType == 6 || strideType == 7 || strideType == 9 || strideType == 10 || strideType == 13)
+        if (strideType == 4 || strideType == 6 || strideType == 7 || strideType == 9 || strideType == 10 || strideType == 13 || strideType == 1)
         {
             Debug.Log("Before create instance");
             switch (strideType)
@@ -378,7 +378,7 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
 				Debug.Log ("After set resistance value");
 			}
 
-            if (strideType == 4 || strideType == 6 || strideType == 7 || strideType == 9 || strideType == 10 || strideType == 13) {
+            if (strideType == 4 || strideType == 6 || strideType == 7 || strideType == 9 || strideType == 10 || strideType == 13 || (strideType == 1 && PlayerPrefs.GetInt("HRActive", 0) == 0)) {
 			Debug.Log ("Before start sensor");
 				StartCoroutine(_startSensorWinCoroutine());
 			Debug.Log("After start sensor");

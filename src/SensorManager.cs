@@ -221,9 +221,12 @@ public class SensorManager : MonoBehaviour
     {
         // Only these BLE types build a native instance, each with its own saved address. Any other
         // type leaves the thread with nothing to do.
-        if (strideType == 4 || strideType == 6 || strideType == 7 || strideType == 9 || strideType == 10) {
+        if (strideType == 4 || strideType == 6 || strideType == 7 || strideType == 9 || strideType == 10 || strideType == 1) {
 
             switch (strideType) {
+                case 1:
+                    wcreateInstance (1, xiaomiMI1Adress);
+                    break;
                 case 4:
                     wcreateInstance (4, btleFootpodAdress);
                     break;
@@ -339,7 +342,7 @@ public class SensorManager : MonoBehaviour
         
         // Type 12 also starts the BLE thread and the dongle check, although _startSensorWin
         // creates no instance for it.
-        if (strideType == 4 || strideType == 6 || strideType == 7 || strideType == 9 || strideType == 10|| strideType==12) {
+        if (strideType == 4 || strideType == 6 || strideType == 7 || strideType == 9 || strideType == 10|| strideType==12 || (strideType == 1 && PlayerPrefs.GetInt ("HRActive", 0) == 0)) {
             StartCoroutine (checkBLED112Device ());
             StartCoroutine (_startSensorWinCoroutine ());
         }

@@ -211,6 +211,7 @@ public class MenuJobsTests : MenuWorld
     [Theory]
     [InlineData(0, "ant stick on", "ant footpod 3")]
     [InlineData(4, "ble dongle on", "ble speed 9")]
+    [InlineData(1, "ble dongle on", "ble hr 140")]
     public void Job10_SensorCheckFindsTheSensorAndGoesOnline(int type, string device, string reading)
     {
         PlayerPrefs.SetInt("strideType", type);

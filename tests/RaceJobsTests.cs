@@ -449,6 +449,18 @@ public class RaceJobsTests : RaceWorld
         Assert.Empty(Engine.Exceptions);
     }
 
+    [Fact]
+    public void ABluetoothBandWithoutTheAntStrapGivesTheHeartRate()
+    {
+        Settings(("strideType", 1), ("HRActive", 0));
+        Do("ble dongle on", "ble device on", "ble hr 140");
+        Load("Track100");
+        Do("wait 3");
+        Assert.True(Niv.depart_donne);
+        Assert.Equal("140", TextOf("HRjl"));
+        NoErrors();
+    }
+
     [Theory] // 30: the sensor checked in the menu carries on into the online race
     [InlineData(5, "ant power 200 80")]
     [InlineData(0, "ant footpod 3.5")]
