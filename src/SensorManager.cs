@@ -473,7 +473,7 @@ public class SensorManager : MonoBehaviour
     {
         // Any ANT setup closes its device before a new scan, since the scan creates a new
         // ANT_Device.
-        if ((strideType == 0 || strideType == 5 || strideType == 8 || strideType == 1 && PlayerPrefs.GetInt ("HRActive", 0) == 1 || strideType==14)) {
+        if ((strideType == 0 || strideType == 5 || strideType == 8 || PlayerPrefs.GetInt ("HRActive", 0) == 1 || strideType==14)) {
             deconnexion ();
         }
         
@@ -524,7 +524,7 @@ public class SensorManager : MonoBehaviour
         
         // The type checks here must cover the same ANT and BLE sets as scanner, or a device opened
         // there stays open.
-        if ((strideType == 0 || strideType == 5 || strideType == 8 || strideType == 1 && PlayerPrefs.GetInt ("HRActive", 0) == 1 || strideType ==14)) {
+        if ((strideType == 0 || strideType == 5 || strideType == 8 || PlayerPrefs.GetInt ("HRActive", 0) == 1 || strideType ==14)) {
             try {
                 bBroadcasting = false;    
                 ANT_Device.shutdownDeviceInstance (ref device0);

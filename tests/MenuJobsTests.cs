@@ -564,6 +564,18 @@ public class MenuJobsTests : MenuWorld
         Assert.False(Shown("backGroundScanningPanel"));
     }
 
+    [Fact]
+    public void ASensorCheckAgainOrStoppedLeavesNoAntDeviceOfTheStrapOpen()
+    {
+        Start();
+        Do("call Interface MenuControl PROCheckPreSettings", "choose strideTypeDropDown 4", "type strideIDTxt 0A:1B:2C:3D:4E:5F", "toggle HROn on",
+           "call settingsPanel SettingsScript SauvegarderSansPanel");
+        Do("ant stick on", "ant hr 140", "ble dongle on", "call Interface MenuControl showSensorCheckPanel", "call SensorManager SensorManager searchSensor", "wait 2",
+           "call SensorManager SensorManager searchSensor", "wait 2", "call SensorManager SensorManager stopSearchSensor");
+        Assert.False(AntSimulation.IsHeard(AntSimulation.FindSensor(AntSimulation.HeartRateType)));
+        NoErrors();
+    }
+
     [Theory]
     [InlineData(true, "6.1")]
     [InlineData(false, null)]
