@@ -90,6 +90,9 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
     public int strideTrouve = 0;
 
     public int strideType = 0;
+    // The saved strideType preference, read in Start for the heart-rate handler, which runs on the
+    // radio library's thread.
+    int strideTypeSauve;
 
     public Text textHR;
     public Text textCad;
@@ -269,6 +272,7 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
 
 		defaultResitanceTrainer = PlayerPrefs.GetFloat("defaultResistanceTrainer",20.0f);
 		defaultMaxResitanceTrainer = PlayerPrefs.GetFloat("defaultMaxResistanceTrainer",60.0f);
+		strideTypeSauve = PlayerPrefs.GetInt("strideType", 7);
 		if(defaultMaxResitanceTrainer == defaultResitanceTrainer){
 			defaultMinResitanceTrainer = defaultResitanceTrainer;
 		}else{
@@ -1250,7 +1254,7 @@ public void ChannelResponse(ANT_Response response)
                         case ANT_ReferenceLibrary.ANTEventID.EVENT_CHANNEL_CLOSED_0x07:
                             Debug.Log("Channel Closed");
                             Debug.Log("Unassigning Channel...");
-                            if (PlayerPrefs.GetInt("strideType", 7) == 1) {
+                            if (strideTypeSauve == 1) {
                                 strideConnected = false;
                             }
                             if (channelHeartRate1.unassignChannel(500))
@@ -1286,7 +1290,7 @@ public void ChannelResponse(ANT_Response response)
                 case ANT_ReferenceLibrary.ANTMessageID.EXT_ACKNOWLEDGED_DATA_0x5E:
                 case ANT_ReferenceLibrary.ANTMessageID.EXT_BURST_DATA_0x5F:
                     Debug.Log("HR data received");
-                    if (PlayerPrefs.GetInt("strideType", 7) == 1 || PlayerPrefs.GetInt("strideType", 7) == 14)
+                    if (strideTypeSauve == 1 || strideTypeSauve == 14)
                     {
                         strideConnected = true;
                     }
@@ -1312,7 +1316,7 @@ public void ChannelResponse(ANT_Response response)
                         }
 
                         int ant_valeurHR = response.getDataPayload()[7];
-						if(PlayerPrefs.GetInt("strideType", 7) == 1) {
+						if(strideTypeSauve == 1) {
 							strideConnected = true;
 						}
                         valeurHR = ant_valeurHR;
@@ -1321,7 +1325,7 @@ public void ChannelResponse(ANT_Response response)
                     else
                     {
                         int ant_valeurHR = response.getDataPayload()[7];
-						if(PlayerPrefs.GetInt("strideType", 7) == 1) {
+						if(strideTypeSauve == 1) {
 							strideConnected = true;
 						}
 

@@ -107,6 +107,10 @@ public class SensorManager : MonoBehaviour
     
     public int strideType;
     
+    // The saved strideType preference, read by scanner on the main thread for the heart-rate
+    // handler, which runs on the radio library's thread.
+    int strideTypeSauve;
+    
     public string xiaomiMI1Adress;
     
     public string xiaomiMI2Adress;
@@ -298,6 +302,7 @@ public class SensorManager : MonoBehaviour
 
         defaultResitanceTrainer = PlayerPrefs.GetFloat ("defaultResistanceTrainer", 20f);
         defaultMaxResitanceTrainer = PlayerPrefs.GetFloat ("defaultMaxResistanceTrainer", 60f);
+        strideTypeSauve = PlayerPrefs.GetInt ("strideType", 7);
         // When the maximum equals the default, the minimum is raised to the default too, which
         // pins the resistance to a single value whatever the slope.
         if (defaultMaxResitanceTrainer == defaultResitanceTrainer) {
@@ -1307,9 +1312,9 @@ public class SensorManager : MonoBehaviour
             }//Check ANT message type.
             else if ((msgId1 == ANT_ReferenceLibrary.ANTMessageID.BROADCAST_DATA_0x4E) || (msgId1 == ANT_ReferenceLibrary.ANTMessageID.ACKNOWLEDGED_DATA_0x4F) || (msgId1 == ANT_ReferenceLibrary.ANTMessageID.BURST_DATA_0x50)
                 || (msgId1 == ANT_ReferenceLibrary.ANTMessageID.EXT_BROADCAST_DATA_0x5D) || (msgId1 == ANT_ReferenceLibrary.ANTMessageID.EXT_ACKNOWLEDGED_DATA_0x5E) || (msgId1 == ANT_ReferenceLibrary.ANTMessageID.EXT_BURST_DATA_0x5F)) {
-                // The saved preference is read here, not the strideType field, so heart-rate-only
+                // The saved preference is used here, not the strideType field, so heart-rate-only
                 // setups (types 1 and 14) count as connected when any heart-rate frame arrives.
-                if (PlayerPrefs.GetInt ("strideType", 7) == 1  || PlayerPrefs.GetInt("strideType",7) == 14) {
+                if (strideTypeSauve == 1  || strideTypeSauve == 14) {
                     strideConnected = true;
                 }
                 if (bDisplay) {
