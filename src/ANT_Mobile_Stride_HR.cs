@@ -690,7 +690,7 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
     public void shutDownDevice()
     {
 		if (!otherSensorExist) {
-			if (strideType == 0 || strideType == 5 || strideType == 8 || (PlayerPrefs.GetInt ("HRActive", 0) == 1)) {
+			if (strideType == 0 || strideType == 5 || strideType == 8 || strideType == 12 || (PlayerPrefs.GetInt ("HRActive", 0) == 1)) {
 
 				try {
 					bBroadcasting = false;
