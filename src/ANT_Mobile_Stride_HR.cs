@@ -372,7 +372,9 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
 					if(strideType == 8){
 						setTrainerResistanceValue(0f);
 					}
-				}catch {}
+				}catch (Exception e) {
+					Debug.Log("ANT+ setup failed: " + e.Message);
+				}
             }
 
 
