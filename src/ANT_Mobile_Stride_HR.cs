@@ -90,6 +90,9 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
     public int strideTrouve = 0;
 
     public int strideType = 0;
+    // The saved strideType preference, read in Start for the heart-rate handler, which runs on the
+    // radio library's thread.
+    int strideTypeSauve;
 
     public Text textHR;
     public Text textCad;
@@ -221,7 +224,7 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
 	}
     public void _startSensorWin()
     {
-        if (strideType == 4 || strideType == 6 || strideType == 7 || strideType == 9 || strideType == 10 || strideType == 13)
+        if (strideType == 4 || strideType == 6 || strideType == 7 || strideType == 9 || strideType == 10 || strideType == 13 || strideType == 1)
         {
             Debug.Log("Before create instance");
             switch (strideType)
@@ -269,6 +272,7 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
 
 		defaultResitanceTrainer = PlayerPrefs.GetFloat("defaultResistanceTrainer",20.0f);
 		defaultMaxResitanceTrainer = PlayerPrefs.GetFloat("defaultMaxResistanceTrainer",60.0f);
+		strideTypeSauve = PlayerPrefs.GetInt("strideType", 7);
 		if(defaultMaxResitanceTrainer == defaultResitanceTrainer){
 			defaultMinResitanceTrainer = defaultResitanceTrainer;
 		}else{
@@ -368,7 +372,9 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
 					if(strideType == 8){
 						setTrainerResistanceValue(0f);
 					}
-				}catch {}
+				}catch (Exception e) {
+					Debug.Log("ANT+ setup failed: " + e.Message);
+				}
             }
 
 
@@ -378,7 +384,7 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
 				Debug.Log ("After set resistance value");
 			}
 
-            if (strideType == 4 || strideType == 6 || strideType == 7 || strideType == 9 || strideType == 10 || strideType == 13) {
+            if (strideType == 4 || strideType == 6 || strideType == 7 || strideType == 9 || strideType == 10 || strideType == 13 || (strideType == 1 && PlayerPrefs.GetInt("HRActive", 0) == 0)) {
 			Debug.Log ("Before start sensor");
 				StartCoroutine(_startSensorWinCoroutine());
 			Debug.Log("After start sensor");
@@ -470,11 +476,6 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
                 valeurSpeed = sensor.valeurSpeed;
                 valeurkcal = sensor.valeurkcal;
                 strideType = sensor.strideType;
-				if (strideType==5 || strideType == 6 || strideType == 8) {
-					valeurdst += valeurSpeed * Time.deltaTime;
-				} else {					
-                	valeurdst = sensor.valeurdst;
-				}
 
 				if(sensor.nbJump > nbJump && this.gameObject.tag.Equals("Player")){
 					this.GetComponent<PlayerExtras>().onJump();
@@ -691,7 +692,7 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
     public void shutDownDevice()
     {
 		if (!otherSensorExist) {
-			if (strideType == 0 || strideType == 5 || strideType == 8 || (PlayerPrefs.GetInt ("HRActive", 0) == 1)) {
+			if (strideType == 0 || strideType == 5 || strideType == 8 || strideType == 12 || (PlayerPrefs.GetInt ("HRActive", 0) == 1)) {
 
 				try {
 					bBroadcasting = false;
@@ -1255,7 +1256,7 @@ public void ChannelResponse(ANT_Response response)
                         case ANT_ReferenceLibrary.ANTEventID.EVENT_CHANNEL_CLOSED_0x07:
                             Debug.Log("Channel Closed");
                             Debug.Log("Unassigning Channel...");
-                            if (PlayerPrefs.GetInt("strideType", 7) == 1) {
+                            if (strideTypeSauve == 1) {
                                 strideConnected = false;
                             }
                             if (channelHeartRate1.unassignChannel(500))
@@ -1291,7 +1292,7 @@ public void ChannelResponse(ANT_Response response)
                 case ANT_ReferenceLibrary.ANTMessageID.EXT_ACKNOWLEDGED_DATA_0x5E:
                 case ANT_ReferenceLibrary.ANTMessageID.EXT_BURST_DATA_0x5F:
                     Debug.Log("HR data received");
-                    if (PlayerPrefs.GetInt("strideType", 7) == 1 || PlayerPrefs.GetInt("strideType", 7) == 14)
+                    if (strideTypeSauve == 1 || strideTypeSauve == 14)
                     {
                         strideConnected = true;
                     }
@@ -1317,7 +1318,7 @@ public void ChannelResponse(ANT_Response response)
                         }
 
                         int ant_valeurHR = response.getDataPayload()[7];
-						if(PlayerPrefs.GetInt("strideType", 7) == 1) {
+						if(strideTypeSauve == 1) {
 							strideConnected = true;
 						}
                         valeurHR = ant_valeurHR;
@@ -1326,7 +1327,7 @@ public void ChannelResponse(ANT_Response response)
                     else
                     {
                         int ant_valeurHR = response.getDataPayload()[7];
-						if(PlayerPrefs.GetInt("strideType", 7) == 1) {
+						if(strideTypeSauve == 1) {
 							strideConnected = true;
 						}
 

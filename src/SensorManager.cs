@@ -107,6 +107,10 @@ public class SensorManager : MonoBehaviour
     
     public int strideType;
     
+    // The saved strideType preference, read by scanner on the main thread for the heart-rate
+    // handler, which runs on the radio library's thread.
+    int strideTypeSauve;
+    
     public string xiaomiMI1Adress;
     
     public string xiaomiMI2Adress;
@@ -221,9 +225,12 @@ public class SensorManager : MonoBehaviour
     {
         // Only these BLE types build a native instance, each with its own saved address. Any other
         // type leaves the thread with nothing to do.
-        if (strideType == 4 || strideType == 6 || strideType == 7 || strideType == 9 || strideType == 10) {
+        if (strideType == 4 || strideType == 6 || strideType == 7 || strideType == 9 || strideType == 10 || strideType == 1) {
 
             switch (strideType) {
+                case 1:
+                    wcreateInstance (1, xiaomiMI1Adress);
+                    break;
                 case 4:
                     wcreateInstance (4, btleFootpodAdress);
                     break;
@@ -295,6 +302,7 @@ public class SensorManager : MonoBehaviour
 
         defaultResitanceTrainer = PlayerPrefs.GetFloat ("defaultResistanceTrainer", 20f);
         defaultMaxResitanceTrainer = PlayerPrefs.GetFloat ("defaultMaxResistanceTrainer", 60f);
+        strideTypeSauve = PlayerPrefs.GetInt ("strideType", 7);
         // When the maximum equals the default, the minimum is raised to the default too, which
         // pins the resistance to a single value whatever the slope.
         if (defaultMaxResitanceTrainer == defaultResitanceTrainer) {
@@ -339,7 +347,7 @@ public class SensorManager : MonoBehaviour
         
         // Type 12 also starts the BLE thread and the dongle check, although _startSensorWin
         // creates no instance for it.
-        if (strideType == 4 || strideType == 6 || strideType == 7 || strideType == 9 || strideType == 10|| strideType==12) {
+        if (strideType == 4 || strideType == 6 || strideType == 7 || strideType == 9 || strideType == 10|| strideType==12 || (strideType == 1 && PlayerPrefs.GetInt ("HRActive", 0) == 0)) {
             StartCoroutine (checkBLED112Device ());
             StartCoroutine (_startSensorWinCoroutine ());
         }
@@ -470,7 +478,7 @@ public class SensorManager : MonoBehaviour
     {
         // Any ANT setup closes its device before a new scan, since the scan creates a new
         // ANT_Device.
-        if ((strideType == 0 || strideType == 5 || strideType == 8 || strideType == 1 && PlayerPrefs.GetInt ("HRActive", 0) == 1 || strideType==14)) {
+        if ((strideType == 0 || strideType == 5 || strideType == 8 || PlayerPrefs.GetInt ("HRActive", 0) == 1 || strideType==14)) {
             deconnexion ();
         }
         
@@ -521,7 +529,7 @@ public class SensorManager : MonoBehaviour
         
         // The type checks here must cover the same ANT and BLE sets as scanner, or a device opened
         // there stays open.
-        if ((strideType == 0 || strideType == 5 || strideType == 8 || strideType == 1 && PlayerPrefs.GetInt ("HRActive", 0) == 1 || strideType ==14)) {
+        if ((strideType == 0 || strideType == 5 || strideType == 8 || PlayerPrefs.GetInt ("HRActive", 0) == 1 || strideType ==14)) {
             try {
                 bBroadcasting = false;    
                 ANT_Device.shutdownDeviceInstance (ref device0);
@@ -1304,9 +1312,9 @@ public class SensorManager : MonoBehaviour
             }//Check ANT message type.
             else if ((msgId1 == ANT_ReferenceLibrary.ANTMessageID.BROADCAST_DATA_0x4E) || (msgId1 == ANT_ReferenceLibrary.ANTMessageID.ACKNOWLEDGED_DATA_0x4F) || (msgId1 == ANT_ReferenceLibrary.ANTMessageID.BURST_DATA_0x50)
                 || (msgId1 == ANT_ReferenceLibrary.ANTMessageID.EXT_BROADCAST_DATA_0x5D) || (msgId1 == ANT_ReferenceLibrary.ANTMessageID.EXT_ACKNOWLEDGED_DATA_0x5E) || (msgId1 == ANT_ReferenceLibrary.ANTMessageID.EXT_BURST_DATA_0x5F)) {
-                // The saved preference is read here, not the strideType field, so heart-rate-only
+                // The saved preference is used here, not the strideType field, so heart-rate-only
                 // setups (types 1 and 14) count as connected when any heart-rate frame arrives.
-                if (PlayerPrefs.GetInt ("strideType", 7) == 1  || PlayerPrefs.GetInt("strideType",7) == 14) {
+                if (strideTypeSauve == 1  || strideTypeSauve == 14) {
                     strideConnected = true;
                 }
                 if (bDisplay) {

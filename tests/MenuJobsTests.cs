@@ -218,6 +218,7 @@ public class MenuJobsTests : MenuWorld
     [Theory]
     [InlineData(0, "ant stick on", "ant footpod 3")]
     [InlineData(4, "ble dongle on", "ble speed 9")]
+    [InlineData(1, "ble dongle on", "ble hr 140")]
     public void Job10_SensorCheckFindsTheSensorAndGoesOnline(int type, string device, string reading)
     {
         PlayerPrefs.SetInt("strideType", type);
@@ -570,6 +571,18 @@ public class MenuJobsTests : MenuWorld
         Do("call Interface ANT_Search setType", "call Interface ANT_Search searchClic");
         Assert.Equal("No ANT USB key detected, please insert ANT USB key and try again.", Info);
         Assert.False(Shown("backGroundScanningPanel"));
+    }
+
+    [Fact]
+    public void ASensorCheckAgainOrStoppedLeavesNoAntDeviceOfTheStrapOpen()
+    {
+        Start();
+        Do("call Interface MenuControl PROCheckPreSettings", "choose strideTypeDropDown 4", "type strideIDTxt 0A:1B:2C:3D:4E:5F", "toggle HROn on",
+           "call settingsPanel SettingsScript SauvegarderSansPanel");
+        Do("ant stick on", "ant hr 140", "ble dongle on", "call Interface MenuControl showSensorCheckPanel", "call SensorManager SensorManager searchSensor", "wait 2",
+           "call SensorManager SensorManager searchSensor", "wait 2", "call SensorManager SensorManager stopSearchSensor");
+        Assert.False(AntSimulation.IsHeard(AntSimulation.FindSensor(AntSimulation.HeartRateType)));
+        NoErrors();
     }
 
     [Theory]
