@@ -99,8 +99,8 @@ namespace Backend
         }
 
         // GET ?mail= (clients) or ?pseudo= (users) with the password, or the token that a log-in gave,
-        // as Basic credentials in the Authorization header: the account and its token in the
-        // Authorization header. A user asked for without credentials only says whether the pseudo exists.
+        // as Basic credentials in the Authorization header: the account, and its token in that header.
+        // A user asked for without credentials only says whether the pseudo exists.
         static async Task LogIn(HttpContext context, string dataDir, string list, string keyField)
         {
             string name = context.Request.Query[keyField];
