@@ -96,12 +96,11 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
 
         using WWW w = new WWW("https://fitness-game.example/Arcade_Fitness_Version.txt");
         yield return w;
-        String reponseFirebase = w.text;
-        reponseFirebase = w.text.Trim();
+        String texteVersion = w.text.Trim();
         float versionOnServer = 1.0f;
         try
         {
-            versionOnServer = float.Parse(reponseFirebase, System.Globalization.CultureInfo.InvariantCulture);
+            versionOnServer = float.Parse(texteVersion, System.Globalization.CultureInfo.InvariantCulture);
         }
         catch
         {
