@@ -105,10 +105,10 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
         catch
         {
             Debug.Log("Error with version convertion");
-            versionOnServer = 6.1f;
+            versionOnServer = Preferences.VERSION;
         }
 
-        if (versionOnServer > 6.1f)
+        if (versionOnServer > Preferences.VERSION)
         {
             this.GetComponent<MenuControl>().showDownloadPanel();
             Preferences.Instance.versionUpToDate = false;
@@ -338,7 +338,7 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
             if (PlayerPrefs.GetInt("strideType", 7) == 11 && Preferences.Instance.userLoggedIn)
             {
                 //on coche directement le capteur comme correct puisque manual mode
-                Preferences.Instance.multiplayerSensorStatus = 2;
+                Preferences.Instance.multiplayerSensorStatus = Preferences.SENSOR_CHECKED;
                 GameObject.Find("Interface").GetComponent<NavigationMenuPrincipal>().OnMultiplayerSensorChecked();
             }
             else
@@ -386,7 +386,7 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
     public void OnMultiplayerSensorChecked()
     {
 
-        if (Preferences.Instance.multiplayerSensorStatus == 2)
+        if (Preferences.Instance.multiplayerSensorStatus == Preferences.SENSOR_CHECKED)
         {
             GetComponent<MenuControl>().hideSensorCheckPanel();
             Debug.Log("Before Entered nickname...");
