@@ -91,7 +91,7 @@ public class DataBaseManager : MonoBehaviour
         
         wantToUpdatePlayer = true;
 
-        var major_key = "YOUR_ENCRYPTION_KEY";
+        var encryptionKey = "YOUR_ENCRYPTION_KEY";
 
         JSONPlayer file_to_upload = new JSONPlayer();
 
@@ -120,7 +120,7 @@ public class DataBaseManager : MonoBehaviour
 
         string jsonString = JsonUtility.ToJson(file_to_upload);
         
-        byte[] cryptedData = Crypto.encrypt(jsonString, major_key);
+        byte[] cryptedData = Crypto.encrypt(jsonString, encryptionKey);
 
         string test = Crypto.decrypt(cryptedData, "");
 
@@ -179,7 +179,7 @@ public class DataBaseManager : MonoBehaviour
         wantToUploadWorkout = true;
         workoutUploadTraite = true;
 
-        var major_key = "YOUR_ENCRYPTION_KEY";
+        var encryptionKey = "YOUR_ENCRYPTION_KEY";
 
         JSONWorkout file_to_upload = new JSONWorkout();
 
@@ -233,9 +233,9 @@ public class DataBaseManager : MonoBehaviour
         
 
 
-        int st = joueurLocal.GetComponent<ANT_Mobile_Stride_HR>().strideType;
+        int strideType = joueurLocal.GetComponent<ANT_Mobile_Stride_HR>().strideType;
 
-        if (st == 5 || st == 6 || st == 8 || st == 9 || (st == 11 && Preferences.Instance.ridingMode)) {
+        if (strideType == 5 || strideType == 6 || strideType == 8 || strideType == 9 || (strideType == 11 && Preferences.Instance.ridingMode)) {
             file_to_upload.five_s_power = Mathf.RoundToInt(speedSaver.best5s);
             file_to_upload.one_m_power = Mathf.RoundToInt(speedSaver.best1m);
             file_to_upload.five_m_power = Mathf.RoundToInt(speedSaver.best5m);
@@ -253,7 +253,7 @@ public class DataBaseManager : MonoBehaviour
 
         Debug.Log("Unity workout : " + jsonString);
 
-        byte[] cryptedData = Crypto.encrypt(jsonString, major_key);
+        byte[] cryptedData = Crypto.encrypt(jsonString, encryptionKey);
         
         string jsonStringCrypted = JsonUtility.ToJson(new JSONEncrypted
         {
