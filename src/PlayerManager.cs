@@ -229,7 +229,7 @@ public class PlayerManager : MonoBehaviour
 	public IEnumerator savePlayerSettingsCoroutine()
 	{
 		yield return new WaitForSeconds(1);
-		JSONPlayerSettings potus = new JSONPlayerSettings() {
+		JSONPlayerSettings settings = new JSONPlayerSettings() {
 			id = Preferences.Instance.tordalorUserId,
 			frog_unlocked = Preferences.Instance.frogUnlocked,
 			pig_unlocked = Preferences.Instance.pigUnlocked,
@@ -245,7 +245,7 @@ public class PlayerManager : MonoBehaviour
 			ftp = (int)PlayerPrefs.GetFloat("FTPValue", 180)
 		};
 
-		string dataRaw = JsonUtility.ToJson(potus);
+		string dataRaw = JsonUtility.ToJson(settings);
 
 		/////////////// CRYPTAGE DATARAW
 		byte[] encryptedData = easy.Crypto.encrypt(dataRaw, "YOUR_ENCRYPTION_KEY");
