@@ -201,7 +201,6 @@ public class PlayerInGameManager : MonoBehaviour
 
 
         var decryptedData = easy.Crypto.decrypt(encryptedData, "");
-        byte[] bytes = System.Text.Encoding.UTF8.GetBytes(dataRaw);
 
 
 
