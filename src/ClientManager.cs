@@ -286,8 +286,8 @@ public class ClientManager : MonoBehaviour
         clientAenvoyer.max_online_players = 1;
         clientAenvoyer.nb_max_user_created = 4;
         string json = JsonUtility.ToJson(clientAenvoyer);
-        byte[] body1 = System.Text.Encoding.UTF8.GetBytes(json);
-        using var www = UnityWebRequest.Put("https://tordalor.example/api/clients", body1);
+        byte[] body = System.Text.Encoding.UTF8.GetBytes(json);
+        using var www = UnityWebRequest.Put("https://tordalor.example/api/clients", body);
         www.method = "POST";
         www.SetRequestHeader("Content-Type", "application/json");
         yield return www.SendWebRequest();
