@@ -523,9 +523,8 @@ public class Preferences
 	/// </summary>
 	public static float P_equivalente(float temps)
 	{
-		float num = float.Parse(Instance.levelDistance);
-		float num4 = speedToPower(coefEnvironement() * num / temps / joeurToCoef(Instance.joueurChoisi) / coefDistanceEndurance(num)) / coefDistance();
-		return num4;
+		float distance = float.Parse(Instance.levelDistance);
+		return speedToPower(coefEnvironement() * distance / temps / joeurToCoef(Instance.joueurChoisi) / coefDistanceEndurance(distance)) / coefDistance();
 	}
 
 	/// <summary>
