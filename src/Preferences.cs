@@ -835,8 +835,8 @@ public class Preferences
 	{
 		// Key is type and distance joined, e.g. "Castle100". Only these five combinations keep the
 		// camera unscaled.
-		string text = Instance.levelType + Instance.levelDistance;
-		return !(text == "Castle100") && !(text == "Castle400") && !(text == "Castle1000") && !(text == "Space400") && !(text == "Space1000");
+		string sceneName = Instance.levelType + Instance.levelDistance;
+		return !(sceneName == "Castle100") && !(sceneName == "Castle400") && !(sceneName == "Castle1000") && !(sceneName == "Space400") && !(sceneName == "Space1000");
 	}
 
 	/// <summary>
