@@ -96,20 +96,19 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
 
         using WWW w = new WWW("https://fitness-game.example/Arcade_Fitness_Version.txt");
         yield return w;
-        String reponseFirebase = w.text;
-        reponseFirebase = w.text.Trim();
+        String texteVersion = w.text.Trim();
         float versionOnServer = 1.0f;
         try
         {
-            versionOnServer = float.Parse(reponseFirebase, System.Globalization.CultureInfo.InvariantCulture);
+            versionOnServer = float.Parse(texteVersion, System.Globalization.CultureInfo.InvariantCulture);
         }
         catch
         {
             Debug.Log("Error with version convertion");
-            versionOnServer = 6.1f;
+            versionOnServer = Preferences.VERSION;
         }
 
-        if (versionOnServer > 6.1f)
+        if (versionOnServer > Preferences.VERSION)
         {
             this.GetComponent<MenuControl>().showDownloadPanel();
             Preferences.Instance.versionUpToDate = false;
@@ -339,7 +338,7 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
             if (PlayerPrefs.GetInt("strideType", 7) == 11 && Preferences.Instance.userLoggedIn)
             {
                 //on coche directement le capteur comme correct puisque manual mode
-                Preferences.Instance.multiplayerSensorStatus = 2;
+                Preferences.Instance.multiplayerSensorStatus = Preferences.SENSOR_CHECKED;
                 GameObject.Find("Interface").GetComponent<NavigationMenuPrincipal>().OnMultiplayerSensorChecked();
             }
             else
@@ -387,7 +386,7 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
     public void OnMultiplayerSensorChecked()
     {
 
-        if (Preferences.Instance.multiplayerSensorStatus == 2)
+        if (Preferences.Instance.multiplayerSensorStatus == Preferences.SENSOR_CHECKED)
         {
             GetComponent<MenuControl>().hideSensorCheckPanel();
             Debug.Log("Before Entered nickname...");
