@@ -270,9 +270,9 @@ public class SensorManager : MonoBehaviour
         if (strideType == 8 && channel0 != null) {
             byte[] messageData = new byte[8];
             // voir Ant FE specs
-            messageData [0] = (byte)0x30;
+            messageData [0] = 0x30;
             for (int i = 1; i <= 6; i++) {
-                messageData [i] = (byte)0;
+                messageData [i] = 0;
             }
             // The trainer value is twice the clamped target. Example: default 20 plus offset 20
             // gives 40, which is sent as 80. The clamp keeps the result within 2 * max, so a max
@@ -325,7 +325,7 @@ public class SensorManager : MonoBehaviour
             Init1 ();
             ConfigureANT ();
             // Request capabilities to HUB
-            respID = device0.requestMessageAndResponse ((byte)0, (ANT_ReferenceLibrary.RequestMessageID)((byte)ANT_ReferenceLibrary.ANTMessageID.CHANNEL_ID_0x51), 5000);
+            respID = device0.requestMessageAndResponse (0, ANT_ReferenceLibrary.RequestMessageID.CHANNEL_ID_0x51, 5000);
             Debug.Log ("Debut reponse requete ID");
             for (int i = 0; i < respID.messageContents.Length; i++) {
                 Debug.Log (i.ToString () + " : " + respID.messageContents [i].ToString ());
@@ -382,7 +382,7 @@ public class SensorManager : MonoBehaviour
         numIdHR = 0;
         numIdStride = 0;
         try {
-            strideType = PlayerPrefs.GetInt ("strideType", (int)7);
+            strideType = PlayerPrefs.GetInt ("strideType", 7);
         } catch {
             strideType = 7;
         }
@@ -633,7 +633,7 @@ public class SensorManager : MonoBehaviour
             
             // The native side returns an ANSI C string pointer; a null pointer gives null, which
             // the check below skips.
-            string commentaire = (Marshal.PtrToStringAnsi (getwCommentaire ()));
+            string commentaire = Marshal.PtrToStringAnsi (getwCommentaire ());
             
             if (commentaire != null) {
                 if (!commentaire.Equals (wcommentaire)) {
@@ -670,12 +670,12 @@ public class SensorManager : MonoBehaviour
                         // Positive slopes scale between the default and the maximum resistance,
                         // and a slope of 30 gives the full range. Example: default 20, max 60,
                         // slope 15 gives 15 / 30 * 40 = 20 as the offset.
-                        newValResistance = (float)pente / 30 * (defaultMaxResitanceTrainer - defaultResitanceTrainer);
+                        newValResistance = pente / 30 * (defaultMaxResitanceTrainer - defaultResitanceTrainer);
                     } else {
                         // Negative slopes scale between the minimum and the default. Example:
                         // default 20, min 0, slope -6 gives -6 / 30 * 20 = -4 as the offset, so
                         // the target becomes 16.
-                        newValResistance = (float)pente / 30 * (defaultResitanceTrainer - defaultMinResitanceTrainer);
+                        newValResistance = pente / 30 * (defaultResitanceTrainer - defaultMinResitanceTrainer);
                     }
                     // Keeps the offset so that default + offset stays between 0 and the maximum.
                     // With default 20 and max 60, the offset stays in [-20, 40] whatever slope the
@@ -925,7 +925,7 @@ public class SensorManager : MonoBehaviour
                     // Reads a 16-bit little-endian value from bytes 5 and 6. Example: 0x2C, 0x01
                     // gives 44 + 256 = 300, which is converted to a speed in km/h and then divided
                     // by 3.6 to get m/s.
-                    int instantaneousSpeed = (int)response.getDataPayload()[5] + (int)response.getDataPayload()[6] * (int)256;
+                    int instantaneousSpeed = response.getDataPayload()[5] + response.getDataPayload()[6] * 256;
                     strideConnected = true;
                     valeurSpeed = Preferences.powerToSpeed (instantaneousSpeed) / 3.6f;
                     
@@ -934,7 +934,7 @@ public class SensorManager : MonoBehaviour
                 if (response.getDataPayload()[0] == 25 && strideType == 8) {
                 	// Only the low 4 bits of byte 6 are used, which gives a 12-bit value of at
                 	// most 4095. Example: 0xE8 and 0x13 give 232 + 3 * 256 = 1000.
-                	int frequence = (int)response.getDataPayload()[5] + (int)(response.getDataPayload()[6]& 0x0F) * (int)256;
+                	int frequence = response.getDataPayload()[5] + (response.getDataPayload()[6]& 0x0F) * 256;
                     Debug.Log("Frequence : " + frequence);
                     // Values above 3000 are treated as invalid and read as zero, so a bad frame
                     // shows a stop instead of a spike in speed.
@@ -1075,7 +1075,7 @@ public class SensorManager : MonoBehaviour
                 }
                 // The power is little-endian in bytes 6 and 7. Example: 0xFA, 0x00 gives 250,
                 // which is turned into a speed through Preferences.powerToSpeed.
-                int powerFifty = (int)(response.getDataPayload()[6] + (response.getDataPayload()[7] * 256));
+                int powerFifty = response.getDataPayload()[6] + (response.getDataPayload()[7] * 256);
 
                 // Only data page 0x10 is used, and only when the power-meter type (5) is selected;
                 // every other page is ignored.
@@ -1215,14 +1215,14 @@ public class SensorManager : MonoBehaviour
                 }
                 // Byte 4's low nibble holds the whole part of the speed and byte 5 holds 1/256ths.
                 // Example: 3 and 128 give 3.5 m/s.
-                int speedCalc = (int)(response.getDataPayload()[4]&0xF);
-                int speedFrac = (int)(response.getDataPayload()[5]);
+                int speedCalc = response.getDataPayload()[4]&0xF;
+                int speedFrac = response.getDataPayload()[5];
 
                 // Only page 0x01 carries the speed used here; the values computed above are
                 // discarded for other pages.
                 if (response.getDataPayload()[0] == 0x01 && strideType == 0) {// Speed message
                     strideConnected = true;
-                    valeurSpeed = ((float)speedCalc)+((float)speedFrac/256);
+                    valeurSpeed = speedCalc+((float)speedFrac/256);
                 }
             }
             else
@@ -1335,8 +1335,7 @@ public class SensorManager : MonoBehaviour
                     
                 }
                 // The heart rate comes from the last payload byte, so it ranges from 0 to 255.
-                int HR = (int)response.getDataPayload () [7];
-                valeurHR = HR;
+                valeurHR = response.getDataPayload () [7];
             }
             else
                 Debug.Log ("Unknown Message " + response.responseID);
@@ -1357,7 +1356,7 @@ public class SensorManager : MonoBehaviour
                 {
                     Console.Write("RESET Complete, reason: ");
 
-                    int startupMessage = (int)response.messageContents[0];
+                    int startupMessage = response.messageContents[0];
 
                     if (startupMessage == 0x00)                     // 0000 0000	// RESET_POR
                     {
@@ -1506,7 +1505,7 @@ public class SensorManager : MonoBehaviour
             else
                 numIDFEC = PlayerPrefs.GetInt("ANTFECId", 0);
             // Device number 0 matches any trainer of this type.
-            if (channel0.setChannelID((ushort)(numIDFEC), false, (byte)17, (byte)0, 500))
+            if (channel0.setChannelID((ushort)numIDFEC, false, 17, 0, 500))
             {
                 Debug.Log("Channel ID set");
             }
@@ -1527,7 +1526,7 @@ public class SensorManager : MonoBehaviour
 
             //Set Channel Period
             Debug.Log("Setting Channel Period...");
-            if (channel0.setChannelPeriod((ushort)8192, 500))
+            if (channel0.setChannelPeriod(8192, 500))
             {
                 Debug.Log("Channel Period set");
             }
@@ -1606,7 +1605,7 @@ public class SensorManager : MonoBehaviour
         {
             Debug.Log("StrideType Footpod");
 
-            if (channel0.setChannelID((ushort)numIdStride, false, (byte)124, (byte)0, 500))
+            if (channel0.setChannelID((ushort)numIdStride, false, 124, 0, 500))
             {
                 Debug.Log("Channel ID set");
             }
@@ -1626,7 +1625,7 @@ public class SensorManager : MonoBehaviour
             }
             //Set Channel Period
             Debug.Log("Setting Channel Period...");
-            if (channel0.setChannelPeriod((ushort)8134, 500))
+            if (channel0.setChannelPeriod(8134, 500))
             {
                 Debug.Log("Channel Period set");
             }
@@ -1668,7 +1667,7 @@ public class SensorManager : MonoBehaviour
            Debug.Log("Setting Channel ID...");
 
             // numIdHR is 0 after resetValues, so any heart-rate strap can pair.
-            if (channelHeartRate1.setChannelID((ushort)numIdHR, false, (byte)120, (byte)0, 500))
+            if (channelHeartRate1.setChannelID((ushort)numIdHR, false, 120, 0, 500))
             {
                Debug.Log("Channel ID set");
             }
@@ -1688,7 +1687,7 @@ public class SensorManager : MonoBehaviour
             }
             //Set Channel Period
             Debug.Log("Setting Channel Period...");
-            if (channelHeartRate1.setChannelPeriod((ushort)8070, 500))
+            if (channelHeartRate1.setChannelPeriod(8070, 500))
             {
              Debug.Log("Channel Period set");
             }
