@@ -754,13 +754,13 @@ public class SensorManager : MonoBehaviour
             {
                 // A basic status other than 0 means the channel is already assigned, so the next
                 // index is tried; the request waits up to 5 ms.
-                if ((byte)channel0.requestStatus(5).BasicStatus != 0)// CHANNEL_STATUS_UnAssigned
+                if (channel0.requestStatus(5).BasicStatus != ANT_ReferenceLibrary.BasicChannelStatusCode.UNASSIGNED_0x0)
                 {
                     USER_ANT_CHANNEL++;
                     // Channel 2 is held for the heart-rate channel (USER_ANT_CHANNEL_HeartRate1),
                     // so the search skips it and the sensor channel never collides with the
                     // heart-rate channel.
-                    if (USER_ANT_CHANNEL == 2)
+                    if (USER_ANT_CHANNEL == USER_ANT_CHANNEL_HeartRate1)
                         USER_ANT_CHANNEL++;
                     channel0 = device0.getChannel(USER_ANT_CHANNEL);
                 }
@@ -1417,7 +1417,7 @@ public class SensorManager : MonoBehaviour
                             {
                                 // Any non-zero code on a configuration command is logged, and the
                                 // handler returns.
-                                if (response.getChannelEventCode() != 0)
+                                if (response.getChannelEventCode() != ANT_ReferenceLibrary.ANTEventID.NO_EVENTS_0x00)
                                 {
                                     Debug.Log(string.Format("Error {0} configuring {1}", response.getChannelEventCode(), response.getMessageID()));
                                     return;
@@ -1431,7 +1431,7 @@ public class SensorManager : MonoBehaviour
                                     Debug.Log("Extended messages not supported in this ANT product");
                                     return;
                                 }
-                                else if (response.getChannelEventCode() != 0)
+                                else if (response.getChannelEventCode() != ANT_ReferenceLibrary.ANTEventID.NO_EVENTS_0x00)
                                 {
                                     Debug.Log(string.Format("Error {0} configuring {1}", response.getChannelEventCode(), response.getMessageID()));
                                     return;
@@ -1505,7 +1505,7 @@ public class SensorManager : MonoBehaviour
             else
                 numIDFEC = PlayerPrefs.GetInt("ANTFECId", 0);
             // Device number 0 matches any trainer of this type.
-            if (channel0.setChannelID((ushort)numIDFEC, false, 17, 0, 500))
+            if (channel0.setChannelID((ushort)numIDFEC, false, 17, USER_TRANSTYPE, 500))
             {
                 Debug.Log("Channel ID set");
             }
@@ -1515,7 +1515,7 @@ public class SensorManager : MonoBehaviour
             }
             //Set channel RF frequency
             Debug.Log("Setting Radio Frequency...");
-                    if (channel0.setChannelFreq(57, 500))
+                    if (channel0.setChannelFreq(USER_RADIOFREQ, 500))
                     {
                        Debug.Log("Radio Frequency set");
                     }
@@ -1605,7 +1605,7 @@ public class SensorManager : MonoBehaviour
         {
             Debug.Log("StrideType Footpod");
 
-            if (channel0.setChannelID((ushort)numIdStride, false, 124, 0, 500))
+            if (channel0.setChannelID((ushort)numIdStride, false, 124, USER_TRANSTYPE, 500))
             {
                 Debug.Log("Channel ID set");
             }
@@ -1615,7 +1615,7 @@ public class SensorManager : MonoBehaviour
             }
             //Set channel RF frequency
             Debug.Log("Setting Radio Frequency...");
-            if (channel0.setChannelFreq(57, 500))
+            if (channel0.setChannelFreq(USER_RADIOFREQ, 500))
             {
                 Debug.Log("Radio Frequency set");
             }
@@ -1667,7 +1667,7 @@ public class SensorManager : MonoBehaviour
            Debug.Log("Setting Channel ID...");
 
             // numIdHR is 0 after resetValues, so any heart-rate strap can pair.
-            if (channelHeartRate1.setChannelID((ushort)numIdHR, false, 120, 0, 500))
+            if (channelHeartRate1.setChannelID((ushort)numIdHR, false, 120, USER_TRANSTYPE, 500))
             {
                Debug.Log("Channel ID set");
             }
@@ -1677,7 +1677,7 @@ public class SensorManager : MonoBehaviour
             }
             //Set channel RF frequency
          Debug.Log("Setting Radio Frequency...");
-            if (channelHeartRate1.setChannelFreq(57, 500))
+            if (channelHeartRate1.setChannelFreq(USER_RADIOFREQ, 500))
             {
              Debug.Log("Radio Frequency set");
             }
