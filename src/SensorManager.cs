@@ -556,14 +556,14 @@ public class SensorManager : MonoBehaviour
             GameObject.Find ("Interface").GetComponent<MenuControl> ().majSensorCheckInfo ();
         }
         
-        GameObject jeuDoublon = GameObject.Find ("Interface");
-        if (jeuDoublon != null) {
-            jeuDoublon.GetComponent<MenuControl> ().sensorCheckType.text = strideType.ToString ();
+        GameObject interfaceObject = GameObject.Find ("Interface");
+        if (interfaceObject != null) {
+            interfaceObject.GetComponent<MenuControl> ().sensorCheckType.text = strideType.ToString ();
             if (macAdress != null) {
-                jeuDoublon.GetComponent<MenuControl> ().sensorCheckId.text =  macAdress;
+                interfaceObject.GetComponent<MenuControl> ().sensorCheckId.text =  macAdress;
             }
             
-            jeuDoublon.GetComponent<MenuControl> ().sensorCheckStatus.text = "Connected";
+            interfaceObject.GetComponent<MenuControl> ().sensorCheckStatus.text = "Connected";
         }
     }
     
@@ -610,9 +610,9 @@ public class SensorManager : MonoBehaviour
             
             // A zero or negative reading from the native side is ignored, so the last valid heart
             // rate stays on display.
-            int x = getwvaleurHR ();
-            if (x > 0) {
-                valeurHR = x;
+            int hr = getwvaleurHR ();
+            if (hr > 0) {
+                valeurHR = hr;
             }
             valeurCad = getwvaleurCad ();
             strideConnected = getwStrideConnected () == 1;
@@ -714,7 +714,7 @@ public class SensorManager : MonoBehaviour
     {
         if (speedIndicatorText != null) {
             
-            float s = 0f;
+            float vitesseAff = 0f;
             // Power-based setups show watts, converted from speed through speedToPower; every
             // other setup shows km/h.
             if (strideType == 5 || strideType == 6 || strideType == 8 || strideType == 9 || (strideType == 11 && Preferences.Instance.ridingMode) || (strideType == 1 && Preferences.Instance.ridingMode) || (strideType == 14 && Preferences.Instance.ridingMode)) {
@@ -724,13 +724,13 @@ public class SensorManager : MonoBehaviour
             } else {
                 // valeurSpeed is in m/s. Multiplying by 36 and dividing by 10 gives km/h with one
                 // decimal. Example: 2.5 m/s gives 90 / 10 = 9.
-                s = Mathf.Round (valeurSpeed * 36f) / 10f;
+                vitesseAff = Mathf.Round (valeurSpeed * 36f) / 10f;
                 // The text is cut to 4 characters so it fits in the display. Example: 123.4
                 // becomes "123.".
-                if (s.ToString ().Length > 4) {
-                    speedIndicatorText.text = s.ToString ().Substring (0, 4);
+                if (vitesseAff.ToString ().Length > 4) {
+                    speedIndicatorText.text = vitesseAff.ToString ().Substring (0, 4);
                 } else {
-                    speedIndicatorText.text = s.ToString ();
+                    speedIndicatorText.text = vitesseAff.ToString ();
                 }
             }
         }
@@ -744,11 +744,11 @@ public class SensorManager : MonoBehaviour
         device0 = new ANT_Device();
         device0.deviceResponse += new ANT_Device.dDeviceResponseHandler(DeviceResponse);    //Hook up device response function, to be called if no channel response registered.
         channel0 = device0.getChannel(USER_ANT_CHANNEL);
-        bool ok = true;
+        bool bSearchingFreeChannel = true;
         // Walks up from channel 0 until the radio reports an unassigned channel, stopping before
         // the last channel the device offers; if the status request throws, the current channel is
         // kept.
-        while (ok && USER_ANT_CHANNEL < device0.getNumChannels() - 1)
+        while (bSearchingFreeChannel && USER_ANT_CHANNEL < device0.getNumChannels() - 1)
         {
             try
             {
@@ -766,14 +766,14 @@ public class SensorManager : MonoBehaviour
                 }
                 else
                 {
-                    ok = false;
+                    bSearchingFreeChannel = false;
                    Debug.Log("ANT channel " + USER_ANT_CHANNEL.ToString() + " is free.");
                 }
             }
             catch (Exception)
             {
                 Debug.Log("Unable to know if ANT channel " + USER_ANT_CHANNEL.ToString() + " is ok...");
-                ok = false;
+                bSearchingFreeChannel = false;
             }
         }
 
@@ -925,9 +925,9 @@ public class SensorManager : MonoBehaviour
                     // Reads a 16-bit little-endian value from bytes 5 and 6. Example: 0x2C, 0x01
                     // gives 44 + 256 = 300, which is converted to a speed in km/h and then divided
                     // by 3.6 to get m/s.
-                    int instantaneousSpeed = response.getDataPayload()[5] + response.getDataPayload()[6] * 256;
+                    int instantaneousPower = response.getDataPayload()[5] + response.getDataPayload()[6] * 256;
                     strideConnected = true;
-                    valeurSpeed = Preferences.powerToSpeed (instantaneousSpeed) / 3.6f;
+                    valeurSpeed = Preferences.powerToSpeed (instantaneousPower) / 3.6f;
                     
 
                 }
@@ -1075,13 +1075,13 @@ public class SensorManager : MonoBehaviour
                 }
                 // The power is little-endian in bytes 6 and 7. Example: 0xFA, 0x00 gives 250,
                 // which is turned into a speed through Preferences.powerToSpeed.
-                int powerFifty = response.getDataPayload()[6] + (response.getDataPayload()[7] * 256);
+                int instantaneousPower = response.getDataPayload()[6] + (response.getDataPayload()[7] * 256);
 
                 // Only data page 0x10 is used, and only when the power-meter type (5) is selected;
                 // every other page is ignored.
                 if (response.getDataPayload()[0] == 0x10 && strideType == 5) {// message pour tous les capteurs de puissances
                     strideConnected = true;
-                    valeurSpeed = Preferences.powerToSpeed(powerFifty) / 3.6f; 
+                    valeurSpeed = Preferences.powerToSpeed(instantaneousPower) / 3.6f; 
                 }
             }
             else
@@ -1215,14 +1215,14 @@ public class SensorManager : MonoBehaviour
                 }
                 // Byte 4's low nibble holds the whole part of the speed and byte 5 holds 1/256ths.
                 // Example: 3 and 128 give 3.5 m/s.
-                int speedCalc = response.getDataPayload()[4]&0xF;
+                int speedInteger = response.getDataPayload()[4]&0xF;
                 int speedFrac = response.getDataPayload()[5];
 
                 // Only page 0x01 carries the speed used here; the values computed above are
                 // discarded for other pages.
                 if (response.getDataPayload()[0] == 0x01 && strideType == 0) {// Speed message
                     strideConnected = true;
-                    valeurSpeed = speedCalc+((float)speedFrac/256);
+                    valeurSpeed = speedInteger+((float)speedFrac/256);
                 }
             }
             else
