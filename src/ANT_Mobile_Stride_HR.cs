@@ -364,7 +364,7 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
 					Init1();
 					ConfigureANT();
 
-					respID = device0.requestMessageAndResponse((byte)0, ANT_ReferenceLibrary.RequestMessageID.CHANNEL_ID_0x51, 5000);
+					respID = device0.requestMessageAndResponse(0, ANT_ReferenceLibrary.RequestMessageID.CHANNEL_ID_0x51, 5000);
 					Debug.Log("Debut reponse requete ID");
 
 					Debug.Log("Fin reponse requete ID..");
@@ -587,11 +587,11 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
 					timeSinceLastResistance = 0;
 					if (mop.pente >= 0)
 					{
-						correction = ((float)mop.pente / 60.0f) * (defaultMaxResitanceTrainer - defaultResitanceTrainer);
+						correction = (mop.pente / 60.0f) * (defaultMaxResitanceTrainer - defaultResitanceTrainer);
 					}
 					else
 					{
-						correction = ((float)mop.pente / 60.0f) *  (defaultResitanceTrainer - defaultMinResitanceTrainer) ;
+						correction = (mop.pente / 60.0f) *  (defaultResitanceTrainer - defaultMinResitanceTrainer) ;
 					}
 					correction = Mathf.Clamp(correction,-defaultResitanceTrainer, defaultMaxResitanceTrainer-defaultResitanceTrainer);
 					setTrainerResistanceValue(correction);
@@ -799,7 +799,7 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
 				switch (response.getChannelEventCode())
 				{
 				case ANT_ReferenceLibrary.ANTEventID.EVENT_TX_0x03:
-					txBuffer[0] = (byte)(txBuffer[0] + 1);
+					++txBuffer[0];
 					if (bBroadcasting)
 					{
 						channel0.sendBroadcastData(txBuffer);
@@ -963,7 +963,7 @@ public void ChannelResponse(ANT_Response response)
 			case ANT_ReferenceLibrary.ANTMessageID.RESPONSE_EVENT_0x40:
 				switch (response.getChannelEventCode ()) {
 				case ANT_ReferenceLibrary.ANTEventID.EVENT_TX_0x03:
-					txBuffer [0] = (byte)(txBuffer [0] + 1);
+					++txBuffer [0];
 					if (bBroadcasting) {
 						channel0.sendBroadcastData (txBuffer);
 						if (bDisplay) {
@@ -1082,7 +1082,7 @@ public void ChannelResponse(ANT_Response response)
 				switch (response.getChannelEventCode())
 				{
 				case ANT_ReferenceLibrary.ANTEventID.EVENT_TX_0x03:
-					txBuffer[0] = (byte)(txBuffer[0] + 1);
+					++txBuffer[0];
 					if (bBroadcasting)
 					{
 						channel0.sendBroadcastData(txBuffer);
@@ -1216,7 +1216,7 @@ public void ChannelResponse(ANT_Response response)
                     switch (response.getChannelEventCode())
                     {
                         case ANT_ReferenceLibrary.ANTEventID.EVENT_TX_0x03:
-                            txBuffer[0] = (byte)(txBuffer[0] + 1);
+                            ++txBuffer[0];
                             if (bBroadcasting)
                             {
                                 channelHeartRate1.sendBroadcastData(txBuffer);
@@ -1520,7 +1520,7 @@ public void ChannelResponse(ANT_Response response)
 
         if (strideType == 8)
         {
-            if (channel0.setChannelID((ushort)numIDFEC, false, (byte)17, (byte)0, 500))
+            if (channel0.setChannelID((ushort)numIDFEC, false, 17, 0, 500))
             {
                 Debug.Log("Channel ID set");
             }
@@ -1556,7 +1556,7 @@ public void ChannelResponse(ANT_Response response)
         if (strideType == 0)
         {
             Debug.Log("StrideType Footpod");
-            if (channel0.setChannelID((ushort)numIdStride, false, (byte)124, (byte)0, 500))
+            if (channel0.setChannelID((ushort)numIdStride, false, 124, 0, 500))
             {
                 Debug.Log("Channel ID set");
             }
@@ -1597,7 +1597,7 @@ public void ChannelResponse(ANT_Response response)
 			else
 				throw new Exception("Error assigning channel");
 			Debug.Log("Setting Channel ID...");
-			if (channelHeartRate1.setChannelID((ushort)numIdHR, false, (byte)0x78, (byte)0, 500))
+			if (channelHeartRate1.setChannelID((ushort)numIdHR, false, 0x78, 0, 500))
 			{
 				Debug.Log("Channel ID set");
 			}
