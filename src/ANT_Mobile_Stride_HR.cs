@@ -745,13 +745,13 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
                 ANT_ChannelStatus stat = channel0.requestStatus(5);
                 switch (stat.BasicStatus)
                 {
-                    case 0: // unassigned use this channel
+                    case ANT_ReferenceLibrary.BasicChannelStatusCode.UNASSIGNED_0x0: // unassigned use this channel
                         bFreeChannelFound = false;
                         Debug.Log("ANT channel " + USER_ANT_CHANNEL + " is free.");
                         break;
                     default: // already in use keep going
                         USER_ANT_CHANNEL++;
-                        if (USER_ANT_CHANNEL == 2)
+                        if (USER_ANT_CHANNEL == USER_ANT_CHANNEL_HeartRate1)
                         {
                             USER_ANT_CHANNEL++;
                         }
@@ -1527,7 +1527,7 @@ public void ChannelResponse(ANT_Response response)
             else
                 throw new Exception("Error configuring Channel ID");
             Debug.Log("Setting Radio Frequency...");
-            if (channel0.setChannelFreq((byte)57, 500))
+            if (channel0.setChannelFreq(USER_RADIOFREQ, 500))
             {
                 Debug.Log("Radio Frequency set");
             }
@@ -1563,7 +1563,7 @@ public void ChannelResponse(ANT_Response response)
             else
                 throw new Exception("Error configuring Channel ID");
             Debug.Log("Setting Radio Frequency...");
-            if (channel0.setChannelFreq((byte)57, 500))
+            if (channel0.setChannelFreq(USER_RADIOFREQ, 500))
             {
                 Debug.Log("Radio Frequency set");
             }
@@ -1604,7 +1604,7 @@ public void ChannelResponse(ANT_Response response)
 			else
 				throw new Exception("Error configuring Channel ID");
 			Debug.Log("Setting Radio Frequency...");
-			if (channelHeartRate1.setChannelFreq((byte)57, 500))
+			if (channelHeartRate1.setChannelFreq(USER_RADIOFREQ, 500))
 			{
 				Debug.Log("Radio Frequency set");
 			}
