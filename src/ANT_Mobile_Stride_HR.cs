@@ -736,9 +736,9 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
 
         channel0 = device0.getChannel(USER_ANT_CHANNEL);
 
-        bool bFreeChannelFound = true;
+        bool bSearchingFreeChannel = true;
 
-        while (bFreeChannelFound == true && USER_ANT_CHANNEL < ((device0.getNumChannels() - 1)))
+        while (bSearchingFreeChannel == true && USER_ANT_CHANNEL < ((device0.getNumChannels() - 1)))
         {
             try
             {
@@ -746,7 +746,7 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
                 switch (stat.BasicStatus)
                 {
                     case ANT_ReferenceLibrary.BasicChannelStatusCode.UNASSIGNED_0x0: // unassigned use this channel
-                        bFreeChannelFound = false;
+                        bSearchingFreeChannel = false;
                         Debug.Log("ANT channel " + USER_ANT_CHANNEL + " is free.");
                         break;
                     default: // already in use keep going
@@ -762,7 +762,7 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
             catch
             {
                 Debug.Log("Unable to know if ANT channel " + USER_ANT_CHANNEL + " is ok...");
-                bFreeChannelFound = false;
+                bSearchingFreeChannel = false;
             }
         }
         if (strideType == 5)
@@ -1044,20 +1044,20 @@ public void ChannelResponse(ANT_Response response)
 						Console.Write ("Burst(" + response.getBurstSequenceNumber ().ToString ("X2") + ") Rx:(" + response.antChannel + "): ");
 					}
 
-					int valeur_temp = response.getDataPayload () [6] + response.getDataPayload () [7] * 256;
+					int instantaneousPower = response.getDataPayload () [6] + response.getDataPayload () [7] * 256;
 					if ((response.getDataPayload () [0] == 0x10) && strideType == 5) {
 						strideConnected = true;
-						valeurSpeed = Preferences.powerToSpeed (valeur_temp) / 3.6f;
+						valeurSpeed = Preferences.powerToSpeed (instantaneousPower) / 3.6f;
 						valeurCad = response.getDataPayload () [3];
 
 					}
 
 				} else {
 
-					int valeur_temp = response.getDataPayload () [6] + response.getDataPayload () [7] * 256;
+					int instantaneousPower = response.getDataPayload () [6] + response.getDataPayload () [7] * 256;
 					if ((response.getDataPayload () [0] == 0x10) && strideType == 5) {
 						strideConnected = true;
-						valeurSpeed = Preferences.powerToSpeed (valeur_temp) / 3.6f;
+						valeurSpeed = Preferences.powerToSpeed (instantaneousPower) / 3.6f;
 						valeurCad = response.getDataPayload () [3];
 					}
 
