@@ -184,7 +184,7 @@ public class VirtualPowerCalc : MonoBehaviour {
     }
     bool started;
     int oldHr;
-    int j;
+    int nbPowerSteps;
     /// <summary>
     /// Runs forever, one step per second. Nothing is computed until a positive HR arrives. After
     /// that it keeps running even if HR drops to zero.
@@ -241,7 +241,7 @@ public class VirtualPowerCalc : MonoBehaviour {
                     kd = 1;
                 }
 
-                j++;
+                nbPowerSteps++;
 
                 // Slot ihr holds the oldest sample of the current window. Before it is replaced,
                 // it moves into the previous window. So vHrOld averages the five readings before
