@@ -364,7 +364,7 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
 					Init1();
 					ConfigureANT();
 
-					respID = device0.requestMessageAndResponse((byte)0, ANT_ReferenceLibrary.RequestMessageID.CHANNEL_ID_0x51, 5000);
+					respID = device0.requestMessageAndResponse(0, ANT_ReferenceLibrary.RequestMessageID.CHANNEL_ID_0x51, 5000);
 					Debug.Log("Debut reponse requete ID");
 
 					Debug.Log("Fin reponse requete ID..");
@@ -587,11 +587,11 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
 					timeSinceLastResistance = 0;
 					if (mop.pente >= 0)
 					{
-						correction = ((float)mop.pente / 60.0f) * (defaultMaxResitanceTrainer - defaultResitanceTrainer);
+						correction = (mop.pente / 60.0f) * (defaultMaxResitanceTrainer - defaultResitanceTrainer);
 					}
 					else
 					{
-						correction = ((float)mop.pente / 60.0f) *  (defaultResitanceTrainer - defaultMinResitanceTrainer) ;
+						correction = (mop.pente / 60.0f) *  (defaultResitanceTrainer - defaultMinResitanceTrainer) ;
 					}
 					correction = Mathf.Clamp(correction,-defaultResitanceTrainer, defaultMaxResitanceTrainer-defaultResitanceTrainer);
 					setTrainerResistanceValue(correction);
@@ -736,22 +736,22 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
 
         channel0 = device0.getChannel(USER_ANT_CHANNEL);
 
-        bool bFreeChannelFound = true;
+        bool bSearchingFreeChannel = true;
 
-        while (bFreeChannelFound == true && USER_ANT_CHANNEL < ((device0.getNumChannels() - 1)))
+        while (bSearchingFreeChannel == true && USER_ANT_CHANNEL < ((device0.getNumChannels() - 1)))
         {
             try
             {
                 ANT_ChannelStatus stat = channel0.requestStatus(5);
                 switch (stat.BasicStatus)
                 {
-                    case 0: // unassigned use this channel
-                        bFreeChannelFound = false;
+                    case ANT_ReferenceLibrary.BasicChannelStatusCode.UNASSIGNED_0x0: // unassigned use this channel
+                        bSearchingFreeChannel = false;
                         Debug.Log("ANT channel " + USER_ANT_CHANNEL + " is free.");
                         break;
                     default: // already in use keep going
                         USER_ANT_CHANNEL++;
-                        if (USER_ANT_CHANNEL == 2)
+                        if (USER_ANT_CHANNEL == USER_ANT_CHANNEL_HeartRate1)
                         {
                             USER_ANT_CHANNEL++;
                         }
@@ -762,7 +762,7 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
             catch
             {
                 Debug.Log("Unable to know if ANT channel " + USER_ANT_CHANNEL + " is ok...");
-                bFreeChannelFound = false;
+                bSearchingFreeChannel = false;
             }
         }
         if (strideType == 5)
@@ -799,7 +799,7 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
 				switch (response.getChannelEventCode())
 				{
 				case ANT_ReferenceLibrary.ANTEventID.EVENT_TX_0x03:
-					txBuffer[0] = (byte)(txBuffer[0] + 1);
+					++txBuffer[0];
 					if (bBroadcasting)
 					{
 						channel0.sendBroadcastData(txBuffer);
@@ -963,7 +963,7 @@ public void ChannelResponse(ANT_Response response)
 			case ANT_ReferenceLibrary.ANTMessageID.RESPONSE_EVENT_0x40:
 				switch (response.getChannelEventCode ()) {
 				case ANT_ReferenceLibrary.ANTEventID.EVENT_TX_0x03:
-					txBuffer [0] = (byte)(txBuffer [0] + 1);
+					++txBuffer [0];
 					if (bBroadcasting) {
 						channel0.sendBroadcastData (txBuffer);
 						if (bDisplay) {
@@ -1044,20 +1044,20 @@ public void ChannelResponse(ANT_Response response)
 						Console.Write ("Burst(" + response.getBurstSequenceNumber ().ToString ("X2") + ") Rx:(" + response.antChannel + "): ");
 					}
 
-					int valeur_temp = response.getDataPayload () [6] + response.getDataPayload () [7] * 256;
+					int instantaneousPower = response.getDataPayload () [6] + response.getDataPayload () [7] * 256;
 					if ((response.getDataPayload () [0] == 0x10) && strideType == 5) {
 						strideConnected = true;
-						valeurSpeed = Preferences.powerToSpeed (valeur_temp) / 3.6f;
+						valeurSpeed = Preferences.powerToSpeed (instantaneousPower) / 3.6f;
 						valeurCad = response.getDataPayload () [3];
 
 					}
 
 				} else {
 
-					int valeur_temp = response.getDataPayload () [6] + response.getDataPayload () [7] * 256;
+					int instantaneousPower = response.getDataPayload () [6] + response.getDataPayload () [7] * 256;
 					if ((response.getDataPayload () [0] == 0x10) && strideType == 5) {
 						strideConnected = true;
-						valeurSpeed = Preferences.powerToSpeed (valeur_temp) / 3.6f;
+						valeurSpeed = Preferences.powerToSpeed (instantaneousPower) / 3.6f;
 						valeurCad = response.getDataPayload () [3];
 					}
 
@@ -1082,7 +1082,7 @@ public void ChannelResponse(ANT_Response response)
 				switch (response.getChannelEventCode())
 				{
 				case ANT_ReferenceLibrary.ANTEventID.EVENT_TX_0x03:
-					txBuffer[0] = (byte)(txBuffer[0] + 1);
+					++txBuffer[0];
 					if (bBroadcasting)
 					{
 						channel0.sendBroadcastData(txBuffer);
@@ -1216,7 +1216,7 @@ public void ChannelResponse(ANT_Response response)
                     switch (response.getChannelEventCode())
                     {
                         case ANT_ReferenceLibrary.ANTEventID.EVENT_TX_0x03:
-                            txBuffer[0] = (byte)(txBuffer[0] + 1);
+                            ++txBuffer[0];
                             if (bBroadcasting)
                             {
                                 channelHeartRate1.sendBroadcastData(txBuffer);
@@ -1520,14 +1520,14 @@ public void ChannelResponse(ANT_Response response)
 
         if (strideType == 8)
         {
-            if (channel0.setChannelID((ushort)numIDFEC, false, (byte)17, (byte)0, 500))
+            if (channel0.setChannelID((ushort)numIDFEC, false, 17, 0, 500))
             {
                 Debug.Log("Channel ID set");
             }
             else
                 throw new Exception("Error configuring Channel ID");
             Debug.Log("Setting Radio Frequency...");
-            if (channel0.setChannelFreq((byte)57, 500))
+            if (channel0.setChannelFreq(USER_RADIOFREQ, 500))
             {
                 Debug.Log("Radio Frequency set");
             }
@@ -1556,14 +1556,14 @@ public void ChannelResponse(ANT_Response response)
         if (strideType == 0)
         {
             Debug.Log("StrideType Footpod");
-            if (channel0.setChannelID((ushort)numIdStride, false, (byte)124, (byte)0, 500))
+            if (channel0.setChannelID((ushort)numIdStride, false, 124, 0, 500))
             {
                 Debug.Log("Channel ID set");
             }
             else
                 throw new Exception("Error configuring Channel ID");
             Debug.Log("Setting Radio Frequency...");
-            if (channel0.setChannelFreq((byte)57, 500))
+            if (channel0.setChannelFreq(USER_RADIOFREQ, 500))
             {
                 Debug.Log("Radio Frequency set");
             }
@@ -1597,14 +1597,14 @@ public void ChannelResponse(ANT_Response response)
 			else
 				throw new Exception("Error assigning channel");
 			Debug.Log("Setting Channel ID...");
-			if (channelHeartRate1.setChannelID((ushort)numIdHR, false, (byte)0x78, (byte)0, 500))
+			if (channelHeartRate1.setChannelID((ushort)numIdHR, false, 0x78, 0, 500))
 			{
 				Debug.Log("Channel ID set");
 			}
 			else
 				throw new Exception("Error configuring Channel ID");
 			Debug.Log("Setting Radio Frequency...");
-			if (channelHeartRate1.setChannelFreq((byte)57, 500))
+			if (channelHeartRate1.setChannelFreq(USER_RADIOFREQ, 500))
 			{
 				Debug.Log("Radio Frequency set");
 			}

@@ -270,9 +270,9 @@ public class SensorManager : MonoBehaviour
         if (strideType == 8 && channel0 != null) {
             byte[] messageData = new byte[8];
             // voir Ant FE specs
-            messageData [0] = (byte)0x30;
+            messageData [0] = 0x30;
             for (int i = 1; i <= 6; i++) {
-                messageData [i] = (byte)0;
+                messageData [i] = 0;
             }
             // The trainer value is twice the clamped target. Example: default 20 plus offset 20
             // gives 40, which is sent as 80. The clamp keeps the result within 2 * max, so a max
@@ -325,7 +325,7 @@ public class SensorManager : MonoBehaviour
             Init1 ();
             ConfigureANT ();
             // Request capabilities to HUB
-            respID = device0.requestMessageAndResponse ((byte)0, (ANT_ReferenceLibrary.RequestMessageID)((byte)ANT_ReferenceLibrary.ANTMessageID.CHANNEL_ID_0x51), 5000);
+            respID = device0.requestMessageAndResponse (0, ANT_ReferenceLibrary.RequestMessageID.CHANNEL_ID_0x51, 5000);
             Debug.Log ("Debut reponse requete ID");
             for (int i = 0; i < respID.messageContents.Length; i++) {
                 Debug.Log (i.ToString () + " : " + respID.messageContents [i].ToString ());
@@ -382,7 +382,7 @@ public class SensorManager : MonoBehaviour
         numIdHR = 0;
         numIdStride = 0;
         try {
-            strideType = PlayerPrefs.GetInt ("strideType", (int)7);
+            strideType = PlayerPrefs.GetInt ("strideType", 7);
         } catch {
             strideType = 7;
         }
@@ -556,14 +556,14 @@ public class SensorManager : MonoBehaviour
             GameObject.Find ("Interface").GetComponent<MenuControl> ().majSensorCheckInfo ();
         }
         
-        GameObject jeuDoublon = GameObject.Find ("Interface");
-        if (jeuDoublon != null) {
-            jeuDoublon.GetComponent<MenuControl> ().sensorCheckType.text = strideType.ToString ();
+        GameObject interfaceObject = GameObject.Find ("Interface");
+        if (interfaceObject != null) {
+            interfaceObject.GetComponent<MenuControl> ().sensorCheckType.text = strideType.ToString ();
             if (macAdress != null) {
-                jeuDoublon.GetComponent<MenuControl> ().sensorCheckId.text =  macAdress;
+                interfaceObject.GetComponent<MenuControl> ().sensorCheckId.text =  macAdress;
             }
             
-            jeuDoublon.GetComponent<MenuControl> ().sensorCheckStatus.text = "Connected";
+            interfaceObject.GetComponent<MenuControl> ().sensorCheckStatus.text = "Connected";
         }
     }
     
@@ -610,9 +610,9 @@ public class SensorManager : MonoBehaviour
             
             // A zero or negative reading from the native side is ignored, so the last valid heart
             // rate stays on display.
-            int x = getwvaleurHR ();
-            if (x > 0) {
-                valeurHR = x;
+            int hr = getwvaleurHR ();
+            if (hr > 0) {
+                valeurHR = hr;
             }
             valeurCad = getwvaleurCad ();
             strideConnected = getwStrideConnected () == 1;
@@ -633,7 +633,7 @@ public class SensorManager : MonoBehaviour
             
             // The native side returns an ANSI C string pointer; a null pointer gives null, which
             // the check below skips.
-            string commentaire = (Marshal.PtrToStringAnsi (getwCommentaire ()));
+            string commentaire = Marshal.PtrToStringAnsi (getwCommentaire ());
             
             if (commentaire != null) {
                 if (!commentaire.Equals (wcommentaire)) {
@@ -670,12 +670,12 @@ public class SensorManager : MonoBehaviour
                         // Positive slopes scale between the default and the maximum resistance,
                         // and a slope of 30 gives the full range. Example: default 20, max 60,
                         // slope 15 gives 15 / 30 * 40 = 20 as the offset.
-                        newValResistance = (float)pente / 30 * (defaultMaxResitanceTrainer - defaultResitanceTrainer);
+                        newValResistance = pente / 30 * (defaultMaxResitanceTrainer - defaultResitanceTrainer);
                     } else {
                         // Negative slopes scale between the minimum and the default. Example:
                         // default 20, min 0, slope -6 gives -6 / 30 * 20 = -4 as the offset, so
                         // the target becomes 16.
-                        newValResistance = (float)pente / 30 * (defaultResitanceTrainer - defaultMinResitanceTrainer);
+                        newValResistance = pente / 30 * (defaultResitanceTrainer - defaultMinResitanceTrainer);
                     }
                     // Keeps the offset so that default + offset stays between 0 and the maximum.
                     // With default 20 and max 60, the offset stays in [-20, 40] whatever slope the
@@ -714,7 +714,7 @@ public class SensorManager : MonoBehaviour
     {
         if (speedIndicatorText != null) {
             
-            float s = 0f;
+            float vitesseAff = 0f;
             // Power-based setups show watts, converted from speed through speedToPower; every
             // other setup shows km/h.
             if (strideType == 5 || strideType == 6 || strideType == 8 || strideType == 9 || (strideType == 11 && Preferences.Instance.ridingMode) || (strideType == 1 && Preferences.Instance.ridingMode) || (strideType == 14 && Preferences.Instance.ridingMode)) {
@@ -724,13 +724,13 @@ public class SensorManager : MonoBehaviour
             } else {
                 // valeurSpeed is in m/s. Multiplying by 36 and dividing by 10 gives km/h with one
                 // decimal. Example: 2.5 m/s gives 90 / 10 = 9.
-                s = Mathf.Round (valeurSpeed * 36f) / 10f;
+                vitesseAff = Mathf.Round (valeurSpeed * 36f) / 10f;
                 // The text is cut to 4 characters so it fits in the display. Example: 123.4
                 // becomes "123.".
-                if (s.ToString ().Length > 4) {
-                    speedIndicatorText.text = s.ToString ().Substring (0, 4);
+                if (vitesseAff.ToString ().Length > 4) {
+                    speedIndicatorText.text = vitesseAff.ToString ().Substring (0, 4);
                 } else {
-                    speedIndicatorText.text = s.ToString ();
+                    speedIndicatorText.text = vitesseAff.ToString ();
                 }
             }
         }
@@ -744,36 +744,36 @@ public class SensorManager : MonoBehaviour
         device0 = new ANT_Device();
         device0.deviceResponse += new ANT_Device.dDeviceResponseHandler(DeviceResponse);    //Hook up device response function, to be called if no channel response registered.
         channel0 = device0.getChannel(USER_ANT_CHANNEL);
-        bool ok = true;
+        bool bSearchingFreeChannel = true;
         // Walks up from channel 0 until the radio reports an unassigned channel, stopping before
         // the last channel the device offers; if the status request throws, the current channel is
         // kept.
-        while (ok && USER_ANT_CHANNEL < device0.getNumChannels() - 1)
+        while (bSearchingFreeChannel && USER_ANT_CHANNEL < device0.getNumChannels() - 1)
         {
             try
             {
                 // A basic status other than 0 means the channel is already assigned, so the next
                 // index is tried; the request waits up to 5 ms.
-                if ((byte)channel0.requestStatus(5).BasicStatus != 0)// CHANNEL_STATUS_UnAssigned
+                if (channel0.requestStatus(5).BasicStatus != ANT_ReferenceLibrary.BasicChannelStatusCode.UNASSIGNED_0x0)
                 {
                     USER_ANT_CHANNEL++;
                     // Channel 2 is held for the heart-rate channel (USER_ANT_CHANNEL_HeartRate1),
                     // so the search skips it and the sensor channel never collides with the
                     // heart-rate channel.
-                    if (USER_ANT_CHANNEL == 2)
+                    if (USER_ANT_CHANNEL == USER_ANT_CHANNEL_HeartRate1)
                         USER_ANT_CHANNEL++;
                     channel0 = device0.getChannel(USER_ANT_CHANNEL);
                 }
                 else
                 {
-                    ok = false;
+                    bSearchingFreeChannel = false;
                    Debug.Log("ANT channel " + USER_ANT_CHANNEL.ToString() + " is free.");
                 }
             }
             catch (Exception)
             {
                 Debug.Log("Unable to know if ANT channel " + USER_ANT_CHANNEL.ToString() + " is ok...");
-                ok = false;
+                bSearchingFreeChannel = false;
             }
         }
 
@@ -925,16 +925,16 @@ public class SensorManager : MonoBehaviour
                     // Reads a 16-bit little-endian value from bytes 5 and 6. Example: 0x2C, 0x01
                     // gives 44 + 256 = 300, which is converted to a speed in km/h and then divided
                     // by 3.6 to get m/s.
-                    int instantaneousSpeed = (int)response.getDataPayload()[5] + (int)response.getDataPayload()[6] * (int)256;
+                    int instantaneousPower = response.getDataPayload()[5] + response.getDataPayload()[6] * 256;
                     strideConnected = true;
-                    valeurSpeed = Preferences.powerToSpeed (instantaneousSpeed) / 3.6f;
+                    valeurSpeed = Preferences.powerToSpeed (instantaneousPower) / 3.6f;
                     
 
                 }
                 if (response.getDataPayload()[0] == 25 && strideType == 8) {
                 	// Only the low 4 bits of byte 6 are used, which gives a 12-bit value of at
                 	// most 4095. Example: 0xE8 and 0x13 give 232 + 3 * 256 = 1000.
-                	int frequence = (int)response.getDataPayload()[5] + (int)(response.getDataPayload()[6]& 0x0F) * (int)256;
+                	int frequence = response.getDataPayload()[5] + (response.getDataPayload()[6]& 0x0F) * 256;
                     Debug.Log("Frequence : " + frequence);
                     // Values above 3000 are treated as invalid and read as zero, so a bad frame
                     // shows a stop instead of a spike in speed.
@@ -1075,13 +1075,13 @@ public class SensorManager : MonoBehaviour
                 }
                 // The power is little-endian in bytes 6 and 7. Example: 0xFA, 0x00 gives 250,
                 // which is turned into a speed through Preferences.powerToSpeed.
-                int powerFifty = (int)(response.getDataPayload()[6] + (response.getDataPayload()[7] * 256));
+                int instantaneousPower = response.getDataPayload()[6] + (response.getDataPayload()[7] * 256);
 
                 // Only data page 0x10 is used, and only when the power-meter type (5) is selected;
                 // every other page is ignored.
                 if (response.getDataPayload()[0] == 0x10 && strideType == 5) {// message pour tous les capteurs de puissances
                     strideConnected = true;
-                    valeurSpeed = Preferences.powerToSpeed(powerFifty) / 3.6f; 
+                    valeurSpeed = Preferences.powerToSpeed(instantaneousPower) / 3.6f; 
                 }
             }
             else
@@ -1215,14 +1215,14 @@ public class SensorManager : MonoBehaviour
                 }
                 // Byte 4's low nibble holds the whole part of the speed and byte 5 holds 1/256ths.
                 // Example: 3 and 128 give 3.5 m/s.
-                int speedCalc = (int)(response.getDataPayload()[4]&0xF);
-                int speedFrac = (int)(response.getDataPayload()[5]);
+                int speedInteger = response.getDataPayload()[4]&0xF;
+                int speedFrac = response.getDataPayload()[5];
 
                 // Only page 0x01 carries the speed used here; the values computed above are
                 // discarded for other pages.
                 if (response.getDataPayload()[0] == 0x01 && strideType == 0) {// Speed message
                     strideConnected = true;
-                    valeurSpeed = ((float)speedCalc)+((float)speedFrac/256);
+                    valeurSpeed = speedInteger+((float)speedFrac/256);
                 }
             }
             else
@@ -1335,8 +1335,7 @@ public class SensorManager : MonoBehaviour
                     
                 }
                 // The heart rate comes from the last payload byte, so it ranges from 0 to 255.
-                int HR = (int)response.getDataPayload () [7];
-                valeurHR = HR;
+                valeurHR = response.getDataPayload () [7];
             }
             else
                 Debug.Log ("Unknown Message " + response.responseID);
@@ -1357,7 +1356,7 @@ public class SensorManager : MonoBehaviour
                 {
                     Console.Write("RESET Complete, reason: ");
 
-                    int startupMessage = (int)response.messageContents[0];
+                    int startupMessage = response.messageContents[0];
 
                     if (startupMessage == 0x00)                     // 0000 0000	// RESET_POR
                     {
@@ -1418,7 +1417,7 @@ public class SensorManager : MonoBehaviour
                             {
                                 // Any non-zero code on a configuration command is logged, and the
                                 // handler returns.
-                                if (response.getChannelEventCode() != 0)
+                                if (response.getChannelEventCode() != ANT_ReferenceLibrary.ANTEventID.NO_EVENTS_0x00)
                                 {
                                     Debug.Log(string.Format("Error {0} configuring {1}", response.getChannelEventCode(), response.getMessageID()));
                                     return;
@@ -1432,7 +1431,7 @@ public class SensorManager : MonoBehaviour
                                     Debug.Log("Extended messages not supported in this ANT product");
                                     return;
                                 }
-                                else if (response.getChannelEventCode() != 0)
+                                else if (response.getChannelEventCode() != ANT_ReferenceLibrary.ANTEventID.NO_EVENTS_0x00)
                                 {
                                     Debug.Log(string.Format("Error {0} configuring {1}", response.getChannelEventCode(), response.getMessageID()));
                                     return;
@@ -1506,7 +1505,7 @@ public class SensorManager : MonoBehaviour
             else
                 numIDFEC = PlayerPrefs.GetInt("ANTFECId", 0);
             // Device number 0 matches any trainer of this type.
-            if (channel0.setChannelID((ushort)(numIDFEC), false, (byte)17, (byte)0, 500))
+            if (channel0.setChannelID((ushort)numIDFEC, false, 17, USER_TRANSTYPE, 500))
             {
                 Debug.Log("Channel ID set");
             }
@@ -1516,7 +1515,7 @@ public class SensorManager : MonoBehaviour
             }
             //Set channel RF frequency
             Debug.Log("Setting Radio Frequency...");
-                    if (channel0.setChannelFreq(57, 500))
+                    if (channel0.setChannelFreq(USER_RADIOFREQ, 500))
                     {
                        Debug.Log("Radio Frequency set");
                     }
@@ -1527,7 +1526,7 @@ public class SensorManager : MonoBehaviour
 
             //Set Channel Period
             Debug.Log("Setting Channel Period...");
-            if (channel0.setChannelPeriod((ushort)8192, 500))
+            if (channel0.setChannelPeriod(8192, 500))
             {
                 Debug.Log("Channel Period set");
             }
@@ -1606,7 +1605,7 @@ public class SensorManager : MonoBehaviour
         {
             Debug.Log("StrideType Footpod");
 
-            if (channel0.setChannelID((ushort)numIdStride, false, (byte)124, (byte)0, 500))
+            if (channel0.setChannelID((ushort)numIdStride, false, 124, USER_TRANSTYPE, 500))
             {
                 Debug.Log("Channel ID set");
             }
@@ -1616,7 +1615,7 @@ public class SensorManager : MonoBehaviour
             }
             //Set channel RF frequency
             Debug.Log("Setting Radio Frequency...");
-            if (channel0.setChannelFreq(57, 500))
+            if (channel0.setChannelFreq(USER_RADIOFREQ, 500))
             {
                 Debug.Log("Radio Frequency set");
             }
@@ -1626,7 +1625,7 @@ public class SensorManager : MonoBehaviour
             }
             //Set Channel Period
             Debug.Log("Setting Channel Period...");
-            if (channel0.setChannelPeriod((ushort)8134, 500))
+            if (channel0.setChannelPeriod(8134, 500))
             {
                 Debug.Log("Channel Period set");
             }
@@ -1668,7 +1667,7 @@ public class SensorManager : MonoBehaviour
            Debug.Log("Setting Channel ID...");
 
             // numIdHR is 0 after resetValues, so any heart-rate strap can pair.
-            if (channelHeartRate1.setChannelID((ushort)numIdHR, false, (byte)120, (byte)0, 500))
+            if (channelHeartRate1.setChannelID((ushort)numIdHR, false, 120, USER_TRANSTYPE, 500))
             {
                Debug.Log("Channel ID set");
             }
@@ -1678,7 +1677,7 @@ public class SensorManager : MonoBehaviour
             }
             //Set channel RF frequency
          Debug.Log("Setting Radio Frequency...");
-            if (channelHeartRate1.setChannelFreq(57, 500))
+            if (channelHeartRate1.setChannelFreq(USER_RADIOFREQ, 500))
             {
              Debug.Log("Radio Frequency set");
             }
@@ -1688,7 +1687,7 @@ public class SensorManager : MonoBehaviour
             }
             //Set Channel Period
             Debug.Log("Setting Channel Period...");
-            if (channelHeartRate1.setChannelPeriod((ushort)8070, 500))
+            if (channelHeartRate1.setChannelPeriod(8070, 500))
             {
              Debug.Log("Channel Period set");
             }
