@@ -636,17 +636,17 @@ public void showRun1hPanel()
     {
         // float.Parse throws if the field holds text that is not a number, which applies to every
         // step and save method here.
-        float temp = float.Parse(Run1hInputField.text) + 0.1f;
-        Run1hInputField.text = temp.ToString();
+        float run1hSpeed = float.Parse(Run1hInputField.text) + 0.1f;
+        Run1hInputField.text = run1hSpeed.ToString();
     }
 
     public void dicreaseRun1h()
     {
-        float temp = float.Parse(Run1hInputField.text) - 0.1f;
+        float run1hSpeed = float.Parse(Run1hInputField.text) - 0.1f;
         // A step down that would reach zero or below is ignored, so the value stays positive.
-        if (temp > 0)
+        if (run1hSpeed > 0)
         {
-            Run1hInputField.text = temp.ToString();
+            Run1hInputField.text = run1hSpeed.ToString();
         }
     }
 
@@ -665,17 +665,17 @@ public void showRun1hPanel()
 
     public void increaseFTP()
     {
-        float temp = float.Parse(FTPInputField.text) + 10;
-        FTPInputField.text = temp.ToString();
+        float ftp = float.Parse(FTPInputField.text) + 10;
+        FTPInputField.text = ftp.ToString();
     }
 
     public void dicreaseFTP()
     {
         // Same rule as the run value: a step of 10 that would reach zero or below is ignored.
-        float temp = float.Parse(FTPInputField.text) - 10;
-        if (temp > 0)
+        float ftp = float.Parse(FTPInputField.text) - 10;
+        if (ftp > 0)
         {
-            FTPInputField.text = temp.ToString();
+            FTPInputField.text = ftp.ToString();
         }
     }
 
@@ -775,15 +775,15 @@ public void showRun1hPanel()
     {
         // Levels run from 1 to 20. Outside that range the stored level stays unchanged. A hint is
         // shown only when the value falls inside the range and the check still refuses it.
-        int temp = PlayerPrefs.GetInt("AILevel", 6)+1;
-        if (checkAISpeed(temp))
+        int aiLevel = PlayerPrefs.GetInt("AILevel", 6)+1;
+        if (checkAISpeed(aiLevel))
         {
-            aiSpeedText.text = temp.ToString();
-            PlayerPrefs.SetInt("AILevel", temp);
+            aiSpeedText.text = aiLevel.ToString();
+            PlayerPrefs.SetInt("AILevel", aiLevel);
         }
         else
         {
-            if (temp <= 20)
+            if (aiLevel <= 20)
             {
                 afficherInGameInfo("You need to increase your Fitness Level in order to set a higher AI speed value.");
             }
@@ -794,11 +794,11 @@ public void showRun1hPanel()
     public void dicreaseAISPeed()
     {
         Debug.Log("dicrease AI speed");
-        int temp = PlayerPrefs.GetInt("AILevel", 6)-1;
-        if (checkAISpeed(temp))
+        int aiLevel = PlayerPrefs.GetInt("AILevel", 6)-1;
+        if (checkAISpeed(aiLevel))
         {
-            aiSpeedText.text = temp.ToString();
-            PlayerPrefs.SetInt("AILevel", temp);
+            aiSpeedText.text = aiLevel.ToString();
+            PlayerPrefs.SetInt("AILevel", aiLevel);
         }
     }
 
@@ -809,18 +809,18 @@ public void showRun1hPanel()
     /// </summary>
     public void setAISpeed()
     {
-        int temp = PlayerPrefs.GetInt("AILevel", 6);
-        if (checkAISpeed(temp))
+        int aiLevel = PlayerPrefs.GetInt("AILevel", 6);
+        if (checkAISpeed(aiLevel))
         {
             AISpeedModifier[] tabAISpeedModifier = FindObjectsOfType<AISpeedModifier>();
 
             foreach (AISpeedModifier aim in tabAISpeedModifier)
             {
-                aim.ailevel = temp;
+                aim.ailevel = aiLevel;
                 aim.updatekSpeed();
             }
         }
-        aiSpeedText.text = temp.ToString();
+        aiSpeedText.text = aiLevel.ToString();
     }
 
     public void uploadOnStravaWithoutAuthorization()
