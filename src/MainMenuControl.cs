@@ -311,16 +311,16 @@ public class MainMenuControl : MonoBehaviour
             {
                 manualSpeedButtons.SetActive(false);
             }
-            GameObject plus = GameObject.Find("AISpeedButton-");
-            GameObject moins = GameObject.Find("AISpeedlButton+");
-            if (plus != null)
-            {
-
-                plus.SetActive(false);
-            }
+            GameObject moins = GameObject.Find("AISpeedButton-");
+            GameObject plus = GameObject.Find("AISpeedlButton+");
             if (moins != null)
             {
+
                 moins.SetActive(false);
+            }
+            if (plus != null)
+            {
+                plus.SetActive(false);
             }
         }
     }
