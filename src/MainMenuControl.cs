@@ -200,8 +200,8 @@ public class MainMenuControl : MonoBehaviour
         // before the warning panel appears. It shows only if a Player exists and its stride sensor
         // is still not connected.
         yield return new WaitForSecondsRealtime(59f);
-        GameObject p1 = GameObject.FindWithTag("Player");
-        if (p1 != null && p1.GetComponent<ANT_Mobile_Stride_HR>().strideConnected == false)
+        GameObject player = GameObject.FindWithTag("Player");
+        if (player != null && player.GetComponent<ANT_Mobile_Stride_HR>().strideConnected == false)
         {
 
             shownoSensorPanel();
@@ -456,11 +456,11 @@ public class MainMenuControl : MonoBehaviour
             isShowingCreateUserPanel = false;
             ToggleCreateUserPanel();
             // Clears the account creation fields so the next opening starts empty.
-            PlayerInGameManager pg = GetComponent<PlayerInGameManager>();
-            pg.nameCreationIF.text = "";
-            pg.firstNameCreationIF.text = "";
-            pg.mailCreationIF.text = "";
-            pg.pseudoCreationIF.text = "";
+            PlayerInGameManager inGameManager = GetComponent<PlayerInGameManager>();
+            inGameManager.nameCreationIF.text = "";
+            inGameManager.firstNameCreationIF.text = "";
+            inGameManager.mailCreationIF.text = "";
+            inGameManager.pseudoCreationIF.text = "";
         }
     }
     public void ToggleCreateUserPanel()
@@ -655,10 +655,10 @@ public void showRun1hPanel()
         // The field holds a speed that is divided by 3.6 before it is turned into power. The same
         // power is saved and passed to the training indicator, so both stay in agreement.
         PlayerPrefs.SetFloat("FTPValue", Preferences.speedToPower(float.Parse(Run1hInputField.text)/3.6f));
-        TrainingIndicator ti = GetComponentInChildren<TrainingIndicator>();
-        if (ti != null)
+        TrainingIndicator trainingIndicator = GetComponentInChildren<TrainingIndicator>();
+        if (trainingIndicator != null)
         {
-            ti.updateFTP(Preferences.speedToPower(float.Parse(Run1hInputField.text)/3.6f));
+            trainingIndicator.updateFTP(Preferences.speedToPower(float.Parse(Run1hInputField.text)/3.6f));
         }
         hideRun1hPanel();
     }
@@ -682,10 +682,10 @@ public void showRun1hPanel()
     public void saveFTP()
     {
         PlayerPrefs.SetFloat("FTPValue", float.Parse(FTPInputField.text));
-        TrainingIndicator ti = GetComponentInChildren<TrainingIndicator>();
-        if (ti != null)
+        TrainingIndicator trainingIndicator = GetComponentInChildren<TrainingIndicator>();
+        if (trainingIndicator != null)
         {
-            ti.updateFTP(float.Parse(FTPInputField.text));
+            trainingIndicator.updateFTP(float.Parse(FTPInputField.text));
         }
         hideFTPPanel();
     }
@@ -814,10 +814,10 @@ public void showRun1hPanel()
         {
             AISpeedModifier[] tabAISpeedModifier = FindObjectsOfType<AISpeedModifier>();
 
-            foreach (AISpeedModifier aim in tabAISpeedModifier)
+            foreach (AISpeedModifier modifier in tabAISpeedModifier)
             {
-                aim.ailevel = aiLevel;
-                aim.updatekSpeed();
+                modifier.ailevel = aiLevel;
+                modifier.updatekSpeed();
             }
         }
         aiSpeedText.text = aiLevel.ToString();
@@ -1031,8 +1031,8 @@ public void showRun1hPanel()
     {
         if (!estSurAndroidTV())
         {
-            int n = GameObject.Find("Parametres").GetComponent<Niveau>().numero;
-            Application.OpenURL("https://scores.example/best-scores?level=" + n.ToString());
+            int levelNumber = GameObject.Find("Parametres").GetComponent<Niveau>().numero;
+            Application.OpenURL("https://scores.example/best-scores?level=" + levelNumber.ToString());
         }
     }
 
