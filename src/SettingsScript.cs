@@ -631,10 +631,10 @@ public class SettingsScript : MonoBehaviour
     /// </summary>
     public void Sauvegarder()
     {
-        MenuControl MC = GameObject.Find("Interface").GetComponent<MenuControl>();
-        StartCoroutine(MC.selectSelectable(MC.mainMenuSelectedButton));
+        MenuControl menuControl = GameObject.Find("Interface").GetComponent<MenuControl>();
+        StartCoroutine(menuControl.selectSelectable(menuControl.mainMenuSelectedButton));
         SauvegarderSansPanel();
-        MC.hideToggleSettingsPanel();
+        menuControl.hideToggleSettingsPanel();
     }
 
     /// <summary>
@@ -710,15 +710,15 @@ public class SettingsScript : MonoBehaviour
 
 
 
-    private void setOk(Text tt)
+    private void setOk(Text statusText)
     {
-        tt.text = "OK";
-        tt.color = Color.green;
+        statusText.text = "OK";
+        statusText.color = Color.green;
     }
-    private void setNotInstalled(Text tt)
+    private void setNotInstalled(Text statusText)
     {
-        tt.text = "Not installed";
-        tt.color = Color.red;
+        statusText.text = "Not installed";
+        statusText.color = Color.red;
     }
 
     public void updateANTStatus()
