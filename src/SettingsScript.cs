@@ -978,9 +978,7 @@ public class SettingsScript : MonoBehaviour
 
         // Reads the dropdown back rather than strideType, so the shown value is the one the
         // control actually accepted.
-        int stridetype = strideTypeDropDown.value;
-
-        switch (stridetype)
+        switch (strideTypeDropDown.value)
         {
 
 
