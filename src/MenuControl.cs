@@ -1313,8 +1313,7 @@ public class MenuControl : MonoBehaviour {
 
     public void setPlayerLockedInfo()
     {
-        string s = "This player is locked, if you want to unlock it, look on www.studio.example how to do it...";
-        setInfo(s);
+        setInfo("This player is locked, if you want to unlock it, look on www.studio.example how to do it...");
     }
 
     /// <summary>
@@ -1338,8 +1337,7 @@ public class MenuControl : MonoBehaviour {
 
     public void setItemLockedInfo()
     {
-        string s = "Item is locked, if you want to unlock it, you need to purchase full licence on the Google Play Store...";
-        setInfo(s);
+        setInfo("Item is locked, if you want to unlock it, you need to purchase full licence on the Google Play Store...");
     }
 
     /// <summary>
