@@ -200,8 +200,8 @@ public class MainMenuControl : MonoBehaviour
         // before the warning panel appears. It shows only if a Player exists and its stride sensor
         // is still not connected.
         yield return new WaitForSecondsRealtime(59f);
-        GameObject p1 = GameObject.FindWithTag("Player");
-        if (p1 != null && p1.GetComponent<ANT_Mobile_Stride_HR>().strideConnected == false)
+        GameObject player = GameObject.FindWithTag("Player");
+        if (player != null && player.GetComponent<ANT_Mobile_Stride_HR>().strideConnected == false)
         {
 
             shownoSensorPanel();
@@ -311,16 +311,16 @@ public class MainMenuControl : MonoBehaviour
             {
                 manualSpeedButtons.SetActive(false);
             }
-            GameObject plus = GameObject.Find("AISpeedButton-");
-            GameObject moins = GameObject.Find("AISpeedlButton+");
-            if (plus != null)
-            {
-
-                plus.SetActive(false);
-            }
+            GameObject moins = GameObject.Find("AISpeedButton-");
+            GameObject plus = GameObject.Find("AISpeedlButton+");
             if (moins != null)
             {
+
                 moins.SetActive(false);
+            }
+            if (plus != null)
+            {
+                plus.SetActive(false);
             }
         }
     }
@@ -456,11 +456,11 @@ public class MainMenuControl : MonoBehaviour
             isShowingCreateUserPanel = false;
             ToggleCreateUserPanel();
             // Clears the account creation fields so the next opening starts empty.
-            PlayerInGameManager pg = GetComponent<PlayerInGameManager>();
-            pg.nameCreationIF.text = "";
-            pg.firstNameCreationIF.text = "";
-            pg.mailCreationIF.text = "";
-            pg.pseudoCreationIF.text = "";
+            PlayerInGameManager inGameManager = GetComponent<PlayerInGameManager>();
+            inGameManager.nameCreationIF.text = "";
+            inGameManager.firstNameCreationIF.text = "";
+            inGameManager.mailCreationIF.text = "";
+            inGameManager.pseudoCreationIF.text = "";
         }
     }
     public void ToggleCreateUserPanel()
@@ -636,17 +636,17 @@ public void showRun1hPanel()
     {
         // float.Parse throws if the field holds text that is not a number, which applies to every
         // step and save method here.
-        float temp = float.Parse(Run1hInputField.text) + 0.1f;
-        Run1hInputField.text = temp.ToString();
+        float run1hSpeed = float.Parse(Run1hInputField.text) + 0.1f;
+        Run1hInputField.text = run1hSpeed.ToString();
     }
 
     public void dicreaseRun1h()
     {
-        float temp = float.Parse(Run1hInputField.text) - 0.1f;
+        float run1hSpeed = float.Parse(Run1hInputField.text) - 0.1f;
         // A step down that would reach zero or below is ignored, so the value stays positive.
-        if (temp > 0)
+        if (run1hSpeed > 0)
         {
-            Run1hInputField.text = temp.ToString();
+            Run1hInputField.text = run1hSpeed.ToString();
         }
     }
 
@@ -655,37 +655,37 @@ public void showRun1hPanel()
         // The field holds a speed that is divided by 3.6 before it is turned into power. The same
         // power is saved and passed to the training indicator, so both stay in agreement.
         PlayerPrefs.SetFloat("FTPValue", Preferences.speedToPower(float.Parse(Run1hInputField.text)/3.6f));
-        TrainingIndicator ti = GetComponentInChildren<TrainingIndicator>();
-        if (ti != null)
+        TrainingIndicator trainingIndicator = GetComponentInChildren<TrainingIndicator>();
+        if (trainingIndicator != null)
         {
-            ti.updateFTP(Preferences.speedToPower(float.Parse(Run1hInputField.text)/3.6f));
+            trainingIndicator.updateFTP(Preferences.speedToPower(float.Parse(Run1hInputField.text)/3.6f));
         }
         hideRun1hPanel();
     }
 
     public void increaseFTP()
     {
-        float temp = float.Parse(FTPInputField.text) + 10;
-        FTPInputField.text = temp.ToString();
+        float ftp = float.Parse(FTPInputField.text) + 10;
+        FTPInputField.text = ftp.ToString();
     }
 
     public void dicreaseFTP()
     {
         // Same rule as the run value: a step of 10 that would reach zero or below is ignored.
-        float temp = float.Parse(FTPInputField.text) - 10;
-        if (temp > 0)
+        float ftp = float.Parse(FTPInputField.text) - 10;
+        if (ftp > 0)
         {
-            FTPInputField.text = temp.ToString();
+            FTPInputField.text = ftp.ToString();
         }
     }
 
     public void saveFTP()
     {
         PlayerPrefs.SetFloat("FTPValue", float.Parse(FTPInputField.text));
-        TrainingIndicator ti = GetComponentInChildren<TrainingIndicator>();
-        if (ti != null)
+        TrainingIndicator trainingIndicator = GetComponentInChildren<TrainingIndicator>();
+        if (trainingIndicator != null)
         {
-            ti.updateFTP(float.Parse(FTPInputField.text));
+            trainingIndicator.updateFTP(float.Parse(FTPInputField.text));
         }
         hideFTPPanel();
     }
@@ -775,15 +775,15 @@ public void showRun1hPanel()
     {
         // Levels run from 1 to 20. Outside that range the stored level stays unchanged. A hint is
         // shown only when the value falls inside the range and the check still refuses it.
-        int temp = PlayerPrefs.GetInt("AILevel", 6)+1;
-        if (checkAISpeed(temp))
+        int aiLevel = PlayerPrefs.GetInt("AILevel", 6)+1;
+        if (checkAISpeed(aiLevel))
         {
-            aiSpeedText.text = temp.ToString();
-            PlayerPrefs.SetInt("AILevel", temp);
+            aiSpeedText.text = aiLevel.ToString();
+            PlayerPrefs.SetInt("AILevel", aiLevel);
         }
         else
         {
-            if (temp <= 20)
+            if (aiLevel <= 20)
             {
                 afficherInGameInfo("You need to increase your Fitness Level in order to set a higher AI speed value.");
             }
@@ -794,11 +794,11 @@ public void showRun1hPanel()
     public void dicreaseAISPeed()
     {
         Debug.Log("dicrease AI speed");
-        int temp = PlayerPrefs.GetInt("AILevel", 6)-1;
-        if (checkAISpeed(temp))
+        int aiLevel = PlayerPrefs.GetInt("AILevel", 6)-1;
+        if (checkAISpeed(aiLevel))
         {
-            aiSpeedText.text = temp.ToString();
-            PlayerPrefs.SetInt("AILevel", temp);
+            aiSpeedText.text = aiLevel.ToString();
+            PlayerPrefs.SetInt("AILevel", aiLevel);
         }
     }
 
@@ -809,18 +809,18 @@ public void showRun1hPanel()
     /// </summary>
     public void setAISpeed()
     {
-        int temp = PlayerPrefs.GetInt("AILevel", 6);
-        if (checkAISpeed(temp))
+        int aiLevel = PlayerPrefs.GetInt("AILevel", 6);
+        if (checkAISpeed(aiLevel))
         {
             AISpeedModifier[] tabAISpeedModifier = FindObjectsOfType<AISpeedModifier>();
 
-            foreach (AISpeedModifier aim in tabAISpeedModifier)
+            foreach (AISpeedModifier modifier in tabAISpeedModifier)
             {
-                aim.ailevel = temp;
-                aim.updatekSpeed();
+                modifier.ailevel = aiLevel;
+                modifier.updatekSpeed();
             }
         }
-        aiSpeedText.text = temp.ToString();
+        aiSpeedText.text = aiLevel.ToString();
     }
 
     public void uploadOnStravaWithoutAuthorization()
@@ -1031,8 +1031,8 @@ public void showRun1hPanel()
     {
         if (!estSurAndroidTV())
         {
-            int n = GameObject.Find("Parametres").GetComponent<Niveau>().numero;
-            Application.OpenURL("https://scores.example/best-scores?level=" + n.ToString());
+            int levelNumber = GameObject.Find("Parametres").GetComponent<Niveau>().numero;
+            Application.OpenURL("https://scores.example/best-scores?level=" + levelNumber.ToString());
         }
     }
 
