@@ -91,9 +91,9 @@ public class PUNMultiplayerManager : Photon.PunBehaviour {
 	}
 
 	[PunRPC]
-	public void instanciePetard(Vector3 vec, string creat, int id, Quaternion rot){
-		GameObject petard = GameObject.Instantiate (Resources.Load<GameObject> ("Petard"), vec, rot);
-		petard.GetComponent<Petard> ().createur = creat;
+	public void instanciePetard(Vector3 position, string createur, int id, Quaternion rotation){
+		GameObject petard = GameObject.Instantiate (Resources.Load<GameObject> ("Petard"), position, rotation);
+		petard.GetComponent<Petard> ().createur = createur;
 		// Every client gives the firecracker the same view ID so later RPCs on it reach all
 		// copies.
 		petard.GetComponent<PhotonView> ().viewID = id;
@@ -175,7 +175,7 @@ public class PUNMultiplayerManager : Photon.PunBehaviour {
 			_niv = GameObject.Find ("Parametres").GetComponent<Niveau> ();
 		}
 		// The spawn slot selects the waypoint track and its first target is the start point.
-		Transform spawnPos = _niv.waypoints [spawnNum].targets [0];
+		Transform startPoint = _niv.waypoints [spawnNum].targets [0];
 		int decalageMonture = 0;
 		if (Preferences.Instance.ridingMode) {
 			decalageMonture = Preferences.Instance.nbCharacters;
@@ -184,9 +184,9 @@ public class PUNMultiplayerManager : Photon.PunBehaviour {
 		// Castle, and Space at 400 or 1000, use prefabs "Player" + n; other levels use an offset
 		// of 14. Riding mode adds nbCharacters to reach the mount prefabs.
 		if ( Preferences.Instance.levelType=="Castle" || (Preferences.Instance.levelType=="Space" && (Preferences.Instance.levelDistance=="400" || Preferences.Instance.levelDistance=="1000"))) {
-			PhotonNetwork.Instantiate ("Player" + (decalageMonture + playerNumber), spawnPos.position, spawnPos.rotation, 0);
+			PhotonNetwork.Instantiate ("Player" + (decalageMonture + playerNumber), startPoint.position, startPoint.rotation, 0);
 		} else {
-			PhotonNetwork.Instantiate ("Player" + (14 + decalageMonture + playerNumber), spawnPos.position, spawnPos.rotation, 0);
+			PhotonNetwork.Instantiate ("Player" + (14 + decalageMonture + playerNumber), startPoint.position, startPoint.rotation, 0);
 		}
 	}
 
