@@ -117,7 +117,7 @@ public class PUNMultiplayerManager : Photon.PunBehaviour {
 			//ajouter moitie temps du ping a decalage depart
 			decalageDeparts [GameObject.FindWithTag ("Player").GetComponent<PlayerExtras> ().number - 1] = PhotonNetwork.GetPing () / 2000.0f;
 			nbReponseJoueursStart += 1;
-			Debug.Log ("decalage depart master client : " + decalageDeparts [GameObject.FindWithTag ("Player").GetComponent<PlayerExtras> ().GetComponent<PlayerExtras> ().number - 1]);
+			Debug.Log ("decalage depart master client : " + decalageDeparts [GameObject.FindWithTag ("Player").GetComponent<PlayerExtras> ().number - 1]);
 		} else {
 			Debug.Log ("envoi reponse decalage depart : ");
 
