@@ -393,15 +393,15 @@ public class PUNMenu : PunBehaviour
 		if (PhotonNetwork.isMasterClient) {
 			GameObject button5min = GameObject.Instantiate (Resources.Load<GameObject> ("StartIn5MinButton"));
 			button5min.transform.SetParent (roomWaintingPanel, false);
-			GameObject buttonmin = GameObject.Instantiate (Resources.Load<GameObject> ("StartIn1MinButton"));
-			buttonmin.transform.SetParent (roomWaintingPanel, false);
+			GameObject button1min = GameObject.Instantiate (Resources.Load<GameObject> ("StartIn1MinButton"));
+			button1min.transform.SetParent (roomWaintingPanel, false);
 			ColorBlock cb = multiplayerPlayButton.colors;
 			cb.normalColor = Preferences.Instance.CouleurBleu;
 			cb.highlightedColor = Preferences.Instance.CouleurBleuClair;
 			cb.pressedColor = Preferences.Instance.CouleurBleu;
 			multiplayerPlayButton.colors = cb;
 			lobbyCreatedObjects.Add (button5min);
-			lobbyCreatedObjects.Add (buttonmin);
+			lobbyCreatedObjects.Add (button1min);
 		}else{
 			ColorBlock cb = multiplayerPlayButton.colors;
 			cb.normalColor = Color.grey;
@@ -536,12 +536,12 @@ public class PUNMenu : PunBehaviour
 	}
 
 	void SetCustomProperties(PhotonPlayer player, int car, int position, int fitlev){
-		ExitGames.Client.Photon.Hashtable TheProperty = new ExitGames.Client.Photon.Hashtable {
+		ExitGames.Client.Photon.Hashtable properties = new ExitGames.Client.Photon.Hashtable {
 			{ "spawn", position },
 			{ "character", car },
 			{ "fitlev", fitlev }
 		};
-		player.SetCustomProperties (TheProperty);
+		player.SetCustomProperties (properties);
 	}
 
 	public void ResetToMenu(){
