@@ -7,7 +7,7 @@ public class NetworkPlayer : Photon.PunBehaviour
     public Vector3 currentVelocity;
     private CharacterController _controller;
     private float updateTime;
-    private MoveOnPath3 rb;
+    private MoveOnPath3 moveOnPath;
 
     public GameObject titre;
     public TextMeshPro text1;
@@ -47,7 +47,7 @@ public class NetworkPlayer : Photon.PunBehaviour
     float pente;
     float theta;
     float oldPente;
-    float sp;
+    float receivedSpeed;
 
     public bool jumpInMultiplayer;
 
@@ -62,7 +62,7 @@ public class NetworkPlayer : Photon.PunBehaviour
 
     void Awake()
     {
-        rb = GetComponent<MoveOnPath3>();
+        moveOnPath = GetComponent<MoveOnPath3>();
     }
 
 
@@ -228,7 +228,7 @@ public class NetworkPlayer : Photon.PunBehaviour
             mop.isOtherNetworkPlayer = true;
             mop.joueurLocal = false;
 
-            if((isSensDirect && !rb.sensDirect) || (!isSensDirect && rb.sensDirect))
+            if((isSensDirect && !moveOnPath.sensDirect) || (!isSensDirect && moveOnPath.sensDirect))
             {
                 pe.onDemiTour();
             }
@@ -239,12 +239,12 @@ public class NetworkPlayer : Photon.PunBehaviour
                 if (!mop.sensDirect)
                 {
                     erreur = pe.distanceParcourue - dstCorrected;
-                    mop.speed = Mathf.Clamp(sp + kp_erreur * erreur, 0.0f, 20.0f);
+                    mop.speed = Mathf.Clamp(receivedSpeed + kp_erreur * erreur, 0.0f, 20.0f);
                 }
                 else
                 {
                     erreur = dstCorrected - pe.distanceParcourue;
-                    mop.speed = Mathf.Clamp(sp + kp_erreur * erreur, 0.0f, 20.0f);
+                    mop.speed = Mathf.Clamp(receivedSpeed + kp_erreur * erreur, 0.0f, 20.0f);
 
                 }
                 if (jumpInMultiplayer)
@@ -266,7 +266,7 @@ public class NetworkPlayer : Photon.PunBehaviour
                     {
                         erreur = (mop._niveau.ftemps_course - timeLastData) * estimatedSpeed;
                     }
-                    mop.speed = Mathf.Clamp(sp + kp_erreur * erreur, 0.0f, 20.0f);
+                    mop.speed = Mathf.Clamp(receivedSpeed + kp_erreur * erreur, 0.0f, 20.0f);
                 }
             }
         }
@@ -299,16 +299,16 @@ public class NetworkPlayer : Photon.PunBehaviour
             isSensDirect = (bool)stream.ReceiveNext();
             currentWaypoint = (int)stream.ReceiveNext();
             ti = (float)stream.ReceiveNext();
-            sp = (float)stream.ReceiveNext();
+            receivedSpeed = (float)stream.ReceiveNext();
             
             jumpInMultiplayer = (bool)stream.ReceiveNext();
             dist = (float)stream.ReceiveNext();
-            float messageReceptionTime = (float)stream.ReceiveNext();
+            float senderRaceTime = (float)stream.ReceiveNext();
             mop.percentSpline = (double)stream.ReceiveNext();
-            if(messageReceptionTime> timeLastData) {
-                mop.deltaTime = messageReceptionTime - timeLastData;
-                estimatedSpeed = (dist - lastKnownDst) / (messageReceptionTime - timeLastData);
-                timeLastData = messageReceptionTime;
+            if(senderRaceTime> timeLastData) {
+                mop.deltaTime = senderRaceTime - timeLastData;
+                estimatedSpeed = (dist - lastKnownDst) / (senderRaceTime - timeLastData);
+                timeLastData = senderRaceTime;
                 lastKnownDst = dist;
             }else
             {
