@@ -201,12 +201,12 @@ public class NetworkPlayer : Photon.PunBehaviour
 
     private PlayerExtras joueurParNumero(int num)
     {
-        System.Collections.IList joueurs = mop._niveau.TableauJoueur;
-        if (joueurs == null || num < 1 || num > joueurs.Count)
+        PlayerExtras[] joueurs = mop._niveau.TableauJoueur;
+        if (joueurs == null || num < 1 || num > joueurs.Length)
         {
             return null;
         }
-        return joueurs[num - 1] as PlayerExtras;
+        return joueurs[num - 1];
     }
 
 
