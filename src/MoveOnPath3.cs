@@ -228,10 +228,10 @@ public class MoveOnPath3 : MonoBehaviour
                     GetComponent<ChangeLine>().num = numm;
                 }
             }
-            Transform[] arrayT = _niveau.waypoints[numm].targets;
-            targets = new Transform[arrayT.Length];
-            for(int i=0;i<arrayT.Length;i++){
-                targets[i] = arrayT[i];
+            Transform[] laneTargets = _niveau.waypoints[numm].targets;
+            targets = new Transform[laneTargets.Length];
+            for(int i=0;i<laneTargets.Length;i++){
+                targets[i] = laneTargets[i];
             }
             // Handle length is a quarter of the waypoint spacing; with spacing 40 that gives
             // lambda 10.
@@ -258,7 +258,7 @@ public class MoveOnPath3 : MonoBehaviour
             return ti;
         }
         float tpari;
-        float tNouv;
+        float dstNouv;
         float dist_min;
 
         tpari = ti;
@@ -268,19 +268,19 @@ public class MoveOnPath3 : MonoBehaviour
         dist_min = GetDstToPath(((float)i0)/((float)nbPointsEntreWaypoints));            
         
         for(int i=0; i<nbPointsEntreWaypoints; i++){
-            tNouv = GetDstToPath(((float)i)/((float)nbPointsEntreWaypoints));
+            dstNouv = GetDstToPath(((float)i)/((float)nbPointsEntreWaypoints));
 
-            if(tNouv<dist_min){
-                dist_min = tNouv;
+            if(dstNouv<dist_min){
+                dist_min = dstNouv;
                 i0 = i;
             } 
         }
         //nbPointsEntreWaypoints est le premier point de la partie avant actuelle
         for(int i=0; i<nbPointsEntreWaypoints-1; i++){
-            tNouv = GetDstToPath(1f + ((float)i)/((float)nbPointsEntreWaypoints));
+            dstNouv = GetDstToPath(1f + ((float)i)/((float)nbPointsEntreWaypoints));
 
-            if(tNouv<dist_min){
-                dist_min = tNouv;
+            if(dstNouv<dist_min){
+                dist_min = dstNouv;
                 i0 = nbPointsEntreWaypoints + i;
             } 
         }
@@ -322,17 +322,17 @@ public class MoveOnPath3 : MonoBehaviour
     {
         if(t < 1f){
             float tp = 1 - t;
-            float ttp = t*t;
-            float tttp = t*t*t;
-            return tp*tp*tp*P0 + 3*tp*tp*t*P1 + 3*tp*ttp*P2 + tttp*P3;
+            float tt = t*t;
+            float ttt = t*t*t;
+            return tp*tp*tp*P0 + 3*tp*tp*t*P1 + 3*tp*tt*P2 + ttt*P3;
         }
 
         float tp2 = 2 - t;
         float t2 = t-1;
-        float ttp2 = t2*t2;
-        float tttp2 = t2*t2*t2;
+        float tt2 = t2*t2;
+        float ttt2 = t2*t2*t2;
 
-        return tp2*tp2*tp2*P3 + 3*tp2*tp2*t2*P4 + 3*tp2*ttp2*P5 + tttp2*P6;
+        return tp2*tp2*tp2*P3 + 3*tp2*tp2*t2*P4 + 3*tp2*tt2*P5 + ttt2*P6;
     }
 
     /// <summary>
@@ -385,10 +385,10 @@ public class MoveOnPath3 : MonoBehaviour
         numm = _playerExtras.number-1;
         if((GameObject.Find("Parametres")!=null) && _playerExtras.number > 0){
             if(_niveau.waypoints.Length>0){
-                Transform[] arrayT = _niveau.waypoints[numm].targets;
-                targets = new Transform[arrayT.Length];
-                for(int i=0;i<arrayT.Length;i++){
-                    targets[i] = arrayT[i];
+                Transform[] laneTargets = _niveau.waypoints[numm].targets;
+                targets = new Transform[laneTargets.Length];
+                for(int i=0;i<laneTargets.Length;i++){
+                    targets[i] = laneTargets[i];
                 }
                 if(_niveau.distanceEntreWaypoints>0f){
                     lambda = klambda*_niveau.distanceEntreWaypoints;
@@ -900,9 +900,9 @@ public class MoveOnPath3 : MonoBehaviour
             Vector3 direction = splineDirection.normalized;
             // Aims one unit ahead of the curve point, measured from the racer, so any sideways
             // drift is steered back onto the line.
-            Vector3 newDirection2 = new Vector3(splinePosition.x +direction.x - transform.position.x, direction.y,splinePosition.z + direction.z - transform.position.z );
+            Vector3 versCourbe = new Vector3(splinePosition.x +direction.x - transform.position.x, direction.y,splinePosition.z + direction.z - transform.position.z );
 
-            velocity = newDirection2.normalized;
+            velocity = versCourbe.normalized;
         }
 
 		// Slope in percent turned into an angle; a climb gives a negative theta, which lowers the
@@ -1015,8 +1015,8 @@ public class MoveOnPath3 : MonoBehaviour
                 
                 if(isBike){
                     // Bike pitch in degrees taken from the slope: 10 percent gives about -5.7.
-                    float ange = -Mathf.Asin(pente/100f) / Mathf.PI * 180f;
-                    transform.localEulerAngles = new Vector3(ange,transform.localEulerAngles.y, 0f);
+                    float angle = -Mathf.Asin(pente/100f) / Mathf.PI * 180f;
+                    transform.localEulerAngles = new Vector3(angle,transform.localEulerAngles.y, 0f);
                     if(angleForceActive)
                     {
                         transform.localEulerAngles = new Vector3(-angleForce,transform.localEulerAngles.y, 0f);
