@@ -174,7 +174,7 @@ public class MoveOnPath3 : MonoBehaviour
 
         float t_;
         for(int i=0; i<nbPointsEntreWaypoints; i++){
-            t = (float)i / (float)nbPointsEntreWaypoints;
+            t = (float)i / nbPointsEntreWaypoints;
             t_ = 1 - t;
             float tt = t*t;
             float ttt = t*t*t;
@@ -257,18 +257,16 @@ public class MoveOnPath3 : MonoBehaviour
         if(pointsEntreWaypoints == null){
             return ti;
         }
-        float tpari;
         float dstNouv;
         float dist_min;
 
-        tpari = ti;
-        dist_min = GetDstToPath(tpari);
+        dist_min = GetDstToPath(ti);
         // This overwrites the line above, so the search starts from the last best sample i0 rather
         // than from ti.
-        dist_min = GetDstToPath(((float)i0)/((float)nbPointsEntreWaypoints));            
+        dist_min = GetDstToPath(((float)i0)/nbPointsEntreWaypoints);            
         
         for(int i=0; i<nbPointsEntreWaypoints; i++){
-            dstNouv = GetDstToPath(((float)i)/((float)nbPointsEntreWaypoints));
+            dstNouv = GetDstToPath(((float)i)/nbPointsEntreWaypoints);
 
             if(dstNouv<dist_min){
                 dist_min = dstNouv;
@@ -277,7 +275,7 @@ public class MoveOnPath3 : MonoBehaviour
         }
         //nbPointsEntreWaypoints est le premier point de la partie avant actuelle
         for(int i=0; i<nbPointsEntreWaypoints-1; i++){
-            dstNouv = GetDstToPath(1f + ((float)i)/((float)nbPointsEntreWaypoints));
+            dstNouv = GetDstToPath(1f + ((float)i)/nbPointsEntreWaypoints);
 
             if(dstNouv<dist_min){
                 dist_min = dstNouv;
@@ -311,7 +309,7 @@ public class MoveOnPath3 : MonoBehaviour
         } 
         // Parameter is i0/10 plus the projected fraction of one step; for example i0 3 with the
         // racer halfway along the chord gives 0.35.
-        return ((float)i0/((float)nbPointsEntreWaypoints) + step/((float)nbPointsEntreWaypoints*d.sqrMagnitude));
+        return ((float)i0/nbPointsEntreWaypoints + step/(nbPointsEntreWaypoints*d.sqrMagnitude));
     }
 
 
@@ -840,7 +838,6 @@ public class MoveOnPath3 : MonoBehaviour
 
     void WheelTorque()
     {
-        Vector3 up = Vector3.up;
         Vector3 forward = transform.forward;
         forward.y = 0f;
         forward.Normalize();
@@ -855,7 +852,6 @@ public class MoveOnPath3 : MonoBehaviour
         // forwardd * masse * frotte = force = m*g*sin*sin*cos*cos
         // frotte est lié au vent
         float kw = 1f;
-        kw = 1f;
 
         float kUp = 1f;
         if (!isGrounded){
@@ -865,8 +861,6 @@ public class MoveOnPath3 : MonoBehaviour
         float kComptageEndurance = _playerExtras.kEndurance;
 
         Vector3 velocity;
-
-        float s;
 
         if(joueurLocal){
             float speedWP = _antStride.valeurSpeed;
