@@ -79,33 +79,33 @@ public class ChangeLine : MonoBehaviour
 					nextWayPointToConsiderWithoutSens ++;
 				}
 				Transform[] nextTransforms = mop._niveau.waypoints[nextNum].targets;
-				Transform[] trans = new Transform[(nextTransforms.Length < mop.targets.Length ? mop.targets.Length : nextTransforms.Length)];
+				Transform[] mergedTargets = new Transform[(nextTransforms.Length < mop.targets.Length ? mop.targets.Length : nextTransforms.Length)];
 				for (int i = 0; i < nextTransforms.Length || i < mop.targets.Length; i++)
 				{
 					if(mop.sensDirect)
                     {
 						if (i > nextWayPointToConsiderWithoutSens)
 						{
-							trans[i] = nextTransforms[((i) % nextTransforms.Length)];
+							mergedTargets[i] = nextTransforms[((i) % nextTransforms.Length)];
 						}
 						else
 						{
-							trans[i] = mop.targets[i];
+							mergedTargets[i] = mop.targets[i];
 						}
                     }else
                     {
 						if (i < nextWayPointToConsiderWithoutSens)
 						{
-							trans[i] = nextTransforms[((i) % nextTransforms.Length)];
+							mergedTargets[i] = nextTransforms[((i) % nextTransforms.Length)];
 						}
 						else
 						{
-							trans[i] = mop.targets[i % mop.targets.Length];
+							mergedTargets[i] = mop.targets[i % mop.targets.Length];
 						}
 					}
 
 				}
-				mop.targets = trans;
+				mop.targets = mergedTargets;
 				sens = 0;
 				num = nextNum;
 				mop.ChangementWaypoint(mop.currentWaypoint);//Pour conserver la position relative du joueur, comme mis en place pour le changement de lane pour casse bloc
