@@ -58,7 +58,7 @@ public class PlayerExtras : Photon.PunBehaviour
     public bool isNewCharacterType = false;
     public TMP_Text[] dossards;
 
-    public void setPlayerParameters(int numm) { 
+    public void setPlayerParameters(int playerNumber) { 
 
         float coefSpeed=1;
 
@@ -92,7 +92,7 @@ public class PlayerExtras : Photon.PunBehaviour
         }
         else
         {
-            switch (numm)
+            switch (playerNumber)
             {
                 case 1:
                     coefSpeed = 1.04f;
@@ -117,7 +117,7 @@ public class PlayerExtras : Photon.PunBehaviour
 
         if (tag != "Player")
         {
-            nom = "AI Player " + numm;
+            nom = "AI Player " + playerNumber;
             kSpeed = Random.Range(.92f, 1.08f)*coefSpeed;
         }
         else
@@ -126,52 +126,52 @@ public class PlayerExtras : Photon.PunBehaviour
         }
     }
 
-    public void setNumber(int numm)
+    public void setNumber(int playerNumber)
     {
         Debug.Log("Player set number");
         if (isNewCharacterType)
         {
-            if (numm - 1 < shirts.Length)
+            if (playerNumber - 1 < shirts.Length)
             {
                 var m = shirtRenderer.materials;
-                m[0] = shirts[numm - 1];
+                m[0] = shirts[playerNumber - 1];
                 shirtRenderer.materials = m;
             }
-            number = numm;
+            number = playerNumber;
 
-            if (numm - 1 < helmets.Length)
+            if (playerNumber - 1 < helmets.Length)
             {
                 var m = shirtRenderer.materials;
-                m[2] = helmets[numm - 1];
+                m[2] = helmets[playerNumber - 1];
                 shirtRenderer.materials = m;
             }
         }
         else {
-            if (numm - 1 < shirts.Length)
+            if (playerNumber - 1 < shirts.Length)
             {
                 var m = shirtRenderer.materials;
-                m[1] = shirts[numm - 1];
+                m[1] = shirts[playerNumber - 1];
                 shirtRenderer.materials = m;
             }
-            number = numm;
+            number = playerNumber;
 
-            if (numm - 1 < helmets.Length)
+            if (playerNumber - 1 < helmets.Length)
             {
                 var m = helmetRenderer.materials;
-                m[0] = helmets[numm - 1];
+                m[0] = helmets[playerNumber - 1];
                 helmetRenderer.materials = m;
             }
         }
         if (isNewCharacterType)
         {
-            setPlayerParameters(numm);
+            setPlayerParameters(playerNumber);
         }
 
         for (int i = 0; i < dossards.Length; i++)
         {
 
 
-            dossards[i].SetText(numm.ToString(), true);
+            dossards[i].SetText(playerNumber.ToString(), true);
 
         }
     }
