@@ -413,7 +413,7 @@ public class PlayerExtras : Photon.PunBehaviour
         if (_timer <= 0)
         {
             _timer = 1;
-            virtualSpeed = Mathf.Abs(distanceParcourue - prevDist) / (Preferences.Instance.ridingMode? 1.2f:3) * 3.6f*1.0f;
+            virtualSpeed = Mathf.Abs(distanceParcourue - prevDist) / (Preferences.Instance.ridingMode? 1.2f:3) * 3.6f;
             prevDist = distanceParcourue;
             if (averageTimer >= 10)
             {
