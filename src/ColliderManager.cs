@@ -44,9 +44,9 @@ public class ColliderManager : MonoBehaviour {
 		//Gérer le conctact avec un pétard
 
 		if (hit.collider.CompareTag ("Petard")) {
-			var exp = hit.collider.GetComponent<Petard> ();
-			exp.exploser = true;
-			exp.forceExplosion = true;
+			var petard = hit.collider.GetComponent<Petard> ();
+			petard.exploser = true;
+			petard.forceExplosion = true;
 		}
 
 		// Gérer les contact avec la haie
@@ -83,11 +83,11 @@ public class ColliderManager : MonoBehaviour {
 
 		//Gérer le contact avec un lapin
 
-		var rabbitS = hit.collider.GetComponent<RabbitScript> ();
+		var rabbit = hit.collider.GetComponent<RabbitScript> ();
 
-		if (rabbitS != null) {
+		if (rabbit != null) {
 			if (niv.depart_donne && mop.joueurLocal) {
-				if (rabbitS.impactPositif == false) {
+				if (rabbit.impactPositif == false) {
 					
 					int rbMax = niv.nbRabbitMax;
 					if (pe.nbRabbitCatched < rbMax) {
@@ -96,7 +96,7 @@ public class ColliderManager : MonoBehaviour {
 					}
 
 				}
-				rabbitS.impactPositif = true;
+				rabbit.impactPositif = true;
 				Destroy (hit.collider.gameObject);
 			}
 		}
@@ -131,23 +131,23 @@ public class ColliderManager : MonoBehaviour {
 					Destroy (hit.gameObject, 0);
 			}
 
-			var impactPetr1 = hit.collider.GetComponent<impactPetard>();
-			if (impactPetr1 != null) {
+			var impact = hit.collider.GetComponent<impactPetard>();
+			if (impact != null) {
 				if (niv.depart_donne) {
-					if (!RetainedUserPicksScript.Instance.multiplayerGame || PhotonNetwork.player.NickName.Equals(impactPetr1.createur)) {
-						if (impactPetr1.impactPositif == false && impactPetr1.fromLevel == false) {
+					if (!RetainedUserPicksScript.Instance.multiplayerGame || PhotonNetwork.player.NickName.Equals(impact.createur)) {
+						if (impact.impactPositif == false && impact.fromLevel == false) {
 							niv.Cmd_commentaireNiveau ("You got 1 extra point !");
 							GameObject.FindGameObjectWithTag ("Player").GetComponent<PlayerExtras> ().nbImpactPetard++; //incrémentation du score (pour google play game)
 						}
-						impactPetr1.impactPositif = true;
+						impact.impactPositif = true;
 					}
 				}
 
-				if (RetainedUserPicksScript.Instance.multiplayerGame && gameObject.tag == "Player" && niv.depart_donne && !impactPetr1.createur.Equals(PhotonNetwork.player.NickName)) {
-					if (!impactPetr1.impactPositif2) {
-						GameObject.Find ("PUNManager").GetComponent<PhotonView> ().RPC ("impactPositifPetard", PhotonTargets.Others, impactPetr1.createur, PhotonNetwork.player.NickName);
+				if (RetainedUserPicksScript.Instance.multiplayerGame && gameObject.tag == "Player" && niv.depart_donne && !impact.createur.Equals(PhotonNetwork.player.NickName)) {
+					if (!impact.impactPositif2) {
+						GameObject.Find ("PUNManager").GetComponent<PhotonView> ().RPC ("impactPositifPetard", PhotonTargets.Others, impact.createur, PhotonNetwork.player.NickName);
 					}
-					impactPetr1.impactPositif2 = true;
+					impact.impactPositif2 = true;
 
 				}
 			}
