@@ -89,8 +89,7 @@ public class ColliderManager : MonoBehaviour {
 			if (niv.depart_donne && mop.joueurLocal) {
 				if (rabbit.impactPositif == false) {
 					
-					int rbMax = niv.nbRabbitMax;
-					if (pe.nbRabbitCatched < rbMax) {
+					if (pe.nbRabbitCatched < niv.nbRabbitMax) {
 						niv.Cmd_commentaireNiveau ("You catched the rabbit : 2 extra point !");
 						pe.nbRabbitCatched++;
 					}
