@@ -47,9 +47,9 @@ public class SmoothFollow2D : MonoBehaviour
     {
         // Position uses twice heightDamping, so it converges faster than the rotation.
         transform.position = Vector3.Lerp(transform.position, pos, heightDamping * Time.deltaTime * 2);
-        Quaternion q = transform.rotation;
+        Quaternion previousRotation = transform.rotation;
         transform.LookAt(lookAt);
-        transform.rotation = Quaternion.Lerp(q, transform.rotation, rotationDamping * Time.deltaTime);
+        transform.rotation = Quaternion.Lerp(previousRotation, transform.rotation, rotationDamping * Time.deltaTime);
     }
 
     void LateUpdate()
@@ -84,37 +84,37 @@ public class SmoothFollow2D : MonoBehaviour
             {
                 // Starts from the player in slot 2 and scans for the one holding rank 1; if none
                 // matches, slot 2 is followed.
-                Transform couc = mop._niveau.TableauJoueur[2].transform;
+                Transform followed = mop._niveau.TableauJoueur[2].transform;
                 if (mop._niveau.TableauJoueur[2].rang != 1)
                 {
                     for (int j = 0; j != mop._niveau.TableauJoueur.Length; j++)
                     {
                         if (mop._niveau.TableauJoueur[j].rang == 1)
                         {
-                            couc = mop._niveau.TableauJoueur[j].transform;
+                            followed = mop._niveau.TableauJoueur[j].transform;
                         }
                     }
                 }
-                PlaceCamera(couc.position + Vector3.up * 30f + Vector3.forward * -15f, couc.position);
+                PlaceCamera(followed.position + Vector3.up * 30f + Vector3.forward * -15f, followed.position);
             }
             else if (posCamera == 3) // cam centrée sur 3eme
             {
-                Transform couc = mop._niveau.TableauJoueur[2].transform;
+                Transform followed = mop._niveau.TableauJoueur[2].transform;
                 if (mop._niveau.TableauJoueur[2].rang != 3)
                 {
                     for (int j = 0; j != mop._niveau.TableauJoueur.Length; j++)
                     {
                         if (mop._niveau.TableauJoueur[j].rang == 3)
                         {
-                            couc = mop._niveau.TableauJoueur[j].transform;
+                            followed = mop._niveau.TableauJoueur[j].transform;
                         }
                     }
                 }
-                PlaceCamera(couc.position + Vector3.up * 30f + Vector3.forward * -15f, couc.position);
+                PlaceCamera(followed.position + Vector3.up * 30f + Vector3.forward * -15f, followed.position);
             }
             else if (posCamera == 4) // cam centrée sur dernier
             {
-                Transform couc = mop._niveau.TableauJoueur[2].transform;
+                Transform followed = mop._niveau.TableauJoueur[2].transform;
                 // Rank 6 is treated as last place, so this view assumes six ranked players.
                 if (mop._niveau.TableauJoueur[2].rang != 6)
                 {
@@ -122,11 +122,11 @@ public class SmoothFollow2D : MonoBehaviour
                     {
                         if (mop._niveau.TableauJoueur[j].rang == 6)
                         {
-                            couc = mop._niveau.TableauJoueur[j].transform;
+                            followed = mop._niveau.TableauJoueur[j].transform;
                         }
                     }
                 }
-                PlaceCamera(couc.position + Vector3.up * 30f + Vector3.forward * -15f, couc.position);
+                PlaceCamera(followed.position + Vector3.up * 30f + Vector3.forward * -15f, followed.position);
             }
         }
     }
