@@ -69,10 +69,10 @@ public class Petard : MonoBehaviour {
 			// The creator allocates a view ID for its hit zone and sends it so every client's copy
 			// of the zone shares it. A forced explosion does not broadcast.
 			if ((RetainedUserPicksScript.Instance.multiplayerGame) && (!forceExplosion)) {
-				int unusedID = PhotonNetwork.AllocateViewID ();
-				zoneCollision.GetComponent<PhotonView> ().viewID = unusedID;
+				int zoneViewID = PhotonNetwork.AllocateViewID ();
+				zoneCollision.GetComponent<PhotonView> ().viewID = zoneViewID;
 
-				GetComponent<PhotonView>().RPC ("explodeMulti", PhotonTargets.Others, unusedID);
+				GetComponent<PhotonView>().RPC ("explodeMulti", PhotonTargets.Others, zoneViewID);
 			}
 		}
 		Destroy (gameObject);

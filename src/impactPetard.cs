@@ -21,13 +21,13 @@ public class impactPetard : Photon.PunBehaviour
         impactPositif = false;
     }
 
-    private void OnCollisionEnter(Collision C)
+    private void OnCollisionEnter(Collision collision)
     {
 
         // Counts only after the start is given, and only for the item's creator (anyone in single
         // player). impactPositif latches, so each item scores once. Items from the level give no
         // point.
-        if (C.gameObject.tag == "OtherPlayers" && GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne)
+        if (collision.gameObject.tag == "OtherPlayers" && GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne)
         {
             if (!(RetainedUserPicksScript.Instance.multiplayerGame) || PhotonNetwork.player.NickName.Equals(createur))
             {
@@ -46,7 +46,7 @@ public class impactPetard : Photon.PunBehaviour
 
         // The local player hit another player's item. The creator and the local nickname are sent
         // to the other clients once, guarded by impactPositif2.
-        if ((RetainedUserPicksScript.Instance.multiplayerGame) && (C.gameObject.tag == "Player") && (GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne))
+        if ((RetainedUserPicksScript.Instance.multiplayerGame) && (collision.gameObject.tag == "Player") && (GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne))
         {
             if (!createur.Equals(PhotonNetwork.player.NickName))
             {
