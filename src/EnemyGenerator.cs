@@ -39,8 +39,8 @@ public class EnemyGenerator : MonoBehaviour {
 			if (player != null) {
 				if (!enAttente && transform.position.x - 20 > player.transform.position.x && transform.position.x < player.transform.position.x + deltaXJoueur) {
 					newEnemy = (GameObject) Instantiate (enemy, transform.position, Quaternion.Euler(rotation));
-					GameObject jumper2 = (GameObject) Instantiate (jumper, transform.position, Quaternion.Euler(rotation));
-					FollowEnemy follow = jumper2.GetComponent<FollowEnemy>();
+					GameObject newJumper = (GameObject) Instantiate (jumper, transform.position, Quaternion.Euler(rotation));
+					FollowEnemy follow = newJumper.GetComponent<FollowEnemy>();
 					follow.aSuivre = newEnemy;
 
 					if (overrideTempsXxValues) {

@@ -37,12 +37,12 @@ public class RabbitGenerator : MonoBehaviour
 		if (!creationEnCours)
 		{
 			creationEnCours = true;
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(enemy, base.transform.position, Quaternion.Euler(rotation));
+			GameObject rabbit = (GameObject)UnityEngine.Object.Instantiate(enemy, base.transform.position, Quaternion.Euler(rotation));
 			// Replaces the prefab's own temps/xx values only when the override is set.
 			if (overrideTempsXxValues)
 			{
-				gameObject.GetComponent<RabbitScript>().temps = temps;
-				gameObject.GetComponent<RabbitScript>().xx = xx;
+				rabbit.GetComponent<RabbitScript>().temps = temps;
+				rabbit.GetComponent<RabbitScript>().xx = xx;
 			}
 			creationEnCours = false;
 		}

@@ -17,7 +17,7 @@ public class RabbitScript : MonoBehaviour
 
 	public bool impactPositif;
 
-	private float vv;
+	private float vitesse;
 
 	/// <summary>
 	/// Rabbit runs xx units toward lower x over 2 * temps seconds. With the defaults that is 400
@@ -27,7 +27,7 @@ public class RabbitScript : MonoBehaviour
 	{
 		x0 = base.transform.position.x;
 		x0ini = x0;
-		vv = xx / (2f * temps);
+		vitesse = xx / (2f * temps);
 		iTween.MoveTo(base.gameObject, iTween.Hash("x", x0 - xx, "time", 2f * temps, "easeType", "linear"));
 	}
 
@@ -60,13 +60,13 @@ public class RabbitScript : MonoBehaviour
 		}
 	}
 
-	private void OnCollisionStay(Collision C)
+	private void OnCollisionStay(Collision collision)
 	{
-		bool flag = false;
+		bool contactJoueur = false;
 		// In riding mode the player collider sits on a child, so the tag is read from the parent,
 		// if there is one.
-		flag = ((!Preferences.Instance.ridingMode) ? (C.gameObject.tag == "Player" && GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne) : (C.transform.parent != null && C.transform.parent.gameObject.tag.Equals("Player") && GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne));
-		if (flag)
+		contactJoueur = ((!Preferences.Instance.ridingMode) ? (collision.gameObject.tag == "Player" && GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne) : (collision.transform.parent != null && collision.transform.parent.gameObject.tag.Equals("Player") && GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne));
+		if (contactJoueur)
 		{
 			// The catch is counted only below nbRabbitMax and only once. The rabbit is destroyed
 			// either way.

@@ -5,21 +5,21 @@ public class moveToStart : MonoBehaviour
     public float temps;
     public float xx = 100f;
     float x0;
-    float vv;
+    float vitesse;
 
 
     void Start()
     {
         x0 = transform.position.x;
-        // For example, xx 100 and temps 5 give vv = 20 units/s.
-        vv = xx/temps;
+        // For example, xx 100 and temps 5 give vitesse = 20 units/s.
+        vitesse = xx/temps;
     }
 
 
     void FixedUpdate()
     {
-        // This velocity change sets the x velocity to −vv every step and leaves y and z alone.
-        GetComponent<Rigidbody>().AddForce(new Vector3(-GetComponent<Rigidbody>().velocity.x-vv,0f,0f),ForceMode.VelocityChange);
+        // This velocity change sets the x velocity to −vitesse every step and leaves y and z alone.
+        GetComponent<Rigidbody>().AddForce(new Vector3(-GetComponent<Rigidbody>().velocity.x-vitesse,0f,0f),ForceMode.VelocityChange);
         // Once the object is xx − 1 units left of its start, the death animation runs. The object
         // is removed when the animator reaches the "Mort" state.
         if (transform.position.x < x0-xx+1)
