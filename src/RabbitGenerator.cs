@@ -37,7 +37,7 @@ public class RabbitGenerator : MonoBehaviour
 		if (!creationEnCours)
 		{
 			creationEnCours = true;
-			GameObject rabbit = (GameObject)UnityEngine.Object.Instantiate(enemy, base.transform.position, Quaternion.Euler(rotation));
+			GameObject rabbit = (GameObject)Instantiate(enemy, transform.position, Quaternion.Euler(rotation));
 			// Replaces the prefab's own temps/xx values only when the override is set.
 			if (overrideTempsXxValues)
 			{
@@ -57,7 +57,7 @@ public class RabbitGenerator : MonoBehaviour
 		{
 			joueur = GameObject.FindGameObjectWithTag("Player");
 		}
-		else if (tempsCourant > intervaleCreation && base.transform.position.x > joueur.transform.position.x && base.transform.position.x < joueur.transform.position.x + deltaXJoueur)
+		else if (tempsCourant > intervaleCreation && transform.position.x > joueur.transform.position.x && transform.position.x < joueur.transform.position.x + deltaXJoueur)
 		{
 			tempsCourant = 0f;
 			creeRabbit();

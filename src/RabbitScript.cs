@@ -25,10 +25,10 @@ public class RabbitScript : MonoBehaviour
 	/// </summary>
 	private void Start()
 	{
-		x0 = base.transform.position.x;
+		x0 = transform.position.x;
 		x0ini = x0;
 		vitesse = xx / (2f * temps);
-		iTween.MoveTo(base.gameObject, iTween.Hash("x", x0 - xx, "time", 2f * temps, "easeType", "linear"));
+		iTween.MoveTo(gameObject, iTween.Hash("x", x0 - xx, "time", 2f * temps, "easeType", "linear"));
 	}
 
 	private void OnTriggerEnter(Collider collision)
@@ -42,13 +42,13 @@ public class RabbitScript : MonoBehaviour
 
 	private void demitour()
 	{
-		base.GetComponent<Animator>().SetBool("demitour", true);
-		x0 = base.transform.position.x;
+		GetComponent<Animator>().SetBool("demitour", true);
+		x0 = transform.position.x;
 		// Heads back toward the start at xx/temps, twice the outbound speed. Example: caught 100
 		// units out, 100 / 400 * 60 = 15 s. The target is one unit past x0ini, so FixedUpdate
 		// destroys the rabbit when it passes the start.
-		iTween.MoveTo(base.gameObject, iTween.Hash("x", x0ini + 1f, "time", (x0ini - x0) / xx * temps, "easeType", "linear"));
-		iTween.RotateBy(base.gameObject, iTween.Hash("y", 0.5f, "time", 0.2f, "easeType", "linear"));
+		iTween.MoveTo(gameObject, iTween.Hash("x", x0ini + 1f, "time", (x0ini - x0) / xx * temps, "easeType", "linear"));
+		iTween.RotateBy(gameObject, iTween.Hash("y", 0.5f, "time", 0.2f, "easeType", "linear"));
 		GameObject.Find("Parametres").GetComponent<Niveau>().Cmd_commentaireNiveau("Follow the rabbit...");
 	}
 
@@ -80,20 +80,20 @@ public class RabbitScript : MonoBehaviour
 				}
 			}
 			impactPositif = true;
-			UnityEngine.Object.Destroy(base.gameObject);
+			Destroy(gameObject);
 		}
 	}
 
 	private void FixedUpdate()
 	{
 		// Destroyed one unit before the far end, so the outbound tween never completes.
-		if (base.transform.position.x < x0ini - xx + 1f)
+		if (transform.position.x < x0ini - xx + 1f)
 		{
-			UnityEngine.Object.Destroy(base.gameObject);
+			Destroy(gameObject);
 		}
-		if (base.transform.position.x > x0ini)
+		if (transform.position.x > x0ini)
 		{
-			UnityEngine.Object.Destroy(base.gameObject);
+			Destroy(gameObject);
 		}
 	}
 }

@@ -12,7 +12,7 @@ public class RideSpeed : MonoBehaviour
 	{
 
 		anim = GetComponent<Animator>();
-		mop = base.GetComponent<MoveOnPath3>();
+		mop = GetComponent<MoveOnPath3>();
 	}
 
 	private void Update()
@@ -23,7 +23,7 @@ public class RideSpeed : MonoBehaviour
 		}
 		if (mop == null)
 		{
-			mop = base.GetComponent<MoveOnPath3>();
+			mop = GetComponent<MoveOnPath3>();
 		}
 		// Playback follows path speed only in the Ride state. Abs keeps it positive when moving
 		// backward. Example: speed 5 gives 3.6 or 2.5.
