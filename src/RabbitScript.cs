@@ -62,10 +62,9 @@ public class RabbitScript : MonoBehaviour
 
 	private void OnCollisionStay(Collision collision)
 	{
-		bool contactJoueur = false;
 		// In riding mode the player collider sits on a child, so the tag is read from the parent,
 		// if there is one.
-		contactJoueur = ((!Preferences.Instance.ridingMode) ? (collision.gameObject.tag == "Player" && GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne) : (collision.transform.parent != null && collision.transform.parent.gameObject.tag.Equals("Player") && GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne));
+		bool contactJoueur = ((!Preferences.Instance.ridingMode) ? (collision.gameObject.tag == "Player" && GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne) : (collision.transform.parent != null && collision.transform.parent.gameObject.tag.Equals("Player") && GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne));
 		if (contactJoueur)
 		{
 			// The catch is counted only below nbRabbitMax and only once. The rabbit is destroyed
