@@ -498,10 +498,10 @@ public class MoveOnPath3 : MonoBehaviour
                         // Lap distance is the fraction of waypoints passed; three targets are left
                         // out of the count, so with 23 targets and a 2000 lap each waypoint is
                         // 100.
-                        _playerExtras.distanceParcourue = (currentWaypoint + ti) / ((float)targets.Length - 3) * _niveau.distanceTour;
+                        _playerExtras.distanceParcourue = (currentWaypoint + ti) / (targets.Length - 3) * _niveau.distanceTour;
                     }
                     else{
-                        _playerExtras.distanceParcourue = (currentWaypoint - ti) / ((float)targets.Length - 3) * _niveau.distanceTour;
+                        _playerExtras.distanceParcourue = (currentWaypoint - ti) / (targets.Length - 3) * _niveau.distanceTour;
                     }
                 }
                 else{
