@@ -37,12 +37,12 @@ public class RabbitGenerator : MonoBehaviour
 		if (!creationEnCours)
 		{
 			creationEnCours = true;
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(enemy, base.transform.position, Quaternion.Euler(rotation));
+			GameObject rabbit = (GameObject)Instantiate(enemy, transform.position, Quaternion.Euler(rotation));
 			// Replaces the prefab's own temps/xx values only when the override is set.
 			if (overrideTempsXxValues)
 			{
-				gameObject.GetComponent<RabbitScript>().temps = temps;
-				gameObject.GetComponent<RabbitScript>().xx = xx;
+				rabbit.GetComponent<RabbitScript>().temps = temps;
+				rabbit.GetComponent<RabbitScript>().xx = xx;
 			}
 			creationEnCours = false;
 		}
@@ -57,7 +57,7 @@ public class RabbitGenerator : MonoBehaviour
 		{
 			joueur = GameObject.FindGameObjectWithTag("Player");
 		}
-		else if (tempsCourant > intervaleCreation && base.transform.position.x > joueur.transform.position.x && base.transform.position.x < joueur.transform.position.x + deltaXJoueur)
+		else if (tempsCourant > intervaleCreation && transform.position.x > joueur.transform.position.x && transform.position.x < joueur.transform.position.x + deltaXJoueur)
 		{
 			tempsCourant = 0f;
 			creeRabbit();

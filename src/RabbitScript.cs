@@ -17,7 +17,7 @@ public class RabbitScript : MonoBehaviour
 
 	public bool impactPositif;
 
-	private float vv;
+	private float vitesse;
 
 	/// <summary>
 	/// Rabbit runs xx units toward lower x over 2 * temps seconds. With the defaults that is 400
@@ -25,10 +25,10 @@ public class RabbitScript : MonoBehaviour
 	/// </summary>
 	private void Start()
 	{
-		x0 = base.transform.position.x;
+		x0 = transform.position.x;
 		x0ini = x0;
-		vv = xx / (2f * temps);
-		iTween.MoveTo(base.gameObject, iTween.Hash("x", x0 - xx, "time", 2f * temps, "easeType", "linear"));
+		vitesse = xx / (2f * temps);
+		iTween.MoveTo(gameObject, iTween.Hash("x", x0 - xx, "time", 2f * temps, "easeType", "linear"));
 	}
 
 	private void OnTriggerEnter(Collider collision)
@@ -42,13 +42,13 @@ public class RabbitScript : MonoBehaviour
 
 	private void demitour()
 	{
-		base.GetComponent<Animator>().SetBool("demitour", true);
-		x0 = base.transform.position.x;
+		GetComponent<Animator>().SetBool("demitour", true);
+		x0 = transform.position.x;
 		// Heads back toward the start at xx/temps, twice the outbound speed. Example: caught 100
 		// units out, 100 / 400 * 60 = 15 s. The target is one unit past x0ini, so FixedUpdate
 		// destroys the rabbit when it passes the start.
-		iTween.MoveTo(base.gameObject, iTween.Hash("x", x0ini + 1f, "time", (x0ini - x0) / xx * temps, "easeType", "linear"));
-		iTween.RotateBy(base.gameObject, iTween.Hash("y", 0.5f, "time", 0.2f, "easeType", "linear"));
+		iTween.MoveTo(gameObject, iTween.Hash("x", x0ini + 1f, "time", (x0ini - x0) / xx * temps, "easeType", "linear"));
+		iTween.RotateBy(gameObject, iTween.Hash("y", 0.5f, "time", 0.2f, "easeType", "linear"));
 		GameObject.Find("Parametres").GetComponent<Niveau>().Cmd_commentaireNiveau("Follow the rabbit...");
 	}
 
@@ -60,13 +60,12 @@ public class RabbitScript : MonoBehaviour
 		}
 	}
 
-	private void OnCollisionStay(Collision C)
+	private void OnCollisionStay(Collision collision)
 	{
-		bool flag = false;
 		// In riding mode the player collider sits on a child, so the tag is read from the parent,
 		// if there is one.
-		flag = ((!Preferences.Instance.ridingMode) ? (C.gameObject.tag == "Player" && GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne) : (C.transform.parent != null && C.transform.parent.gameObject.tag.Equals("Player") && GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne));
-		if (flag)
+		bool contactJoueur = ((!Preferences.Instance.ridingMode) ? (collision.gameObject.tag == "Player" && GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne) : (collision.transform.parent != null && collision.transform.parent.gameObject.tag.Equals("Player") && GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne));
+		if (contactJoueur)
 		{
 			// The catch is counted only below nbRabbitMax and only once. The rabbit is destroyed
 			// either way.
@@ -80,20 +79,20 @@ public class RabbitScript : MonoBehaviour
 				}
 			}
 			impactPositif = true;
-			UnityEngine.Object.Destroy(base.gameObject);
+			Destroy(gameObject);
 		}
 	}
 
 	private void FixedUpdate()
 	{
 		// Destroyed one unit before the far end, so the outbound tween never completes.
-		if (base.transform.position.x < x0ini - xx + 1f)
+		if (transform.position.x < x0ini - xx + 1f)
 		{
-			UnityEngine.Object.Destroy(base.gameObject);
+			Destroy(gameObject);
 		}
-		if (base.transform.position.x > x0ini)
+		if (transform.position.x > x0ini)
 		{
-			UnityEngine.Object.Destroy(base.gameObject);
+			Destroy(gameObject);
 		}
 	}
 }
