@@ -15,7 +15,7 @@ public class Heart : Collectable
 		{
 			if(fx)
 			{
-				GameObject newfx = (GameObject)Instantiate(fx);
+				GameObject newfx = Instantiate(fx);
 				newfx.transform.position = transform.position;;
 			}
 

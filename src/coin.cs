@@ -17,7 +17,7 @@ public class Coin : Collectable {
 
 		if(fx)
 		{
-			GameObject newfx = (GameObject)Instantiate(fx);
+			GameObject newfx = Instantiate(fx);
 			newfx.transform.position = transform.position;;
 		}
 
