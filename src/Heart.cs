@@ -16,7 +16,7 @@ public class Heart : Collectable
 			if(fx)
 			{
 				GameObject newfx = Instantiate(fx);
-				newfx.transform.position = transform.position;;
+				newfx.transform.position = transform.position;
 			}
 
 			if(sfx != null)

@@ -18,7 +18,7 @@ public class Coin : Collectable {
 		if(fx)
 		{
 			GameObject newfx = Instantiate(fx);
-			newfx.transform.position = transform.position;;
+			newfx.transform.position = transform.position;
 		}
 
 		if(sfx != null)
