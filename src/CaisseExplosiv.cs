@@ -7,8 +7,8 @@ public class CaisseExplosiv : MonoBehaviour
 	private ParametresNiveau niv;
 	public GameObject[] models;
 	public Material[] materials;
-	private float _time = 0f;
-	private int i = 0;
+	private float materialTime = 0f;
+	private int materialIndex = 0;
 	// Start is called before the first frame update
 	void Start()
 	{
@@ -46,12 +46,12 @@ public class CaisseExplosiv : MonoBehaviour
 		{
 			if (this.models[1].activeSelf)
 			{
-				this._time += Time.deltaTime;
-				if (this._time > 1.0f)
+				this.materialTime += Time.deltaTime;
+				if (this.materialTime > 1.0f)
 				{
-					this._time -= 1.0f;
-					this.render.materials = new Material[] { this.render.materials[0], this.materials[this.i] };
-					i = (i+1)%2;
+					this.materialTime -= 1.0f;
+					this.render.materials = new Material[] { this.render.materials[0], this.materials[this.materialIndex] };
+					materialIndex = (materialIndex+1)%2;
 				}
 			}
 		}
