@@ -51,9 +51,9 @@ public class DotMatrixDisplayClignotant : MonoBehaviour
         else
         {
             //toujours affiché
-            TextCommand testCommand5 = new TextCommand(texteAAfficher);
-            testCommand5.HorPosition = AbsCmdPosition.HorPositions.Center;
-            controller.AddCommand(testCommand5);
+            TextCommand textCommand = new TextCommand(texteAAfficher);
+            textCommand.HorPosition = AbsCmdPosition.HorPositions.Center;
+            controller.AddCommand(textCommand);
         }
     }
 
@@ -61,24 +61,24 @@ public class DotMatrixDisplayClignotant : MonoBehaviour
     {
 
         // event Text
-        TextCommand testCommand = new TextCommand(texteAAfficher);
-        testCommand.HorPosition = AbsCmdPosition.HorPositions.Center;
-        controller.AddCommand(testCommand);
+        TextCommand textCommand = new TextCommand(texteAAfficher);
+        textCommand.HorPosition = AbsCmdPosition.HorPositions.Center;
+        controller.AddCommand(textCommand);
 
-        PauseCommand pauseCommand1 = new PauseCommand(tempsAffichageClignotement);
-        controller.AddCommand(pauseCommand1);
+        PauseCommand textPause = new PauseCommand(tempsAffichageClignotement);
+        controller.AddCommand(textPause);
 
         // event Text empty
-        TextCommand testCommand2 = new TextCommand("");
-        testCommand2.HorPosition = AbsCmdPosition.HorPositions.Center;
-        controller.AddCommand(testCommand2);
+        TextCommand blankCommand = new TextCommand("");
+        blankCommand.HorPosition = AbsCmdPosition.HorPositions.Center;
+        controller.AddCommand(blankCommand);
 
-        PauseCommand pauseCommand2 = new PauseCommand(tempsAffichageClignotement);
-        controller.AddCommand(pauseCommand2);
+        PauseCommand blankPause = new PauseCommand(tempsAffichageClignotement);
+        controller.AddCommand(blankPause);
 
 
-        CallbackCommand testCommand3 = new CallbackCommand(restartAfficheur);
-        controller.AddCommand(testCommand3);
+        CallbackCommand restartCommand = new CallbackCommand(restartAfficheur);
+        controller.AddCommand(restartCommand);
 
     }
     
