@@ -6,18 +6,18 @@ public class EndForceAngle : MonoBehaviour {
 
 	void OnTriggerEnter(Collider other)
 	{
-		var play = other.GetComponent<MoveOnPath3>();
+		var mop = other.GetComponent<MoveOnPath3>();
 
-		if(play != null)
+		if(mop != null)
 		{
-			if(play.sensDirect)
+			if(mop.sensDirect)
 			{
-				play.angleForceActive = false;
+				mop.angleForceActive = false;
 			}
 			else
 			{
-				play.angleForceActive = true;
-				play.angleForce = -angle;
+				mop.angleForceActive = true;
+				mop.angleForce = -angle;
 			}
 		}
 	}
