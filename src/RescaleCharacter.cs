@@ -7,7 +7,7 @@ public class RescaleCharacter : MonoBehaviour
 		if (Preferences.shouldRescaleLevel())
 		{
 			// Applied once per Start, e.g. scale 1 becomes ≈0.556.
-			base.transform.localScale /= 1.8f;
+			transform.localScale /= 1.8f;
 		}
 	}
 }

@@ -11,7 +11,7 @@ public class RespawnPoint : MonoBehaviour
 		// the inspector value is kept.
 		if (ennemyMobile)
 		{
-			point = new Vector3(base.transform.position.x - 5f, base.transform.position.y, base.transform.position.z);
+			point = new Vector3(transform.position.x - 5f, transform.position.y, transform.position.z);
 		}
 	}
 
