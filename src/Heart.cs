@@ -15,8 +15,8 @@ public class Heart : Collectable
 		{
 			if(fx)
 			{
-				GameObject newfx = (GameObject)Instantiate(fx);
-				newfx.transform.position = transform.position;;
+				GameObject newfx = Instantiate(fx);
+				newfx.transform.position = transform.position;
 			}
 
 			if(sfx != null)

@@ -17,8 +17,8 @@ public class Coin : Collectable {
 
 		if(fx)
 		{
-			GameObject newfx = (GameObject)Instantiate(fx);
-			newfx.transform.position = transform.position;;
+			GameObject newfx = Instantiate(fx);
+			newfx.transform.position = transform.position;
 		}
 
 		if(sfx != null)
