@@ -21,34 +21,34 @@ public class Enregistrement {
 		}
 		
 		
-	public Enregistrement(uint g, float f, int freq)
+	public Enregistrement(uint fitTimestamp, float dist, int freq)
 	{
-		timestamp = g;
-		dtime = new Dynastream.Fit.DateTime(g);
-		distance = f;
+		timestamp = fitTimestamp;
+		dtime = new Dynastream.Fit.DateTime(fitTimestamp);
+		distance = dist;
 		frequenceCardiaque = (short) freq;
 		speed = 0;
 	}
 
-	public Enregistrement(Dynastream.Fit.DateTime dt, float f, int freq)
+	public Enregistrement(Dynastream.Fit.DateTime dt, float dist, int freq)
 	{
 		dtime = dt;
 		timestamp = dt.GetTimeStamp ();
-		distance = f;
+		distance = dist;
 		frequenceCardiaque = (short) freq;
 		speed = 0;
 	}
 
-	public Enregistrement(Dynastream.Fit.DateTime dt, float f, int freq, float v)
+	public Enregistrement(Dynastream.Fit.DateTime dt, float dist, int freq, float speedValue)
 	{
 		dtime = dt;
 		timestamp = dt.GetTimeStamp ();
-		distance = f;
+		distance = dist;
 		frequenceCardiaque = (short) freq;
 		
-		if (v >= 0 && v < 4096)
+		if (speedValue >= 0 && speedValue < 4096)
 		{
-			speed = v;
+			speed = speedValue;
 		}
 		else
 		{
@@ -56,16 +56,16 @@ public class Enregistrement {
 		}
     }
 
-			public Enregistrement(Dynastream.Fit.DateTime dt, float f, int freq, float v, int x, int z, float h)
+			public Enregistrement(Dynastream.Fit.DateTime dt, float dist, int freq, float speedValue, int lon, int lat, float height)
 	{
 		dtime = dt;
 		timestamp = dt.GetTimeStamp ();
-		distance = f;
+		distance = dist;
 		frequenceCardiaque = (short) freq;
 		
-		if (v >= 0 && v < 4096)
+		if (speedValue >= 0 && speedValue < 4096)
 		{
-			speed = v;
+			speed = speedValue;
 		}
 		else
 		{
@@ -73,9 +73,9 @@ public class Enregistrement {
 		}
 			if (Preferences.Instance.ridingMode)
 			{
-				gpsX = x;
-				gpsY = z;
-				altitude = h/2f;
+				gpsX = lon;
+				gpsY = lat;
+				altitude = height/2f;
 			}
     }
 }
