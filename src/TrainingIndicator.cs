@@ -221,13 +221,13 @@ public class TrainingIndicator : MonoBehaviour
         {
             //Affichage de la consigne
             float roundedValue;
-            float tempsRestant = GameObject.Find("Parametres").GetComponent<Niveau>().ftemps_course;
+            float tempsCourse = GameObject.Find("Parametres").GetComponent<Niveau>().ftemps_course;
             float remainingTime;
             // The countdown is the whole seconds left until the next stage change, and never goes
             // below 0.
-            if (prochainChangementConsigne - tempsRestant > 0)
+            if (prochainChangementConsigne - tempsCourse > 0)
             {
-                remainingTime = Mathf.Ceil(prochainChangementConsigne - tempsRestant);
+                remainingTime = Mathf.Ceil(prochainChangementConsigne - tempsCourse);
             }
             else
             {
