@@ -122,21 +122,21 @@ public class TrainingIndicator : MonoBehaviour
         switch (Preferences.Instance.levelDistance)
         {
             case "100":
-                return 2.71f;
+                return Preferences.TRAINING_INDICATOR_100;
             case "400":
-                return 1.66f;
+                return Preferences.TRAINING_INDICATOR_400;
             case "1000":
-                return 1.44f;
+                return Preferences.TRAINING_INDICATOR_1000;
             case "2000":
-                return 1.25f;
+                return Preferences.TRAINING_INDICATOR_2000;
             case "5000":
-                return 1.08f;
+                return Preferences.TRAINING_INDICATOR_5000;
             case "10000":
-                return 1f;
+                return Preferences.TRAINING_INDICATOR_10000;
             case "21097":
-                return 0.94f;
+                return Preferences.TRAINING_INDICATOR_21;
             case "42195":
-                return 0.81f;
+                return Preferences.TRAINING_INDICATOR_42;
             default:
                 return 1.44f;
         }
