@@ -247,7 +247,7 @@ public class sauvegarderFIT : MonoBehaviour
             {
                 GameObject.Find("Interface").GetComponent<DataBaseManager>().startUploadWorkout();
             }
-            if (((Application.internetReachability != NetworkReachability.NotReachable)))
+            if (Application.internetReachability != NetworkReachability.NotReachable)
             {
                 StravaMailService _smail = this.GetComponent<StravaMailService>();
                 if (_smail.mail == true && Preferences.Instance.userLoggedIn == true)
