@@ -14,9 +14,9 @@ public class MultiKeyDictionary<T1, T2, T3> : Dictionary<T1, Dictionary<T2, T3>>
             {
                 this.Add(key, new Dictionary<T2, T3>());
             }
-            Dictionary<T2, T3> temp;
-            this.TryGetValue(key, out temp);
-            return temp;
+            Dictionary<T2, T3> inner;
+            this.TryGetValue(key, out inner);
+            return inner;
         }
     }
 
@@ -25,11 +25,11 @@ public class MultiKeyDictionary<T1, T2, T3> : Dictionary<T1, Dictionary<T2, T3>>
     /// </summary>
     public bool ContainsKey(T1 key1, T2 key2)
     {
-        Dictionary<T2, T3> temp;
+        Dictionary<T2, T3> inner;
 
-        base.TryGetValue(key1, out temp);
-        if (temp == null)
+        base.TryGetValue(key1, out inner);
+        if (inner == null)
             return false;
-        return temp.ContainsKey(key2);
+        return inner.ContainsKey(key2);
     }
 }
