@@ -12,19 +12,19 @@ public class WaypointGenerator : MonoBehaviour
     {
         Transform tempParent = this.transform;
 
-        GameObject obj = Instantiate(prefabToCreate, tempParent);
-        obj.transform.position = obj.transform.position + dstEntreJoueurs * number * this.transform.right;
+        GameObject firstCopy = Instantiate(prefabToCreate, tempParent);
+        firstCopy.transform.position = firstCopy.transform.position + dstEntreJoueurs * number * this.transform.right;
         // The copy is detached before the loop so it is not iterated as one of this object's
         // children.
-        obj.transform.SetParent(null);
+        firstCopy.transform.SetParent(null);
 
         // Each child gets a copy shifted along its own right, parented under the first copy.
         foreach (Transform child in transform)
         {
             tempParent = child;
-            GameObject subObj = Instantiate(prefabToCreate, tempParent);
-            subObj.transform.position = subObj.transform.position + dstEntreJoueurs * number * child.transform.right;
-            subObj.transform.SetParent(obj.transform);
+            GameObject childCopy = Instantiate(prefabToCreate, tempParent);
+            childCopy.transform.position = childCopy.transform.position + dstEntreJoueurs * number * child.transform.right;
+            childCopy.transform.SetParent(firstCopy.transform);
         }
 
     }
