@@ -10,9 +10,7 @@ public class WaypointGenerator : MonoBehaviour
     /// </summary>
     public void GeneratePrefabs()
     {
-        Transform tempParent = this.transform;
-
-        GameObject firstCopy = Instantiate(prefabToCreate, tempParent);
+        GameObject firstCopy = Instantiate(prefabToCreate, this.transform);
         firstCopy.transform.position = firstCopy.transform.position + dstEntreJoueurs * number * this.transform.right;
         // The copy is detached before the loop so it is not iterated as one of this object's
         // children.
@@ -21,8 +19,7 @@ public class WaypointGenerator : MonoBehaviour
         // Each child gets a copy shifted along its own right, parented under the first copy.
         foreach (Transform child in transform)
         {
-            tempParent = child;
-            GameObject childCopy = Instantiate(prefabToCreate, tempParent);
+            GameObject childCopy = Instantiate(prefabToCreate, child);
             childCopy.transform.position = childCopy.transform.position + dstEntreJoueurs * number * child.transform.right;
             childCopy.transform.SetParent(firstCopy.transform);
         }
