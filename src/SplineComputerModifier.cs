@@ -63,13 +63,13 @@ public class SplineComputerModifier : MonoBehaviour {
 
     public void Initialization()
     {
-        Transform[] temp = Waypoint.GetComponentsInChildren<Transform>();
+        Transform[] wayPoints = Waypoint.GetComponentsInChildren<Transform>();
         // GetComponentsInChildren includes the parent itself first, so it is dropped; a Waypoint
         // with no children gives an empty array.
-        targets = new Transform[temp.Length - 1];
-        for (int i=1;i<temp.Length;i++)
+        targets = new Transform[wayPoints.Length - 1];
+        for (int i=1;i<wayPoints.Length;i++)
         {
-            targets[i - 1] = temp[i];
+            targets[i - 1] = wayPoints[i];
         }
         if (distanceEntreWaypoints>0f)
         {
@@ -85,15 +85,15 @@ public class SplineComputerModifier : MonoBehaviour {
     public int FindNearestWaypoint(int indice)
     {
         int indiceNearestWpt = 0;
-        float sqrPath = (points[indice].position - targets[0].position).sqrMagnitude;
-        float sqrPath2;
+        float minSqrDistance = (points[indice].position - targets[0].position).sqrMagnitude;
+        float sqrDistance;
         for (int i = 1; i < targets.Length; i++)
         {
-            sqrPath2 = (points[indice].position - targets[i].position).sqrMagnitude;
-            if (sqrPath2 < sqrPath)
+            sqrDistance = (points[indice].position - targets[i].position).sqrMagnitude;
+            if (sqrDistance < minSqrDistance)
             {
                 indiceNearestWpt = i;
-                sqrPath = sqrPath2;
+                minSqrDistance = sqrDistance;
             }
         }
         return indiceNearestWpt;
