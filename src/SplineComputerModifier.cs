@@ -126,7 +126,7 @@ public class SplineComputerModifier : MonoBehaviour {
         float u = 0f; 
         for (int i = 0; i < nbPointsEntreWaypoints; i++)
         {
-            t = ((float)i / ((float)nbPointsEntreWaypoints));
+            t = (float)i / nbPointsEntreWaypoints;
             u = 1f - t;
             float t2 = t * t;
             float t3 = t * t * t;
@@ -173,7 +173,7 @@ public class SplineComputerModifier : MonoBehaviour {
         float d = Vector3.Dot(b, pos - a);
         // Adds the chord projection scaled to one sample step, e.g. i0 = 3 and half along the
         // chord gives 0.35.
-        return i0 / (float)nbPointsEntreWaypoints + d / (nbPointsEntreWaypoints * b.sqrMagnitude); ;
+        return i0 / (float)nbPointsEntreWaypoints + d / (nbPointsEntreWaypoints * b.sqrMagnitude);
     }
 
     /// <summary>
