@@ -244,10 +244,10 @@ public class MoveOnPath : MonoBehaviour {
 		pointsEntreWaypoints = new Vector3[3 * nbPointsEntreWaypoints];
 		// GetComponentsInChildren includes the parent's own Transform first, so it is dropped and
 		// the children become the waypoints in hierarchy order.
-		Transform[] tmp = GameObject.FindGameObjectWithTag ("Waypoints").GetComponentsInChildren<Transform>();
-		targets = new Transform[tmp.Length-1];
-		for (int i = 1; i < tmp.Length; i++) {
-			targets [i-1] = tmp [i];
+		Transform[] wayPoints = GameObject.FindGameObjectWithTag ("Waypoints").GetComponentsInChildren<Transform>();
+		targets = new Transform[wayPoints.Length-1];
+		for (int i = 1; i < wayPoints.Length; i++) {
+			targets [i-1] = wayPoints [i];
 		}
 		myRigidbody = GetComponent<Rigidbody>();
 		myRigidbody.MovePosition(targets[currentWaypoint].position);
@@ -290,11 +290,11 @@ public class MoveOnPath : MonoBehaviour {
 
 	private void FixedUpdate(){
 		UpdateSplinePositionAndRotation();
-		Vector3 vector = splinePosition - myRigidbody.position;
-		vector.y = 0;
+		Vector3 toSplinePosition = splinePosition - myRigidbody.position;
+		toSplinePosition.y = 0;
 		// Horizontal impulse pulling the body toward the curve point; height is left to physics so
 		// jumps and slopes still act.
-		myRigidbody.AddForce(vector * impulse, ForceMode.Impulse);
+		myRigidbody.AddForce(toSplinePosition * impulse, ForceMode.Impulse);
 		SetToSplinePosition();
 		HandcarRotation();
 
@@ -359,15 +359,15 @@ public class MoveOnPath : MonoBehaviour {
 			// ignores mass.
 			myRigidbody.AddForce (new Vector3 (-11*v.x, -11*v.y, -11*v.z), ForceMode.Acceleration);
 			freiner = false;
-			float V = v.sqrMagnitude;
-			if (freiner && V <2f && !demiTourEffectue) {
+			float sqrCurveSpeed = v.sqrMagnitude;
+			if (freiner && sqrCurveSpeed <2f && !demiTourEffectue) {
 				sensDirect = !sensDirect;
 				ChangementWaypoint(nextWaypoint);
 				myRigidbody.MoveRotation (myRigidbody.rotation * Quaternion.Euler (0f, 180f, 0f));
 				demiTourEffectue = true;
 				freiner = false;
 			}
-			if (freiner && V< 2f && repositionner) {
+			if (freiner && sqrCurveSpeed< 2f && repositionner) {
 				myRigidbody.MovePosition(GetPoint (ti));
 				repositionner = false;
 				freiner = false;

@@ -198,10 +198,10 @@ public class MoveOnPath2 : MonoBehaviour {
 	}
 	
 	void Start () {
-		Transform[] tmp = GameObject.FindGameObjectWithTag ("Waypoints").GetComponentsInChildren<Transform>();
-		targets = new Transform[tmp.Length-1];
-		for (int i = 1; i < tmp.Length; i++) {
-			targets [i-1] = tmp [i];
+		Transform[] wayPoints = GameObject.FindGameObjectWithTag ("Waypoints").GetComponentsInChildren<Transform>();
+		targets = new Transform[wayPoints.Length-1];
+		for (int i = 1; i < wayPoints.Length; i++) {
+			targets [i-1] = wayPoints [i];
 		}
 		pointsEntreWaypoints = new Vector3[3 * nbPointsEntreWaypoints];
 		myRigidbody = GetComponent<Rigidbody>();
@@ -244,9 +244,9 @@ public class MoveOnPath2 : MonoBehaviour {
 
 	private void FixedUpdate(){
 		UpdateSplinePositionAndRotation();
-		Vector3 vector = splinePosition - myRigidbody.position;
-		vector.y = 0;
-		myRigidbody.AddForce(vector * impulse, ForceMode.Impulse);
+		Vector3 toSplinePosition = splinePosition - myRigidbody.position;
+		toSplinePosition.y = 0;
+		myRigidbody.AddForce(toSplinePosition * impulse, ForceMode.Impulse);
 		SetToSplinePosition();
 		HandcarRotation();
 
@@ -343,8 +343,8 @@ public class MoveOnPath2 : MonoBehaviour {
 		} else{
 			myRigidbody.AddForce (new Vector3 (-11*v.x, -11*v.y, -11*v.z), ForceMode.Acceleration);
 			freiner = false;
-			float V = v.sqrMagnitude;
-			if (freiner && V <2f && !demiTourEffectue) {
+			float sqrCurveSpeed = v.sqrMagnitude;
+			if (freiner && sqrCurveSpeed <2f && !demiTourEffectue) {
 				sensDirect = !sensDirect;
 				ChangementWaypoint(nextWaypoint);
 				myRigidbody.MoveRotation (myRigidbody.rotation * Quaternion.Euler (0f, 180f, 0f));
