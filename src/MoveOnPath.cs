@@ -107,7 +107,7 @@ public class MoveOnPath : MonoBehaviour {
 				// Parallel tangents fall back to the midpoint as control point and a straight line
 				// for the samples.
 				P1 = A + (B - A) / 2f;
-				t = (float)k / (float)(nbPointsEntreWaypoints);
+				t = (float)k / nbPointsEntreWaypoints;
 				pointsEntreWaypoints[nbPointsEntreWaypoints + k] = Vector3.Lerp (A, B, t);
 			}
 		}
@@ -119,7 +119,7 @@ public class MoveOnPath : MonoBehaviour {
 			for(int k=0;k<nbPointsEntreWaypoints;k++){
 				// t runs 0, 0.1, ..., 0.9 with 10 samples; t = 1 is left out because it is the
 				// first sample of the next block.
-				t = (float)k / (float)(nbPointsEntreWaypoints);
+				t = (float)k / nbPointsEntreWaypoints;
 
 				float u = 1 - t;
 				// Quadratic Bezier with endpoints A, B and control point P1.
@@ -133,7 +133,7 @@ public class MoveOnPath : MonoBehaviour {
 		if (det2 == 0) {
 			P3 = B + (C - B) / 2f;
 			for(int k=0;k<nbPointsEntreWaypoints;k++){
-				t = (float)k / (float)(nbPointsEntreWaypoints);
+				t = (float)k / nbPointsEntreWaypoints;
 				pointsEntreWaypoints[2*nbPointsEntreWaypoints+k] =  Vector3.Lerp (B, C, t);
 			}
 		}
@@ -144,7 +144,7 @@ public class MoveOnPath : MonoBehaviour {
 			P3 = C + M2 * tC;
 			
 			for(int k=0;k<nbPointsEntreWaypoints;k++){
-				t = (float)k / (float)(nbPointsEntreWaypoints);
+				t = (float)k / nbPointsEntreWaypoints;
 
 				float u = 1 - t;
 				pointsEntreWaypoints[2 * nbPointsEntreWaypoints + k] = u * u * B + 2 * t * u * P3 + t * t * C;
@@ -198,7 +198,7 @@ public class MoveOnPath : MonoBehaviour {
 		}
 		// Adds the projection onto the local sample step to the coarse index; e.g. i0 = 3 with the
 		// body half a step on gives about 0.3 + 0.05 = 0.35.
-		float t = (float)i0 / (float)nbPointsEntreWaypoints + tfortPrecis/(nbPointsEntreWaypoints*dir.sqrMagnitude);
+		float t = (float)i0 / nbPointsEntreWaypoints + tfortPrecis/(nbPointsEntreWaypoints*dir.sqrMagnitude);
 		Debug.Log ("i0 : " + i0 + "t : " + t + " waypoint : " + currentWaypoint);
 		// Values within ±1.5 are returned as they are; larger ones skip waypoints and keep only
 		// the fractional part.

@@ -98,7 +98,7 @@ public class MoveOnPath2 : MonoBehaviour {
 		if (det == 0) {
 			for(int k=0;k<nbPointsEntreWaypoints;k++){
 				P1 = A + (B - A) / 2f;
-				t = (float)k / (float)(nbPointsEntreWaypoints);
+				t = (float)k / nbPointsEntreWaypoints;
 				pointsEntreWaypoints[nbPointsEntreWaypoints + k] = Vector3.Lerp (A, B, t);
 			}
 		}
@@ -106,7 +106,7 @@ public class MoveOnPath2 : MonoBehaviour {
 			float M1 = ((tA.x*(B.z - A.z) + (A.x - B.x)*tA.z) / det);
 			P1 = B + M1 * tB;
 			for(int k=0;k<nbPointsEntreWaypoints;k++){
-				t = (float)k / (float)(nbPointsEntreWaypoints);
+				t = (float)k / nbPointsEntreWaypoints;
 
 				float u = 1 - t;
 				pointsEntreWaypoints[nbPointsEntreWaypoints+k] = u*u*A + 2*t*u*P1 + t*t*B;
@@ -119,7 +119,7 @@ public class MoveOnPath2 : MonoBehaviour {
 		if (det2 == 0) {
 			P3 = B + (C - B) / 2f;
 			for(int k=0;k<nbPointsEntreWaypoints;k++){
-				t = (float)k / (float)(nbPointsEntreWaypoints);
+				t = (float)k / nbPointsEntreWaypoints;
 				pointsEntreWaypoints[2*nbPointsEntreWaypoints+k] =  Vector3.Lerp (B, C, t);
 			}
 		}
@@ -128,7 +128,7 @@ public class MoveOnPath2 : MonoBehaviour {
 			P3 = C + M2 * tC;
 			
 			for(int k=0;k<nbPointsEntreWaypoints;k++){
-				t = (float)k / (float)(nbPointsEntreWaypoints);
+				t = (float)k / nbPointsEntreWaypoints;
 
 				float u = 1 - t;
 				pointsEntreWaypoints[2 * nbPointsEntreWaypoints + k] = u * u * B + 2 * t * u * P3 + t * t * C;
