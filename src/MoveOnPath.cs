@@ -159,7 +159,6 @@ public class MoveOnPath : MonoBehaviour {
 	/* T cherche de telle facon à ce que la courbe passe par tout les waypoints
 	 */
 	public float GetTValue () {
-		Vector3 closestPointOnPath = new Vector3(0f, 0f, 0f);
 		float dstToClosestPoint = GetDstToPath (i0);
 		// Searches forward from the last match so the found point does not jump back along the
 		// curve.
@@ -224,8 +223,6 @@ public class MoveOnPath : MonoBehaviour {
 	/// Evaluates only the current-&gt;next curve using P1, so t is meant to stay near [0, 1].
 	/// </summary>
 	public Vector3 GetPoint(float t){
-		Vector3 d = targets [nextWaypoint].position - targets [currentWaypoint].position;
-		d.y = 0;
 		float u = 1 - t;
 		return u * u * targets [currentWaypoint].position + 2 * t* u *  P1 + t * t * targets [nextWaypoint].position;
 
@@ -337,17 +334,9 @@ public class MoveOnPath : MonoBehaviour {
 
 	private void WheelTorque() {
 
-		Vector3 velocity = myRigidbody.velocity;
-
-		Vector3 axisForward = transform.forward;
-		axisForward.y = 0;
-		axisForward.Normalize();
-
 		// Speed of the tracked curve point over one physics step, in units per second.
 		Vector3 v = 1/Time.fixedDeltaTime*(splinePosition - oldSplinePosition);
 		v.y = 0;
-		Vector3 u = axisForward * speed - v  ;
-		u.y = 0;
 
 		float kangleTrap = 10f;
 		if (currentWaypoint != nextWaypoint && !freiner) {

@@ -315,15 +315,9 @@ public class MoveOnPath2 : MonoBehaviour {
 
 	private void WheelTorque() {
 
-		Vector3 axisForward = transform.forward;
-		axisForward.y = 0;
-		axisForward.Normalize();
-
 		Vector3 v = 1/Time.fixedDeltaTime*(splinePosition - oldSplinePosition);
 		v.y = 0;
 		Debug.Log ("v : " + v.magnitude);
-		Vector3 u = axisForward * speed - v  ;
-		u.y = 0;
 
 		RaycastHit hit;
 		float k = 1;
