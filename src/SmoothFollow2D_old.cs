@@ -72,15 +72,13 @@ public class SmoothFollow2D_old : MonoBehaviour
             {
                 Vector3 targetPos = target.position + delta;
                 transform.position = Vector3.SmoothDamp(transform.position, targetPos, ref velocity, 0f);
-                Vector3 eulerAngles = eulAngle;
-                transform.eulerAngles = Vector3.SmoothDamp(transform.eulerAngles, eulerAngles, ref velocity, 0);
+                transform.eulerAngles = Vector3.SmoothDamp(transform.eulerAngles, eulAngle, ref velocity, 0);
             }
             else
             {
                 Vector3 targetPos = target.position + deltaInv;
                 transform.position = Vector3.SmoothDamp(transform.position, targetPos, ref velocity, 0);
-                Vector3 eulerAngles = eulAngleInv;
-                transform.eulerAngles = Vector3.SmoothDamp(transform.eulerAngles, eulerAngles, ref velocity, 0);
+                transform.eulerAngles = Vector3.SmoothDamp(transform.eulerAngles, eulAngleInv, ref velocity, 0);
             }
         }
 
