@@ -121,24 +121,24 @@ public class Motor : MonoBehaviour
 		collision.wallCollision = false;
 	}
 
-	void OnCollisionEnter(Collision C)
+	void OnCollisionEnter(Collision other)
 	{
-		contact(C);
+		contact(other);
 	}
 
-	void OnCollisionStay(Collision C)
+	void OnCollisionStay(Collision other)
 	{
-		contact(C);
+		contact(other);
 	}
 
 	/// <summary>
 	/// The contact faces the axis on which the two volumes overlap least: the vertical one for
 	/// ground under the feet (or a ceiling, which counts as neither), a horizontal one for a wall.
 	/// </summary>
-	void contact(Collision C)
+	void contact(Collision other)
 	{
 		Bounds propre = _collider.bounds;
-		Bounds autre = C.collider.bounds;
+		Bounds autre = other.collider.bounds;
 
 		float dx = Mathf.Min(propre.max.x, autre.max.x) - Mathf.Max(propre.min.x, autre.min.x);
 		float dy = Mathf.Min(propre.max.y, autre.max.y) - Mathf.Max(propre.min.y, autre.min.y);
