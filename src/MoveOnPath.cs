@@ -107,7 +107,7 @@ public class MoveOnPath : MonoBehaviour {
 				// Parallel tangents fall back to the midpoint as control point and a straight line
 				// for the samples.
 				P1 = A + (B - A) / 2f;
-				t = (float)k / (float)(nbPointsEntreWaypoints);
+				t = (float)k / nbPointsEntreWaypoints;
 				pointsEntreWaypoints[nbPointsEntreWaypoints + k] = Vector3.Lerp (A, B, t);
 			}
 		}
@@ -119,7 +119,7 @@ public class MoveOnPath : MonoBehaviour {
 			for(int k=0;k<nbPointsEntreWaypoints;k++){
 				// t runs 0, 0.1, ..., 0.9 with 10 samples; t = 1 is left out because it is the
 				// first sample of the next block.
-				t = (float)k / (float)(nbPointsEntreWaypoints);
+				t = (float)k / nbPointsEntreWaypoints;
 
 				float u = 1 - t;
 				// Quadratic Bezier with endpoints A, B and control point P1.
@@ -133,7 +133,7 @@ public class MoveOnPath : MonoBehaviour {
 		if (det2 == 0) {
 			P3 = B + (C - B) / 2f;
 			for(int k=0;k<nbPointsEntreWaypoints;k++){
-				t = (float)k / (float)(nbPointsEntreWaypoints);
+				t = (float)k / nbPointsEntreWaypoints;
 				pointsEntreWaypoints[2*nbPointsEntreWaypoints+k] =  Vector3.Lerp (B, C, t);
 			}
 		}
@@ -144,7 +144,7 @@ public class MoveOnPath : MonoBehaviour {
 			P3 = C + M2 * tC;
 			
 			for(int k=0;k<nbPointsEntreWaypoints;k++){
-				t = (float)k / (float)(nbPointsEntreWaypoints);
+				t = (float)k / nbPointsEntreWaypoints;
 
 				float u = 1 - t;
 				pointsEntreWaypoints[2 * nbPointsEntreWaypoints + k] = u * u * B + 2 * t * u * P3 + t * t * C;
@@ -159,7 +159,6 @@ public class MoveOnPath : MonoBehaviour {
 	/* T cherche de telle facon à ce que la courbe passe par tout les waypoints
 	 */
 	public float GetTValue () {
-		Vector3 closestPointOnPath = new Vector3(0f, 0f, 0f);
 		float dstToClosestPoint = GetDstToPath (i0);
 		// Searches forward from the last match so the found point does not jump back along the
 		// curve.
@@ -198,7 +197,7 @@ public class MoveOnPath : MonoBehaviour {
 		}
 		// Adds the projection onto the local sample step to the coarse index; e.g. i0 = 3 with the
 		// body half a step on gives about 0.3 + 0.05 = 0.35.
-		float t = (float)i0 / (float)nbPointsEntreWaypoints + tfortPrecis/(nbPointsEntreWaypoints*dir.sqrMagnitude);
+		float t = (float)i0 / nbPointsEntreWaypoints + tfortPrecis/(nbPointsEntreWaypoints*dir.sqrMagnitude);
 		Debug.Log ("i0 : " + i0 + "t : " + t + " waypoint : " + currentWaypoint);
 		// Values within ±1.5 are returned as they are; larger ones skip waypoints and keep only
 		// the fractional part.
@@ -224,8 +223,6 @@ public class MoveOnPath : MonoBehaviour {
 	/// Evaluates only the current-&gt;next curve using P1, so t is meant to stay near [0, 1].
 	/// </summary>
 	public Vector3 GetPoint(float t){
-		Vector3 d = targets [nextWaypoint].position - targets [currentWaypoint].position;
-		d.y = 0;
 		float u = 1 - t;
 		return u * u * targets [currentWaypoint].position + 2 * t* u *  P1 + t * t * targets [nextWaypoint].position;
 
@@ -244,10 +241,10 @@ public class MoveOnPath : MonoBehaviour {
 		pointsEntreWaypoints = new Vector3[3 * nbPointsEntreWaypoints];
 		// GetComponentsInChildren includes the parent's own Transform first, so it is dropped and
 		// the children become the waypoints in hierarchy order.
-		Transform[] tmp = GameObject.FindGameObjectWithTag ("Waypoints").GetComponentsInChildren<Transform>();
-		targets = new Transform[tmp.Length-1];
-		for (int i = 1; i < tmp.Length; i++) {
-			targets [i-1] = tmp [i];
+		Transform[] wayPoints = GameObject.FindGameObjectWithTag ("Waypoints").GetComponentsInChildren<Transform>();
+		targets = new Transform[wayPoints.Length-1];
+		for (int i = 1; i < wayPoints.Length; i++) {
+			targets [i-1] = wayPoints [i];
 		}
 		myRigidbody = GetComponent<Rigidbody>();
 		myRigidbody.MovePosition(targets[currentWaypoint].position);
@@ -290,11 +287,11 @@ public class MoveOnPath : MonoBehaviour {
 
 	private void FixedUpdate(){
 		UpdateSplinePositionAndRotation();
-		Vector3 vector = splinePosition - myRigidbody.position;
-		vector.y = 0;
+		Vector3 toSplinePosition = splinePosition - myRigidbody.position;
+		toSplinePosition.y = 0;
 		// Horizontal impulse pulling the body toward the curve point; height is left to physics so
 		// jumps and slopes still act.
-		myRigidbody.AddForce(vector * impulse, ForceMode.Impulse);
+		myRigidbody.AddForce(toSplinePosition * impulse, ForceMode.Impulse);
 		SetToSplinePosition();
 		HandcarRotation();
 
@@ -337,17 +334,9 @@ public class MoveOnPath : MonoBehaviour {
 
 	private void WheelTorque() {
 
-		Vector3 velocity = myRigidbody.velocity;
-
-		Vector3 axisForward = transform.forward;
-		axisForward.y = 0;
-		axisForward.Normalize();
-
 		// Speed of the tracked curve point over one physics step, in units per second.
 		Vector3 v = 1/Time.fixedDeltaTime*(splinePosition - oldSplinePosition);
 		v.y = 0;
-		Vector3 u = axisForward * speed - v  ;
-		u.y = 0;
 
 		float kangleTrap = 10f;
 		if (currentWaypoint != nextWaypoint && !freiner) {
@@ -359,15 +348,15 @@ public class MoveOnPath : MonoBehaviour {
 			// ignores mass.
 			myRigidbody.AddForce (new Vector3 (-11*v.x, -11*v.y, -11*v.z), ForceMode.Acceleration);
 			freiner = false;
-			float V = v.sqrMagnitude;
-			if (freiner && V <2f && !demiTourEffectue) {
+			float sqrCurveSpeed = v.sqrMagnitude;
+			if (freiner && sqrCurveSpeed <2f && !demiTourEffectue) {
 				sensDirect = !sensDirect;
 				ChangementWaypoint(nextWaypoint);
 				myRigidbody.MoveRotation (myRigidbody.rotation * Quaternion.Euler (0f, 180f, 0f));
 				demiTourEffectue = true;
 				freiner = false;
 			}
-			if (freiner && V< 2f && repositionner) {
+			if (freiner && sqrCurveSpeed< 2f && repositionner) {
 				myRigidbody.MovePosition(GetPoint (ti));
 				repositionner = false;
 				freiner = false;

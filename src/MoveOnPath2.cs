@@ -98,7 +98,7 @@ public class MoveOnPath2 : MonoBehaviour {
 		if (det == 0) {
 			for(int k=0;k<nbPointsEntreWaypoints;k++){
 				P1 = A + (B - A) / 2f;
-				t = (float)k / (float)(nbPointsEntreWaypoints);
+				t = (float)k / nbPointsEntreWaypoints;
 				pointsEntreWaypoints[nbPointsEntreWaypoints + k] = Vector3.Lerp (A, B, t);
 			}
 		}
@@ -106,7 +106,7 @@ public class MoveOnPath2 : MonoBehaviour {
 			float M1 = ((tA.x*(B.z - A.z) + (A.x - B.x)*tA.z) / det);
 			P1 = B + M1 * tB;
 			for(int k=0;k<nbPointsEntreWaypoints;k++){
-				t = (float)k / (float)(nbPointsEntreWaypoints);
+				t = (float)k / nbPointsEntreWaypoints;
 
 				float u = 1 - t;
 				pointsEntreWaypoints[nbPointsEntreWaypoints+k] = u*u*A + 2*t*u*P1 + t*t*B;
@@ -119,7 +119,7 @@ public class MoveOnPath2 : MonoBehaviour {
 		if (det2 == 0) {
 			P3 = B + (C - B) / 2f;
 			for(int k=0;k<nbPointsEntreWaypoints;k++){
-				t = (float)k / (float)(nbPointsEntreWaypoints);
+				t = (float)k / nbPointsEntreWaypoints;
 				pointsEntreWaypoints[2*nbPointsEntreWaypoints+k] =  Vector3.Lerp (B, C, t);
 			}
 		}
@@ -128,7 +128,7 @@ public class MoveOnPath2 : MonoBehaviour {
 			P3 = C + M2 * tC;
 			
 			for(int k=0;k<nbPointsEntreWaypoints;k++){
-				t = (float)k / (float)(nbPointsEntreWaypoints);
+				t = (float)k / nbPointsEntreWaypoints;
 
 				float u = 1 - t;
 				pointsEntreWaypoints[2 * nbPointsEntreWaypoints + k] = u * u * B + 2 * t * u * P3 + t * t * C;
@@ -198,10 +198,10 @@ public class MoveOnPath2 : MonoBehaviour {
 	}
 	
 	void Start () {
-		Transform[] tmp = GameObject.FindGameObjectWithTag ("Waypoints").GetComponentsInChildren<Transform>();
-		targets = new Transform[tmp.Length-1];
-		for (int i = 1; i < tmp.Length; i++) {
-			targets [i-1] = tmp [i];
+		Transform[] wayPoints = GameObject.FindGameObjectWithTag ("Waypoints").GetComponentsInChildren<Transform>();
+		targets = new Transform[wayPoints.Length-1];
+		for (int i = 1; i < wayPoints.Length; i++) {
+			targets [i-1] = wayPoints [i];
 		}
 		pointsEntreWaypoints = new Vector3[3 * nbPointsEntreWaypoints];
 		myRigidbody = GetComponent<Rigidbody>();
@@ -244,9 +244,9 @@ public class MoveOnPath2 : MonoBehaviour {
 
 	private void FixedUpdate(){
 		UpdateSplinePositionAndRotation();
-		Vector3 vector = splinePosition - myRigidbody.position;
-		vector.y = 0;
-		myRigidbody.AddForce(vector * impulse, ForceMode.Impulse);
+		Vector3 toSplinePosition = splinePosition - myRigidbody.position;
+		toSplinePosition.y = 0;
+		myRigidbody.AddForce(toSplinePosition * impulse, ForceMode.Impulse);
 		SetToSplinePosition();
 		HandcarRotation();
 
@@ -315,15 +315,9 @@ public class MoveOnPath2 : MonoBehaviour {
 
 	private void WheelTorque() {
 
-		Vector3 axisForward = transform.forward;
-		axisForward.y = 0;
-		axisForward.Normalize();
-
 		Vector3 v = 1/Time.fixedDeltaTime*(splinePosition - oldSplinePosition);
 		v.y = 0;
 		Debug.Log ("v : " + v.magnitude);
-		Vector3 u = axisForward * speed - v  ;
-		u.y = 0;
 
 		RaycastHit hit;
 		float k = 1;
@@ -343,8 +337,8 @@ public class MoveOnPath2 : MonoBehaviour {
 		} else{
 			myRigidbody.AddForce (new Vector3 (-11*v.x, -11*v.y, -11*v.z), ForceMode.Acceleration);
 			freiner = false;
-			float V = v.sqrMagnitude;
-			if (freiner && V <2f && !demiTourEffectue) {
+			float sqrCurveSpeed = v.sqrMagnitude;
+			if (freiner && sqrCurveSpeed <2f && !demiTourEffectue) {
 				sensDirect = !sensDirect;
 				ChangementWaypoint(nextWaypoint);
 				myRigidbody.MoveRotation (myRigidbody.rotation * Quaternion.Euler (0f, 180f, 0f));
