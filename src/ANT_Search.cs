@@ -30,7 +30,7 @@ public class ANT_Search : MonoBehaviour
     void Start()
     {
         // A status of 2 skips this reset, so the ids and strideType set elsewhere are kept.
-        if (Preferences.Instance.multiplayerSensorStatus != 2)
+        if (Preferences.Instance.multiplayerSensorStatus != Preferences.SENSOR_CHECKED)
         {
             numIdHR = 0;
             numIdStride = 0;

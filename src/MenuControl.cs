@@ -462,7 +462,7 @@ public class MenuControl : MonoBehaviour {
     /// </summary>
     public void majStatusSensor()
     {
-        if(Preferences.Instance.multiplayerSensorStatus == 2)
+        if(Preferences.Instance.multiplayerSensorStatus == Preferences.SENSOR_CHECKED)
         {
             sensorCheckStatus.text = "Connected";
         }
@@ -1573,7 +1573,7 @@ public class MenuControl : MonoBehaviour {
         switch (Preferences.Instance.multiplayerSensorStatus)
         {
             // 2 means connected, 0 not checked, 1 not found and 3 scanning.
-            case 2:
+            case Preferences.SENSOR_CHECKED:
                 sensorCheckStatus.text = "Connected";
                 break;
             case 0:

@@ -551,7 +551,7 @@ public class SensorManager : MonoBehaviour
     public void capteurTrouve ()
     {
         // Status 2 marks the sensor as found for the multiplayer check.
-        Preferences.Instance.multiplayerSensorStatus = 2;
+        Preferences.Instance.multiplayerSensorStatus = Preferences.SENSOR_CHECKED;
         if (GameObject.Find ("Interface").GetComponent<MenuControl> () != null) {
             GameObject.Find ("Interface").GetComponent<MenuControl> ().majSensorCheckInfo ();
         }
